@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class Effect_fire1 : MonoBehaviour
+{
+
+    public Transform ParticleSystem;
+    private void OnEnable()
+    {
+        string[] pos = MissionCharacterController.Inst.currentEffectParams;
+        Vector3 particlePos = new Vector3(float.Parse(pos[1]), float.Parse(pos[2]), 0);
+        ParticleSystem.localPosition = particlePos;
+    }
+
+
+}

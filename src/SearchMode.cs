@@ -1,0 +1,9 @@
+/// <summary>
+/// Words is the zero value an unset SearchMode field holds.
+/// </summary>
+public enum SearchMode
+{
+    words,
+    images,
+    shadows
+}
