@@ -49,7 +49,7 @@ public class CollectionItem
 		get
         {
 			//	see if this is a missionitem
-			if (_type == ItemType.building && Missions.isItemUsedInCurrentLand(id))
+			if (_type == ItemType.collectable && Missions.isItemUsedInCurrentLand(id))
             {
 				return ItemType.missionitem;
 			}
@@ -103,7 +103,7 @@ public class CollectionItem
 			// Level is capped at 10. For example, a building with base 100 costs 100 + 50*10 = 600
 			// at cap; a mission item costs double, 1200; a portal costs 100 + 100*10 = 1100.
 			int level = Mathf.Min (Storage.CurrentLand, 10);
-			if (_price > 0 && type == ItemType.building)
+			if (_price > 0 && type == ItemType.collectable)
             {
 				return (int)_price + 50 * level;
 			}

@@ -83,7 +83,7 @@ public class CollectionScreen : MonoBehaviour
 	/// showing the detail if it's in inventory, or redirecting to the shop if we can buy it.
 	/// </summary>
 	/// <param name="a_id"></param>
-	public void locateItem(string a_id, bool a_autoShowPortalsAndMissions)
+	public void locateItem(string a_id, bool a_autoShowPortalsAndMissions = true)
 	{
 
 		// Lookup order: an active mission wins, then a portal holding the item, otherwise scroll

@@ -1,4 +1,3 @@
-using FGL;
 using System;
 using System.Collections.Generic;
 using TMPro;
@@ -71,7 +70,7 @@ public class DailyRewardScreen : MonoBehaviour
             GO.transform.localPosition = pos;
 
             var text = GO.transform.Find("day").GetComponent<TextMeshProUGUI>();
-            text.text = Translations.translate("daily_reward_day", (i + 1).ToString());
+            text.text = Translations.translate("daily_reward_day", new[] { (i + 1).ToString() });
 
             // The last tile gets "+" because the streak is capped there and repeats that reward.
             if (i == days - 1)

@@ -59,9 +59,9 @@ public class GameController
         // Skipped until Init has run once, because the data it reloads does not exist before then.
         if (firstRun) return;
 
+        Translations.InitTranslations(true);
         Storage.setCount = SetCounter.getSetCount();
 
-        Translations.InitTranslations(true);
 		ItemsAndCollections.Init(true);
 		addSpecialItems();
 		ItemsAndCollections.loadItemsToPortals();

@@ -91,7 +91,7 @@ public class ItemDetail : MonoBehaviour
             // Only cards and mission items can show the not-searchable note. It also stays hidden
             // if the item is owned, the popup came from a portal, or the item is a collection
             // reward.
-            if (_collectionItem.type != ItemType.card && _collectionItem.type != ItemType.missionitem) showNotFindable = false;
+            if (_collectionItem.type != ItemType.egg && _collectionItem.type != ItemType.missionitem) showNotFindable = false;
             if (a_is_collection_reward)
             {
                 showNotFindable = false;

@@ -188,7 +188,7 @@ public static class ItemsAndCollections
 						colItem.price = CollectionItem.PRICE_AD;
 					break;
 					case "iap_consumable" :
-						colItem.price = CollectionItem.PRICE_IAP;
+						colItem.price = CollectionItem.PRICE_PURCHASE;
 						colItem.reward = parts[1];
 						
 						// Each IAP item registers a product; calling Init again adds the products
@@ -196,7 +196,7 @@ public static class ItemsAndCollections
 						IAP.products.Add(new ProductDefinition(IAP.makeGameSpecificProductID(colItem.id), ProductType.Consumable));
 					break;
 					case "iap_nonconsumable" :
-						colItem.price = CollectionItem.PRICE_IAP;
+						colItem.price = CollectionItem.PRICE_PURCHASE;
 						colItem.reward = parts[1];
 						
 						IAP.products.Add(new ProductDefinition(IAP.makeGameSpecificProductID(colItem.id), ProductType.NonConsumable));

@@ -44,7 +44,7 @@ public class ItemsInAtlas : MonoBehaviour
         }
     }
 
-    public Sprite getItemSprite(string a_id, bool a_isMini) 
+    public Sprite getItemSprite(string a_id, bool a_isMini = false) 
     {
         // When a mini sprite is asked for but missing, the full-size sprite is returned instead.
         if (a_isMini && miniItemDict.ContainsKey(a_id)) return miniItemDict[a_id];

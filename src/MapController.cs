@@ -273,7 +273,7 @@ public class MapController : MonoBehaviour
         return _portals[a_index].gameObject;
     }
 
-    internal float centerOnPortal(int a_index, bool a_tween, int a_land = -1, Action a_callback = null)
+    internal float centerOnPortal(int a_index, bool a_tween = false, int a_land = -1, Action a_callback = null)
     {
         if (a_land == -1)
         {

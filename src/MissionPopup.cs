@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using Core;
 using DG.Tweening;
-using Prime31;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Random = UnityEngine.Random;
-using Client.Model;
 using TMPro;
 
 public class MissionPopup : MonoBehaviour

@@ -1,4 +1,3 @@
-using Core;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;

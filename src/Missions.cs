@@ -279,7 +279,7 @@ public class Missions
 	// Get the Mission (quest) of the current land. 
 	// for the specified portal
 	// returns null if not found
-	public static Mission getMission(int a_land, int a_portal)
+	public static Mission getMission(int a_land, int a_portal = 0)
 	{
 		foreach (Mission m in _missions)
 			if (m.Land == a_land && m.StartPortal == a_portal)

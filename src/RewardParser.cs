@@ -130,7 +130,7 @@ public class RewardParser : MonoBehaviour
 		processRewardString(a_reward, out type, out val, out c);
 		if (c == null)
 			return false;
-		if (c.type == ItemType.collection)
+		if (c.type == ItemType.collectable)
 			return true;
 		return false;
 	}

@@ -511,7 +511,7 @@ public class SceneController: MonoBehaviour
         mapController.centerOnPortal(sceneToCenterOn);
     }
     
-    public void onLevelStart(int a_index, float a_delay, string a_highlightItem = "", bool a_autoplay = false)
+    public void onLevelStart(int a_index, float a_delay = 0, string a_highlightItem = "", bool a_autoplay = false)
     {
         // A second portal tap while the start screen is open is ignored.
         if (levelStartScreen.activeSelf)

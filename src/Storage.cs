@@ -282,7 +282,7 @@ public static class Storage
                 continue;
             }
 
-            if (currentPotion.type == PotionType.Shield)
+            if (currentPotion.type == PotionType.energy)
             {
                 // Potion time is counted from the last update up to now or expiry, whichever is
                 // earlier.

@@ -58,7 +58,7 @@ public class TravelRequirements : MonoBehaviour
         return complete;
     }
 
-    public bool areStarsComplete(bool a_updateInterface, int a_land = -1)
+    public bool areStarsComplete(bool a_updateInterface = false, int a_land = -1)
     {
         // Five stars per land, except land 0 which needs two.
         var starsNeeded = 5;
@@ -80,7 +80,7 @@ public class TravelRequirements : MonoBehaviour
         return complete;
     }
 
-    public bool areCreaturesComplete(bool a_updateInterface, int a_land = -1)
+    public bool areCreaturesComplete(bool a_updateInterface = false, int a_land = -1)
     {
         if(a_land == -1)
         {

@@ -32,7 +32,7 @@ public class TutorialPopupSmall : MonoBehaviour {
 		}	
 	}
 
-	void OnSceneLoaded( Scene a_scene, LoadSceneMode a_mode) {
+	void OnSceneLoaded( UnityEngine.SceneManagement.Scene a_scene, LoadSceneMode a_mode) {
 		Close();
 	}
 

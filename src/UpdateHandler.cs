@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using ICSharpCode.SharpZipLib.Zip;
-using ZipLibUnity;
 using UnityEngine.Networking;
 using TMPro;
 
@@ -327,6 +326,7 @@ public class UpdateHandler : MonoBehaviour
         {
             _retry = false;
             GenerateDownloadFileList();
+            if (filesLeftToDownload == 0) GotoMap(); else prepareGuiForDownload();
             return;
         }
         

@@ -1,0 +1,64 @@
+// Test helpers: the game keeps static state, so each test body runs in its own load context with fresh
+// copies of the game, the stand-ins and the start, on a fresh persistent data folder.
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Runtime.Loader;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Isolated
+{
+    static readonly string[] Fresh = { "Game", "Stubs", "Player", "Game.Tests" };
+
+    class Context : AssemblyLoadContext
+    {
+        public Context() : base(isCollectible: true) { }
+        protected override Assembly Load(AssemblyName name)
+        {
+            if (Array.IndexOf(Fresh, name.Name) < 0) return null;
+            return LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, name.Name + ".dll"));
+        }
+    }
+
+    /// <summary>Runs the body (a lambda without captures) in a fresh copy of the game.</summary>
+    public static void Run(Action body)
+    {
+        var context = new Context();
+        try
+        {
+            var assembly = context.LoadFromAssemblyName(typeof(Isolated).Assembly.GetName());
+            var type = assembly.GetType(body.Method.DeclaringType.FullName, true);
+            var method = type.GetMethod(body.Method.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
+            var target = method.IsStatic ? null : Activator.CreateInstance(type, true);
+            method.Invoke(target, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+        }
+        finally
+        {
+            context.Unload();
+        }
+    }
+
+    /// <summary>Boots the game as the start does, on a new persistent data folder, and runs it to the map.</summary>
+    public static void BootToMap()
+    {
+        Boot();
+        Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 600), "the map did not load");
+        Host.RunFrames(90);
+    }
+
+    public static string Boot()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
+        Host.EchoLogs = false;
+        GameStart.Boot(folder);
+        return folder;
+    }
+}
