@@ -62,8 +62,16 @@ public static class GameStart
     static void BuildMap()
     {
         Camera();
+        var potions = Root<PotionsController>("PotionsController");
+        potions.Potions = Enumerable.Range(0, Storage.POTION_SLOTS).Select(i => Child<PotionController>(potions.gameObject, "Potion" + i)).ToArray();
+        Root<InventoryController>("InventoryController");
+        var coinGlobe = Root<CoinGlobeButton>("CoinGlobeButton");
+        Root<CreatureButton>("CreatureButton");
+        Root<LandGemController>("LandGemController");
         var sceneController = Root<SceneController>("SceneController");
         var map = sceneController.mapController;
+        // The map's frame has the size of one land: 600 x 1640 pixels at 50 pixels a unit.
+        map.mapPanAndZoom.borders.sprite = Blank("borders", 600, 1640, 50);
         map.portalPrefab.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
         map.portalPrefab.AddComponent<Portal>();
         map.portalGameObjects = new GameObject[20];
@@ -76,14 +84,18 @@ public static class GameStart
             template.transform.localPosition = new Vector3(i % 2 == 0 ? -2.5f : 2.5f, -14f + i * 1.5f, 0);
             map.portalGameObjects[i] = template;
         }
-        var potions = Root<PotionsController>("PotionsController");
-        potions.Potions = Enumerable.Range(0, Storage.POTION_SLOTS).Select(i => Child<PotionController>(potions.gameObject, "Potion" + i)).ToArray();
         var rewardScreen = sceneController.rewardScreen.GetComponent<RewardScreen>();
         rewardScreen.ExtraScreens = new[] { Child<Transform>(rewardScreen.gameObject, "Extra0").gameObject, Child<Transform>(rewardScreen.gameObject, "Extra1").gameObject };
-        Root<InventoryController>("InventoryController");
-        Root<CoinGlobeButton>("CoinGlobeButton");
-        Root<CreatureButton>("CreatureButton");
-        Root<LandGemController>("LandGemController");
+        // Popups and screens wait hidden in the scene until they are shown.
+        Hide(sceneController.rewardScreen, sceneController.levelStartScreen, sceneController.DailyReward.gameObject,
+            sceneController.rateBoxPopup.gameObject, sceneController.EnergyScreen.gameObject, sceneController.TreasureChestPopup,
+            sceneController.TravelRequirementsGO, coinGlobe.CoinGlobe);
+        sceneController.TreasureChestPopup.AddComponent<TreasureChestReward>();
+    }
+
+    static void Hide(params GameObject[] objects)
+    {
+        foreach (var go in objects) go.SetActive(false);
     }
 
     static GameObject BuildGlobalUICanvas()
@@ -134,9 +146,11 @@ public static class GameStart
         go.transform.position = new Vector3(0, 0, -10);
     }
 
-    static Sprite Blank(string name)
+    static Sprite Blank(string name) => Blank(name, 64, 64, 100);
+
+    static Sprite Blank(string name, int width, int height, float pixelsPerUnit)
     {
-        var sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), new Vector2(0.5f, 0.5f));
+        var sprite = Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), pixelsPerUnit);
         sprite.name = name;
         return sprite;
     }

@@ -66,6 +66,9 @@ public class PortalInventory
 				portal.RemoveAll(r => r == a_reward);
 			return;
 		}
+		// Rewards of the quests and the dig game (scenes below -1) come from no portal.
+		if (a_portalIndex < 0)
+			return;
 		List<string> rewards = ensurePortal(a_portalIndex);
 		if (rewards.Remove(a_reward) && RewardParser.isFiller(a_reward))
 			rewards.Add(RewardParser.generateRandomPortalFillerReward());

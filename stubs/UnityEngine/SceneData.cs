@@ -4,8 +4,8 @@
 //     serialized field (public or [SerializeField], instance, not [NonSerialized], not
 //     readonly) of type GameObject or of a Component type that is still null is filled: a GameObject field gets a
 //     new blank child named after the field; a component field gets the existing instance when the field's type
-//     is one of the game's own MonoBehaviours (not a UI or text type of the stand-ins) that the scene (or the
-//     prefab being built) already holds, otherwise a new child named after the field holding a new component of that type. Arrays and lists are left as they are (the start sets
+//     is a MonoBehaviour that keeps a static reference to its one instance (a controller such as MapController)
+//     and the scene (or the prefab being built) already holds one, otherwise a new child named after the field holding a new component of that type. Arrays and lists are left as they are (the start sets
 //     them). Filling nests at most 6 levels deep and never makes a type inside its own filling.
 // (2) GetComponent<T>() adds T when the object lacks it (concrete component types only; an interface or
 //     abstract type gives null); GetComponentInChildren<T>() likewise adds T to the object itself.
@@ -54,7 +54,7 @@ namespace UnityEngine
                     if (f.GetValue(c) != null) continue;
                     var ft = f.FieldType;
                     if (ft == typeof(GameObject)) { f.SetValue(c, Host.MakeChild(c.transform, f.Name)); continue; }
-                    if (typeof(MonoBehaviour).IsAssignableFrom(ft) && ft.Assembly != typeof(SceneData).Assembly && Existing(ft, c) is Component e) { f.SetValue(c, e); continue; }
+                    if (Singleton(ft) && Existing(ft, c) is Component e) { f.SetValue(c, e); continue; }
                     if (!Addable(ft) || _path.Contains(ft)) continue;
                     var child = Host.MakeChild(c.transform, f.Name);
                     f.SetValue(c, typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.AddComponent(ft));
@@ -63,6 +63,10 @@ namespace UnityEngine
             catch (Exception ex) { Debug.LogException(ex); }
             finally { _depth--; if (added) _path.Remove(t); }
         }
+
+        /// <summary>A MonoBehaviour that keeps a static reference to its one instance (Inst), as the game's controllers do.</summary>
+        static bool Singleton(Type t) => typeof(MonoBehaviour).IsAssignableFrom(t)
+            && t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any(f => f.FieldType == t);
 
         /// <summary>The instance of t in the prefab being built (when c is in one), else in the live scene.</summary>
         static Component Existing(Type t, Component c)
