@@ -40,17 +40,8 @@ public static class GameStart
             Root<Loader>("Loader");
         });
         Host.RegisterScene("map", BuildMap);
-        Host.RegisterScene(ReleaseConfig.CoreGameFolder, () =>
-        {
-            Camera();
-            Root<Scene>("Scene");
-            Root<HiddenObjectGame>("HiddenObjectGame");
-        });
-        Host.RegisterScene("cards", () =>
-        {
-            Camera();
-            Root<CardScreen>("CardScreen");
-        });
+        Host.RegisterScene(ReleaseConfig.CoreGameFolder, BuildCoreGame);
+        Host.RegisterScene("cards", BuildCards);
         Host.RegisterScene("minigame_digger", () =>
         {
             Camera();
@@ -72,8 +63,18 @@ public static class GameStart
         var map = sceneController.mapController;
         // The map's frame has the size of one land: 600 x 1640 pixels at 50 pixels a unit.
         map.mapPanAndZoom.borders.sprite = Blank("borders", 600, 1640, 50);
-        map.portalPrefab.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
-        map.portalPrefab.AddComponent<Portal>();
+        // One map object holds the land paths, the portals and the land segments, and is what pan and zoom move.
+        map.Path.transform.SetParent(map.map.transform, false);
+        UnityEngine.Object.Destroy(map.mapPanAndZoom.map);
+        map.mapPanAndZoom.map = map.map;
+        UnityEngine.Object.Destroy(map.portalPrefab);
+        map.portalPrefab = Host.BuildPrefab(() =>
+        {
+            var portal = new GameObject("Portal");
+            portal.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
+            portal.AddComponent<Portal>();
+            return portal;
+        });
         map.portalGameObjects = new GameObject[20];
         for (int i = 0; i < 20; i++)
         {
@@ -91,11 +92,113 @@ public static class GameStart
             sceneController.rateBoxPopup.gameObject, sceneController.EnergyScreen.gameObject, sceneController.TreasureChestPopup,
             sceneController.TravelRequirementsGO, coinGlobe.CoinGlobe);
         sceneController.TreasureChestPopup.AddComponent<TreasureChestReward>();
+        // The level start screen's play bar shows its three stars.
+        var startBar = sceneController.levelStartScreen.AddComponent<LevelStartScreen>().ProgressBarController;
+        startBar.Stars = Enumerable.Range(0, 3).Select(i => Child<RectTransform>(startBar.Bar.gameObject, "Star" + i)).ToArray();
+        // The mission popup's character: its "image" and "shadow" children, the shadow with its sprite.
+        var character = sceneController.missionPopup.MissionCharacterController;
+        character.CharacterImage.name = "image";
+        character.Shadow.name = "shadow";
+        character.Shadow.sprite = Blank("shadow");
+        // The map's end titles hold the download button (kept while the player has no updates).
+        map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject.AddComponent<DownloadLevelsButton>();
+    }
+
+    static void BuildCards()
+    {
+        Camera();
+        // The card screen lies on a screen-space canvas (a unit is a pixel) whose raycaster finds the tapped card.
+        var canvas = Root<Canvas>("Canvas");
+        canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
+        var screen = Child<CardScreen>(canvas.gameObject, "CardScreen");
+        // The scroll view fills the screen; the 800-pixel-wide list hangs from its top, below the title.
+        screen.ScrollRect.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+        screen.Content2.transform.localPosition = new Vector3((Screen.width - 800) / 2f, Screen.height - 250, 0);
+        var shop = screen.MiniCardShop;
+        foreach (var blank in new[] { screen.Card, screen.HatchCard, screen.Divider, shop.ShopEntryPrefab })
+            UnityEngine.Object.Destroy(blank);
+        // The list's prefabs: a card, a hatcher (its element counts and time each in a row of their own) and a clan divider.
+        screen.Card = Prefab<Card>("Card", 200, 280);
+        screen.HatchCard = Prefab<CardHatch>("HatchCard", 200, 280, hatch =>
+        {
+            foreach (var label in new[] { hatch.Element_Air, hatch.Element_Earth, hatch.Element_Fire, hatch.Element_Void, hatch.Element_Water, hatch.Element_Time })
+                label.transform.SetParent(Child<Transform>(hatch.gameObject, label.name + "Row"), false);
+        });
+        screen.Divider = Prefab<RectTransform>("Divider", 800, 80);
+        shop.ShopEntryPrefab = Host.BuildPrefab(() =>
+        {
+            var entry = new GameObject("ShopEntry");
+            entry.AddComponent<UnityEngine.UI.LayoutElement>().preferredHeight = 230;
+            entry.AddComponent<ShopEntryController>();
+            return entry;
+        });
+        // The element shop and the popups pop in and out, and wait hidden until shown.
+        foreach (var popup in new[] { shop.gameObject, screen.CantHatchPopup.gameObject, screen.HatchNotYetReadyPopup.gameObject })
+        {
+            popup.AddComponent<PopupEffect>();
+            popup.SetActive(false);
+        }
+    }
+
+    /// <summary>A prefab of the given size holding T, with an image as the face a tap hits.</summary>
+    static GameObject Prefab<T>(string name, float width, float height, Action<T> setUp = null) where T : Component
+    {
+        return Host.BuildPrefab(() =>
+        {
+            var go = new GameObject(name);
+            go.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
+            go.AddComponent<UnityEngine.UI.Image>();
+            setUp?.Invoke(go.AddComponent<T>());
+            return go;
+        });
     }
 
     static void Hide(params GameObject[] objects)
     {
         foreach (var go in objects) go.SetActive(false);
+    }
+
+    static void BuildCoreGame()
+    {
+        Camera();
+        var scene = Root<Scene>("Scene");
+        // The scene fits between two markers in screen pixels (above the bottom panel, below the top edge);
+        // a tiled mask covers the rest.
+        var placement = scene.gameObject.AddComponent<ScenePlacement>();
+        scene.transform.Find("LowerSceneLimit").position = new Vector3(Screen.width / 2f, 200, 0);
+        scene.transform.Find("UpperSceneLimit").position = new Vector3(Screen.width / 2f, 1700, 0);
+        typeof(ScenePlacement).GetField("maskTexture2D", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+            .SetValue(placement, new Texture2D(64, 64));
+        UnityEngine.Object.Destroy(scene.IngameElementPrefab);
+        scene.IngameElementPrefab = Host.BuildPrefab(() => new GameObject("IngameElement"));
+        Hide(scene.ElementsTutorial);
+
+        var game = Root<HiddenObjectGame>("HiddenObjectGame");
+        // The items panel and the ring panel share the bottom panel below the scene; the level-end screen is a popup.
+        var ui = Root<Canvas>("Canvas");
+        var panel = game.itemsPanelController;
+        panel.MaxImages = 5;
+        panel.MaxWords = 5;
+        panel.transform.SetParent(ui.transform, false);
+        panel.ImagePanel.transform.position = panel.WordPanel.transform.position = new Vector3(420, 100, 0);
+        game.RingPanel.transform.SetParent(ui.transform, false);
+        game.RingPanel.transform.position = new Vector3(960, 100, 0);
+        var levelEnd = game.levelEndScreen;
+        levelEnd.transform.SetParent(ui.transform, false);
+        UnityEngine.Object.Destroy(levelEnd.popupEffect.gameObject);
+        levelEnd.popupEffect = levelEnd.GetComponent<PopupEffect>();
+        var bar = levelEnd.ProgressBarController;
+        bar.Stars = Enumerable.Range(0, 3).Select(i => Child<RectTransform>(bar.Bar.gameObject, "Star" + i)).ToArray();
+
+        // Ring effects: the wind ring's tornado is a prefab; the earth ring's rocks fall from points above the scene.
+        var rings = game.ringController;
+        UnityEngine.Object.Destroy(rings.Tornado);
+        rings.Tornado = Host.BuildPrefab(() => new GameObject("Tornado").AddComponent<Tornado>().gameObject);
+        var rocks = rings.Rocks.AddComponent<Rocks>();
+        UnityEngine.Object.Destroy(rocks.rock);
+        rocks.rock = Host.BuildPrefab(() => new GameObject("Rock").AddComponent<Rock>().gameObject);
+        for (int i = 0; i < 4; i++)
+            Child<Transform>(rocks.gameObject, "RockPoint" + i).position = new Vector3(-4.5f + i * 3f, 8f, -1f);
     }
 
     static GameObject BuildGlobalUICanvas()

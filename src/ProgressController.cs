@@ -6,9 +6,6 @@ using UnityEngine;
 /// </summary>
 public class ProgressController : MonoBehaviour
 {
-	public float PortalProgress { get; private set; }
-	public float StarProgress { get; private set; }
-	public float CollectionProgress { get; private set; }
 	public float TotalProgress { get; private set; }
 
 	public void Init()
@@ -23,12 +20,12 @@ public class ProgressController : MonoBehaviour
 				unlocked += Storage.getHighestUnlockedScene(land) + 1;
 			stars += Storage.StarsForLand(land);
 		}
-		PortalProgress = Mathf.Clamp01(unlocked / (float)portals);
-		StarProgress = Mathf.Clamp01(stars / (portals * 3f));
+		float portalProgress = Mathf.Clamp01(unlocked / (float)portals);
+		float starProgress = Mathf.Clamp01(stars / (portals * 3f));
 
 		int items = ItemsAndCollections.getCollectionItemsCount(false, ItemsAndCollections.ALL_LANDS);
-		CollectionProgress = items == 0 ? 0f : Mathf.Clamp01(ItemsAndCollections.getCollectionItemsCount(true, ItemsAndCollections.ALL_LANDS) / (float)items);
+		float collectionProgress = items == 0 ? 0f : Mathf.Clamp01(ItemsAndCollections.getCollectionItemsCount(true, ItemsAndCollections.ALL_LANDS) / (float)items);
 
-		TotalProgress = (PortalProgress + StarProgress + CollectionProgress) / 3f;
+		TotalProgress = (portalProgress + starProgress + collectionProgress) / 3f;
 	}
 }

@@ -46,17 +46,28 @@ public static class Isolated
         }
     }
 
-    /// <summary>Boots the game as the start does, on a new persistent data folder, and runs it to the map.</summary>
-    public static void BootToMap()
+    const string FolderKey = "Isolated.Folder";
+
+    /// <summary>Runs the body in another fresh copy of the game that boots on the given folder: a later launch.</summary>
+    public static void Relaunch(string folder, Action body)
     {
-        Boot();
+        AppContext.SetData(FolderKey, folder);
+        try { Run(body); }
+        finally { AppContext.SetData(FolderKey, null); }
+    }
+
+    /// <summary>Boots the game as the start does, on a new persistent data folder (or the relaunch's), and runs it to the map.</summary>
+    public static string BootToMap()
+    {
+        var folder = Boot();
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 600), "the map did not load");
         Host.RunFrames(90);
+        return folder;
     }
 
     public static string Boot()
     {
-        var folder = Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
+        var folder = AppContext.GetData(FolderKey) as string ?? Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
         Host.EchoLogs = false;
         GameStart.Boot(folder);
         return folder;
