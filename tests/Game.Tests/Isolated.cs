@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -34,11 +35,16 @@ public static class Isolated
             var type = assembly.GetType(body.Method.DeclaringType.FullName, true);
             var method = type.GetMethod(body.Method.Name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance);
             var target = method.IsStatic ? null : Activator.CreateInstance(type, true);
-            method.Invoke(target, null);
-        }
-        catch (TargetInvocationException e)
-        {
-            ExceptionDispatchInfo.Capture(e.InnerException).Throw();
+            Exception failure = null;
+            // A body that hangs fails its test instead of holding up the whole run.
+            var thread = new Thread(() =>
+            {
+                try { method.Invoke(target, null); }
+                catch (TargetInvocationException e) { failure = e.InnerException; }
+            }, 64 * 1024 * 1024) { IsBackground = true };
+            thread.Start();
+            if (!thread.Join(TimeSpan.FromMinutes(3))) throw new TimeoutException("the test body ran for more than 3 minutes");
+            if (failure != null) ExceptionDispatchInfo.Capture(failure).Throw();
         }
         finally
         {
