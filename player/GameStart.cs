@@ -42,12 +42,38 @@ public static class GameStart
         Host.RegisterScene("map", BuildMap);
         Host.RegisterScene(ReleaseConfig.CoreGameFolder, BuildCoreGame);
         Host.RegisterScene("cards", BuildCards);
-        Host.RegisterScene("minigame_digger", () =>
+        Host.RegisterScene("minigame_digger", BuildDigger);
+    }
+
+    static void BuildDigger()
+    {
+        Camera();
+        var game = Root<DiggingGame>("DiggingGame");
+        // The dig field: 7 x 8 cells of 128 pixels, fenced round, and one row of ground below it.
+        game.Content.GetComponent<UnityEngine.UI.GridLayoutGroup>().cellSize = new Vector2(128, 128);
+        game.Content.GetComponent<RectTransform>().sizeDelta = new Vector2(7 * 128, 8 * 128);
+        UnityEngine.Object.Destroy(game.DigTilePrefab);
+        game.DigTilePrefab = Prefab<DigTile>("DigTile", 128, 128, tile =>
         {
-            Camera();
-            var game = Root<DiggingGame>("DiggingGame");
-            game.DigTilePrefab.AddComponent<DigTile>().Tiles = Blanks("tile", 4);
+            tile.Tiles = Blanks("tile", 4);
+            tile.tree = Blank("tree");
+            tile.Key = Blank("key");
+            tile.Chest = Blank("chest");
+            tile.Monster = Blank("monster");
         });
+        // The banner plays its animation when shown and calls back when it ends.
+        UnityEngine.Object.Destroy(game.Banner);
+        game.Banner = Prefab<Banner>("Banner", 1080, 400, banner =>
+        {
+            banner.MainAnimation.autoPlay = false;
+            banner.MainAnimation.duration = 2.5f;
+            banner.MainAnimation.onComplete.AddListener(banner.onComplete);
+        });
+        game.BannerImageShovel = Blank("banner_shovel");
+        game.BannerImageChest = Blank("banner_chest");
+        game.BannerImageMonster = Blank("banner_monster");
+        game.RetryPopup.AddComponent<RetryPopup>();
+        Hide(game.RetryPopup);
     }
 
     static void BuildMap()
@@ -57,8 +83,13 @@ public static class GameStart
         potions.Potions = Enumerable.Range(0, Storage.POTION_SLOTS).Select(i => Child<PotionController>(potions.gameObject, "Potion" + i)).ToArray();
         Root<InventoryController>("InventoryController");
         var coinGlobe = Root<CoinGlobeButton>("CoinGlobeButton");
+        // The coin globe popup holds the globe in a panel; the coins that drop into it are a prefab.
+        coinGlobe.CoinGlobe.AddComponent<PopupEffect>();
+        var globe = Child<CoinGlobe>(Child<Transform>(coinGlobe.CoinGlobe, "Panel").gameObject, "Globe");
+        UnityEngine.Object.Destroy(globe.CoinGlobeCoinPrefab);
+        globe.CoinGlobeCoinPrefab = Host.BuildPrefab(() => new GameObject("CoinGlobeCoin").AddComponent<CoinGlobeCoin>().gameObject);
         Root<CreatureButton>("CreatureButton");
-        Root<LandGemController>("LandGemController");
+        var landGem = Root<LandGemController>("LandGemController");
         var sceneController = Root<SceneController>("SceneController");
         var map = sceneController.mapController;
         // The map's frame has the size of one land: 600 x 1640 pixels at 50 pixels a unit.
@@ -67,12 +98,26 @@ public static class GameStart
         map.Path.transform.SetParent(map.map.transform, false);
         UnityEngine.Object.Destroy(map.mapPanAndZoom.map);
         map.mapPanAndZoom.map = map.map;
+        // The land gem floats above the land's last portal, in a holder on the map (RemoveGem hides the holder).
+        landGem.transform.SetParent(Child<Transform>(map.map, "LandGem"), false);
+        landGem.transform.localPosition = new Vector3(0, 15.5f, 0);
+        landGem.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
         UnityEngine.Object.Destroy(map.portalPrefab);
         map.portalPrefab = Host.BuildPrefab(() =>
         {
             var portal = new GameObject("Portal");
             portal.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1f);
-            portal.AddComponent<Portal>();
+            var script = portal.AddComponent<Portal>();
+            // The portal's number lies on a label of its own; the gold by a portal is a prefab that a tap collects.
+            script.portalIndex.transform.SetParent(Child<Transform>(portal, "Label"), false);
+            UnityEngine.Object.DestroyImmediate(script.MapGoldPrefab);
+            script.MapGoldPrefab = Host.BuildPrefab(() =>
+            {
+                var gold = new GameObject("MapGold");
+                gold.AddComponent<BoxCollider>().size = new Vector3(1f, 1f, 1f);
+                gold.AddComponent<MapGold>();
+                return gold;
+            });
             return portal;
         });
         map.portalGameObjects = new GameObject[20];
@@ -87,21 +132,58 @@ public static class GameStart
         }
         var rewardScreen = sceneController.rewardScreen.GetComponent<RewardScreen>();
         rewardScreen.ExtraScreens = new[] { Child<Transform>(rewardScreen.gameObject, "Extra0").gameObject, Child<Transform>(rewardScreen.gameObject, "Extra1").gameObject };
+        // The reel's slots (the reward shown and its copies) lie in a holder of their own.
+        rewardScreen.rewardController.transform.SetParent(Child<Transform>(rewardScreen.gameObject, "Slots"), false);
+        // The reward screen's bottom panel offers the no-ads purchase and the adjoe offer wall.
+        Child<RewardScreenIAP>(rewardScreen.gameObject, "RewardScreenIAP");
         // Popups and screens wait hidden in the scene until they are shown.
         Hide(sceneController.rewardScreen, sceneController.levelStartScreen, sceneController.DailyReward.gameObject,
             sceneController.rateBoxPopup.gameObject, sceneController.EnergyScreen.gameObject, sceneController.TreasureChestPopup,
             sceneController.TravelRequirementsGO, coinGlobe.CoinGlobe);
+        // The top bar's unlimited-energy sign shows only once the player has unlimited energy.
+        Hide(sceneController.topBar.unlimitedIcon);
         sceneController.TreasureChestPopup.AddComponent<TreasureChestReward>();
-        // The level start screen's play bar shows its three stars.
+        // The level start screen's play bar shows its three stars, lit or unlit.
         var startBar = sceneController.levelStartScreen.AddComponent<LevelStartScreen>().ProgressBarController;
         startBar.Stars = Enumerable.Range(0, 3).Select(i => Child<RectTransform>(startBar.Bar.gameObject, "Star" + i)).ToArray();
+        startBar.TextureStarOn = new Texture2D(64, 64) { name = "star_on" };
+        startBar.TextureStarOff = new Texture2D(64, 64) { name = "star_off" };
         // The mission popup's character: its "image" and "shadow" children, the shadow with its sprite.
         var character = sceneController.missionPopup.MissionCharacterController;
         character.CharacterImage.name = "image";
         character.Shadow.name = "shadow";
         character.Shadow.sprite = Blank("shadow");
+        // Its effects the data names, hidden children: fire (particles placed by the effect's parameters) and
+        // float (a moving copy of the character's image).
+        var floating = Child<Effect_float1>(character.gameObject, "float1");
+        UnityEngine.Object.DestroyImmediate(floating.SourceImage.gameObject);
+        floating.SourceImage = character.CharacterImage;
+        floating.Speed = 2f;
+        floating.Distance = 0.1f;
+        Hide(Child<Effect_fire1>(character.gameObject, "fire1").gameObject, floating.gameObject);
+        // Fiona's hint popup pops in and out with a PopupEffect of its own.
+        sceneController.fionaPopup.popupEffect = OwnEffect(sceneController.fionaPopup.popupEffect);
+        // The arrows to the next land light up only when its requirements are met.
+        map.Arrows.SetActive(false);
+        // The daily reward's row of days, which scrolls to the current day, starts with the first day's tile.
+        sceneController.DailyReward.DayPrefab.transform.SetParent(sceneController.DailyReward.Content.transform, false);
         // The map's end titles hold the download button (kept while the player has no updates).
         map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject.AddComponent<DownloadLevelsButton>();
+        // The tester menu (opened by the secret tap code) holds the reset button.
+        UnityEngine.Object.Destroy(map.developerPrefab);
+        map.developerPrefab = Host.BuildPrefab(() =>
+        {
+            var menu = new GameObject("DeveloperMenu");
+            menu.AddComponent<DeveloperConsole>();
+            Child<ResetButton>(menu, "ResetButton");
+            return menu;
+        });
+        // The settings and mute buttons.
+        Root<SettingsButton>("SettingsButton");
+        var mute = Root<MuteButton>("MuteButton");
+        mute.mute_none = Blank("mute_none");
+        mute.mute_sfx = Blank("mute_sfx");
+        mute.mute_all = Blank("mute_all");
     }
 
     static void BuildCards()
@@ -111,9 +193,13 @@ public static class GameStart
         var canvas = Root<Canvas>("Canvas");
         canvas.gameObject.AddComponent<UnityEngine.UI.GraphicRaycaster>();
         var screen = Child<CardScreen>(canvas.gameObject, "CardScreen");
-        // The scroll view fills the screen; the 800-pixel-wide list hangs from its top, below the title.
-        screen.ScrollRect.GetComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
-        screen.Content2.transform.localPosition = new Vector3((Screen.width - 800) / 2f, Screen.height - 250, 0);
+        // The scroll view fills the screen from its top edge, where its content, the 800-pixel-wide list, is anchored.
+        var view = screen.ScrollRect.GetComponent<RectTransform>();
+        view.pivot = new Vector2(0, 1);
+        view.sizeDelta = new Vector2(Screen.width, Screen.height);
+        view.localPosition = new Vector3(0, Screen.height, 0);
+        screen.Content2.transform.SetParent(view, false);
+        screen.Content2.transform.localPosition = new Vector3((Screen.width - 800) / 2f, 0, 0);
         var shop = screen.MiniCardShop;
         foreach (var blank in new[] { screen.Card, screen.HatchCard, screen.Divider, shop.ShopEntryPrefab })
             UnityEngine.Object.Destroy(blank);
@@ -211,7 +297,25 @@ public static class GameStart
         atlas.looseItems = new Sprite[0];
         atlas.miniItems = new Sprite[0];
         canvas.AddComponent<GlobalUICanvas>();
+        // The popups wait hidden until shown, each popping in and out with a PopupEffect of its own.
+        var tutorial = Child<TutorialPopup>(canvas, "TutorialPopup");
+        tutorial.popupEffect = OwnEffect(tutorial.popupEffect);
+        var hint = Child<TutorialPopupSmall>(canvas, "TutorialPopupSmall");
+        hint.popupEffect = OwnEffect(hint.popupEffect);
+        var message = Child<MessagePopup>(canvas, "MessagePopup");
+        message.popupEffect = OwnEffect(message.popupEffect);
+        var settings = Child<SettingsScreen>(canvas, "Settings");
+        settings.popupEffect = OwnEffect(settings.popupEffect);
+        Hide(tutorial.gameObject, hint.gameObject, message.gameObject, settings.gameObject, Child<RestartHandler>(canvas, "Restart").gameObject);
         return canvas;
+    }
+
+    /// <summary>The popup's own PopupEffect, in place of the blank child its field was filled with.</summary>
+    static PopupEffect OwnEffect(PopupEffect blank)
+    {
+        var own = blank.transform.parent.GetComponent<PopupEffect>();
+        UnityEngine.Object.DestroyImmediate(blank.gameObject);
+        return own;
     }
 
     /// <summary>Every sprite name the game looks up in ItemsInAtlas: the item ids of the data.</summary>

@@ -273,7 +273,8 @@ public class CardHatch : MonoBehaviour, ICard
 
 public bool canTap {
   get {
-    return true;
+    // An empty slot (no egg, or its egg opened) shows the disabled face and takes no tap.
+    return enabledCard.activeSelf;
   }
 }
 

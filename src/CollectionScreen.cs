@@ -127,9 +127,8 @@ public class CollectionScreen : MonoBehaviour
 		{
 			this.TopBarRectTransform.GetComponent<TopBar>().Open();
 
-            // Relies on a scene object named with the reward string; Find returns null when none
-            // exists, and the next line then throws.
-            GameObject target = GameObject.Find(rewardString);
+            // Collection slots are named by the bare item id.
+            GameObject target = GameObject.Find(a_id);
             Transform t = target.transform;
 			RectTransform p1 = t.parent.parent.GetComponent<RectTransform>();
 			// Maps the collection's y, from 0 down to -height, onto a scroll position from 1 at

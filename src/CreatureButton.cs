@@ -99,6 +99,8 @@ public class CreatureButton : MonoBehaviour {
 			Storage.AddHatchCard( newId );
 		}
 
+		// The test run hands rewards over without an image.
+		if ( a_imageObject == null ) return;
 		a_imageObject.transform.DOMove(this.transform.position, 0.7f).SetEase(Ease.InExpo);
 		a_imageObject.transform.DOScale(0.5f, 0.7f).SetEase(Ease.InCirc).OnComplete( () => {
 			onMoveDone(a_imageObject);

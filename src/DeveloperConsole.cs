@@ -58,6 +58,7 @@ public class DeveloperConsole : MonoBehaviour
 
     public void onRemoveAds()
     {
+        Storage.HasNoAds = true;
         Storage.IsCheat = true;
         setCheatNotification();
     }

@@ -483,8 +483,8 @@ public class FionaPopup : MonoBehaviour
         else
         {
             // Walks unlocked lands from the highest down, skipping the current one, and suggests
-            // the first land that still has a locked portal. Land 0 is never reached by this loop.
-            for (var land = Storage.UnlockedLands; land > 0; land--)
+            // the first land that still has a locked portal.
+            for (var land = Storage.UnlockedLands; land >= 0; land--)
             {
                 if (land == Storage.CurrentLand) continue;
                 // The loop starts at UnlockedLands, so this condition cannot be true.

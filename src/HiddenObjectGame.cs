@@ -52,6 +52,8 @@ public class HiddenObjectGame : MonoBehaviour
         CoreGameData.LastGameWasWon = false;
         CoreGameData.StarAdded = false;
         _land = Storage.CurrentLand;
+        // Panels of the map stay registered when their screen never closed (an autoplayed level start).
+        GlobalUICanvas.Inst.ClearAllOpenPanels();
 
         // Quests play a random unlocked scene of the current land.
         _scene = CoreGameData.CurrentScene;

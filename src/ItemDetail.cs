@@ -230,9 +230,9 @@ public class ItemDetail : MonoBehaviour
                 Storage.Coins -= _collectionItem.price;
             
             //fix bug where if you buy from hidden object that is launched from shop question you will not have coins away
-            if (_fromGameRingPanelController) 
+            if (_fromGameRingPanelController && !a_force_from_ad) 
             {
-                // This second deduction runs whenever the popup came from the game ring panel, in
+                // This second deduction runs whenever a purchase came from the game ring panel, in
                 // addition to the one above.
                 Storage.Coins -= _collectionItem.price;
             }

@@ -85,6 +85,8 @@ public class PotionsController : MonoBehaviour
         if (newPotionSlot != null)
         {
             newPotionSlot.Init(newPotion);
+            // The test run hands rewards over without an image.
+            if (a_imageObject == null) return;
             // Over 0.7 s the icon flies to the slot and shrinks to half. onMoveDone then destroys
             // it and plays the slot's pop.
             a_imageObject.transform.DOMove(newPotionSlot.OpenPosition, 0.7f).SetEase(Ease.InExpo);

@@ -214,7 +214,9 @@ public class SceneController: MonoBehaviour
             if (!Storage.isSceneLocked(i, -1))
             {
                 var rewards = Storage.getPortalRewards(i);
-                if (rewards.Count > 0)
+                // A portal is never without rewards (a filler taken out is replaced), so the run
+                // stops at portals that hold nothing but fillers.
+                if (!Storage.IsPortalEmpty(i))
                 {
                     Debug.Log(rewards.Count + " ITEMS IN PORTAL: " + i);;
                     highest = i;

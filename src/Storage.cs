@@ -147,8 +147,7 @@ public static class Storage
         _completedCollections = new List<string>(PlayerPrefsX.GetStringArray("completedCollections", string.Empty, 0));
         
         string[] potionStrings = PlayerPrefsX.GetStringArray("activepotions", string.Empty,0);
-        // ActivePotions is never cleared here, so a second ForceInit call (for example from
-        // ClearAll) appends the saved potions again after any already in memory.
+        ActivePotions.Clear();
         foreach( string potionString in potionStrings)
             ActivePotions.Add(Potion.CreateFromStorageString(potionString));
         
@@ -248,10 +247,13 @@ public static class Storage
     /// </summary>
     private static void updateEnergy()
     {
-        // While energy is full the timestamp is not advanced, so time spent full is counted later
-        // once energy drops below max.
+        // While energy is full the timestamp follows now, so time spent full is never refilled.
         if (IsEnergyFull)
+        {
+            _lastEnergyUpdate = DateTime.Now;
+            PlayerPrefs.SetString("lastEnergyUpdate", _lastEnergyUpdate.ToBinary().ToString());
             return;
+        }
         if (_hasUnlimitedEnergy)
         {
             Energy = _maxEnergy;
@@ -271,9 +273,8 @@ public static class Storage
 
         #region ENERGY POTIONS
 
-        // removeActivePotion removes from the list during this forward loop, so the entry after an
-        // expired potion is skipped until the next update.
-        for( int i = 0; i < ActivePotions.Count; i++)
+        // Loops backwards so removeActivePotion does not shift entries that have not been checked yet.
+        for( int i = ActivePotions.Count - 1; i >= 0; i--)
         {
             Potion currentPotion = ActivePotions[i];
             if (currentPotion.hasExpired())
@@ -510,9 +511,8 @@ public static class Storage
         get
         {
             int total =0;
-            // Counts lands 0 up to UnlockedLands - 1 only, while getUnlockedSceneCount also
-            // includes land UnlockedLands itself.
-            for( int i = 0; i < UnlockedLands; i++)
+            // Counts lands 0 up to UnlockedLands, as getUnlockedSceneCount does.
+            for( int i = 0; i <= UnlockedLands; i++)
                 for(int k = 0; k < sceneCount; k++)
                     total+=getStarsForPortal(k, i);
             return total;
@@ -637,9 +637,8 @@ public static class Storage
 
 		PlayerPrefsX.SetIntArray ("scenePlays", _scenePlays);
 		
-        // a_index has already been offset by land at this point, so this check only fires on the
-        // first play of land 0, scene 0.
-        if( a_index == 0 && _scenePlays[a_index] == 1 )
+        // a_index has already been offset by land, so scene 0 of the land is at a_land*sceneCount.
+        if( a_index == a_land*sceneCount && _scenePlays[a_index] == 1 )
         {
             SendInfluenceUnlockScene(a_index, a_land);       
         }

@@ -43,7 +43,7 @@ namespace UnityEngine
         internal override void OnAdded()
         {
             if (gameObject.Find(typeof(SpriteRenderer)) is SpriteRenderer sr && sr.sprite != null)
-            { var b = sr.sprite.bounds; size = b.size; center = b.center; }
+            { var b = sr.sprite.bounds; size = b.size; center = sr.flipX ? new Vector3(-b.center.x, b.center.y, b.center.z) : b.center; }
         }
     }
 

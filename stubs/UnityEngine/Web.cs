@@ -8,7 +8,9 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -33,7 +35,29 @@ namespace UnityEngine.Networking
     /// <summary>One request: GET, HEAD or POST (body sent as a url-encoded form, as WWW posts it).</summary>
     public class UnityWebRequest : IDisposable
     {
-        static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        static readonly HttpClient Client = new HttpClient(Handler()) { Timeout = TimeSpan.FromSeconds(30) };
+
+        /// <summary>Trusts, besides the system's roots, the certificates of the file that SSL_CERT_FILE names
+        /// (the download server stand-in's CA), as read here: .NET on Linux reads that variable only at process
+        /// start, so a test that starts the stand-in in-process could not trust it otherwise.</summary>
+        static HttpMessageHandler Handler()
+        {
+            var handler = new SocketsHttpHandler();
+            string file = Environment.GetEnvironmentVariable("SSL_CERT_FILE");
+            if (string.IsNullOrEmpty(file) || !File.Exists(file)) return handler;
+            var roots = new X509Certificate2Collection();
+            roots.ImportFromPemFile(file);
+            handler.SslOptions.RemoteCertificateValidationCallback = (sender, cert, chain, errors) =>
+            {
+                if (errors != SslPolicyErrors.RemoteCertificateChainErrors) return errors == SslPolicyErrors.None;
+                using var custom = new X509Chain();
+                custom.ChainPolicy.TrustMode = X509ChainTrustMode.CustomRootTrust;
+                custom.ChainPolicy.CustomTrustStore.AddRange(roots);
+                custom.ChainPolicy.RevocationMode = X509RevocationMode.NoCheck;
+                return custom.Build(new X509Certificate2(cert));
+            };
+            return handler;
+        }
         volatile bool _done;
         readonly byte[] _body;
         long _length = -1, _received;
