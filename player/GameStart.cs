@@ -60,6 +60,9 @@ public static class GameStart
             tile.Key = Blank("key");
             tile.Chest = Blank("chest");
             tile.Monster = Blank("monster");
+            // Set by the game to the scene's DiggingGame when it lays out the tiles; empty in the prefab.
+            UnityEngine.Object.DestroyImmediate(tile.DiggingGame.gameObject, true);
+            tile.DiggingGame = null;
         });
         // The banner plays its animation when shown and calls back when it ends.
         UnityEngine.Object.Destroy(game.Banner);

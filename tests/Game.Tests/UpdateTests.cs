@@ -60,14 +60,26 @@ public class UpdateTests
         File.WriteAllBytes(Path.Combine(folder, "uhog", "lands", "update_1.zip"), Zip(FilesOf("land1", "land2").Append(("Translations.xml", translations)).ToArray()));
     }
 
-    static UpdateHandler OpenUpdateFromMapButton()
+    /// <summary>Runs to the update scene, once its UpdateHandler has started.</summary>
+    static UpdateHandler UpdateScene()
     {
-        Host.Tap(UnityEngine.Object.FindObjectOfType<DownloadLevelsButton>().gameObject);
-        Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "update" && UpdateHandler.Inst != null && Host.FrameCount > 0 && UnityEngine.Object.FindObjectOfType<UpdateHandler>() == UpdateHandler.Inst, 30));
+        Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "update" && UnityEngine.Object.FindObjectOfType<UpdateHandler>() is UpdateHandler u && u == UpdateHandler.Inst, 30));
         return UpdateHandler.Inst;
     }
 
-    static bool Wait(Func<bool> condition, int frames = 20000) => Host.RunUntil(() => { System.Threading.Thread.Sleep(0); return condition(); }, frames);
+    static UpdateHandler OpenUpdateFromMapButton()
+    {
+        Host.Tap(UnityEngine.Object.FindObjectOfType<DownloadLevelsButton>().gameObject);
+        return UpdateScene();
+    }
+
+    /// <summary>Runs frames, a millisecond apart, while the stand-in answers on its threads (at most 30 s).</summary>
+    static bool Wait(Func<bool> condition)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition() && clock.Elapsed.TotalSeconds < 30) { System.Threading.Thread.Sleep(1); Host.RunFrame(); }
+        return condition();
+    }
 
     [Fact]
     public void The_map_button_downloads_the_creature_pack_and_an_update_that_adds_a_land() => Isolated.Run(() =>
@@ -138,13 +150,12 @@ public class UpdateTests
         // A player who takes updates: the map asks the server whether the next one is there.
         PlayerPrefsX.SetBool("playerUsesUpdates", true);
         UnityEngine.SceneManagement.SceneManager.LoadScene("map");
-        Assert.True(Wait(() => UpdateServer.IsUpdateAvailable, 3000));
+        Assert.True(Wait(() => UpdateServer.IsUpdateAvailable));
         MissionQueueController.Inst.updateMissions();
         Host.RunFrames(30);
         var item = UnityEngine.Object.FindObjectsOfType<MissionQueueItem>().Single(i => i.Mission != null && i.Mission.IsUpdate);
         Host.Tap(item.gameObject);
-        Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "update" && UnityEngine.Object.FindObjectOfType<UpdateHandler>() == UpdateHandler.Inst, 30));
-        var update = UpdateHandler.Inst;
+        var update = UpdateScene();
         Assert.True(UpdateHandler.fromMissionButton);
 
         // Cancel asks first; its update button goes on with the download.
@@ -154,7 +165,7 @@ public class UpdateTests
         Host.RunFrames(2);
         Assert.False(update.NextButtonGO.activeSelf);
         Assert.True(Wait(() => update.NextButtonGO.activeSelf));
-        Assert.Equal(Color.red, update.Text.color);
+        Assert.Equal(Translations.translate("update_error_text"), update.Text.text);
         Assert.Equal(0, UpdateHandler.currentVersion);
 
         // The server now has a good zip: retry reads the list again, then the download applies it.
@@ -174,13 +185,14 @@ public class UpdateTests
         SettingsScreen.Inst.Show();
         SettingsScreen.Inst.OnFeedback();
         var feedback = SettingsScreen.Inst.FeedBackScreen.GetComponent<Feedback>();
-        feedback.TextField.text = "The chest will not open " + Guid.NewGuid();
+        feedback.TextField.text = "The chest will not open";
         feedback.Email.text = "player@example.com";
         var code = SerializePlayerPrefs.PlayerPrefsString;
         feedback.OnFeedback();
         Func<string> posted = () => File.Exists(web.Log) ? File.ReadAllText(web.Log) : "";
-        Assert.True(Wait(() => posted().Contains(WebUtility.UrlEncode(feedback.TextField.text)), 20000));
-        var post = posted().Substring(posted().LastIndexOf("POST https://docs.google.com/forms/", StringComparison.Ordinal));
+        Assert.True(Wait(() => posted().Contains("POST https://docs.google.com/forms/")));
+        var post = posted();
+        Assert.Contains("entry.1245514869=" + WebUtility.UrlEncode(feedback.TextField.text), post);
         Assert.Contains("entry.994253588=" + WebUtility.UrlEncode(code), post);
         Assert.Contains("entry.485443144=player%40example.com", post);
     });
