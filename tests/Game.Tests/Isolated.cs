@@ -2,6 +2,8 @@
 // copies of the game, the stand-ins and the start, on a fresh persistent data folder.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Runtime.Loader;
@@ -28,6 +30,10 @@ public static class Isolated
     /// <summary>Runs the body (a lambda without captures) in a fresh copy of the game.</summary>
     public static void Run(Action body)
     {
+        // The game's own requests (postbacks, update checks) go to this machine only: to a closed port
+        // unless the test starts the download server stand-in and points the proxy at it.
+        HttpClient.DefaultProxy = new WebProxy("http://localhost:9");
+        WebRequest.DefaultWebProxy = HttpClient.DefaultProxy;
         var context = new Context();
         try
         {
