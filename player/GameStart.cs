@@ -309,7 +309,8 @@ public static class GameStart
         message.popupEffect = OwnEffect(message.popupEffect);
         var settings = Child<SettingsScreen>(canvas, "Settings");
         settings.popupEffect = OwnEffect(settings.popupEffect);
-        Hide(tutorial.gameObject, hint.gameObject, message.gameObject, settings.gameObject, Child<RestartHandler>(canvas, "Restart").gameObject);
+        Hide(tutorial.gameObject, hint.gameObject, message.gameObject, settings.gameObject, Child<RestartHandler>(canvas, "Restart").gameObject,
+            Child<MiniCoinShop>(canvas, "MiniCoinShop").gameObject);
         return canvas;
     }
 
