@@ -68,18 +68,18 @@ public static class Isolated
         finally { AppContext.SetData(FolderKey, null); }
     }
 
-    /// <summary>Boots the game as the start does, on a new persistent data folder (or the relaunch's), and runs it to the map.</summary>
-    public static string BootToMap()
+    /// <summary>Boots the game as the start does, on the given folder, or a new persistent data folder (or the relaunch's), and runs it to the map.</summary>
+    public static string BootToMap(string folder = null)
     {
-        var folder = Boot();
+        folder = Boot(folder);
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 600), "the map did not load");
         Host.RunFrames(90);
         return folder;
     }
 
-    public static string Boot()
+    public static string Boot(string folder = null)
     {
-        var folder = AppContext.GetData(FolderKey) as string ?? Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
+        folder = folder ?? AppContext.GetData(FolderKey) as string ?? Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
         Host.EchoLogs = false;
         GameStart.Boot(folder);
         return folder;

@@ -212,8 +212,7 @@ public class SettingsTests
     [Fact]
     public void Analytics_wait_for_start_up_then_send_and_exceptions_are_reported_outside_cheat_sessions() => Isolated.Run(() =>
     {
-        Host.EchoLogs = false;
-        GameStart.Boot(Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N")));
+        Isolated.Boot();
         Debug.LogException(new InvalidOperationException("early failure"));
         Assert.Empty(Analytics.Events);
         Assert.Empty(FGLEnhance.LoggedEvents);

@@ -20,13 +20,8 @@ static class Launches
     /// <summary>Boots on the launches' folder (a new one on the first launch, or when asked) and runs to the map.</summary>
     public static string Boot(bool newFolder = false)
     {
-        var folder = newFolder ? null : AppContext.GetData(Key) as string;
-        folder = folder ?? Path.Combine(Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
+        var folder = Isolated.BootToMap(newFolder ? null : AppContext.GetData(Key) as string);
         AppContext.SetData(Key, folder);
-        Host.EchoLogs = false;
-        GameStart.Boot(folder);
-        Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 600), "the map did not load");
-        Host.RunFrames(90);
         return folder;
     }
 
