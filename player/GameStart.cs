@@ -8,6 +8,9 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 public static class GameStart
 {
@@ -168,6 +171,8 @@ public static class GameStart
         sceneController.fionaPopup.popupEffect = OwnEffect(sceneController.fionaPopup.popupEffect);
         // The arrows to the next land light up only when its requirements are met.
         map.Arrows.SetActive(false);
+        // The daily reward closes when its reward is collected.
+        OnClick(sceneController.DailyReward.CollectButton, sceneController.DailyReward.gameObject.AddComponent<PopupEffect>().disable);
         // The daily reward's row of days, which scrolls to the current day, starts with the first day's tile.
         sceneController.DailyReward.DayPrefab.transform.SetParent(sceneController.DailyReward.Content.transform, false);
         // The map's end titles hold the download button (kept while the player has no updates).
@@ -240,6 +245,24 @@ public static class GameStart
             setUp?.Invoke(go.AddComponent<T>());
             return go;
         });
+    }
+
+    /// <summary>The scene's On Click entry on a button: a tap on it makes the call.</summary>
+    static Button OnClick(Button button, UnityAction call)
+    {
+        Host.AddSceneCall(button.onClick, call);
+        return button;
+    }
+
+    /// <summary>A button in the parent (where a player sees it) whose On Click entry makes the call.</summary>
+    static Button Button(GameObject parent, string name, UnityAction call) => OnClick(Child<Button>(parent, name), call);
+
+    /// <summary>An EventTrigger entry on the object: the pointer event makes the call.</summary>
+    static void OnPointer(GameObject go, EventTriggerType id, UnityAction<BaseEventData> call)
+    {
+        var entry = new EventTrigger.Entry { eventID = id };
+        Host.AddSceneCall(entry.callback, call);
+        go.GetComponent<EventTrigger>().triggers.Add(entry);
     }
 
     static void Hide(params GameObject[] objects)

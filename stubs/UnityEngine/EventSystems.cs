@@ -1,8 +1,10 @@
 // Stand-in for UnityEngine.EventSystems: the pointer handler interfaces, event data, RaycastResult and the
-// EventSystem (current, RaycastAll over the live GraphicRaycasters, IsPointerOverGameObject). Host.TapScreen and
+// EventSystem (current, RaycastAll over the live GraphicRaycasters, IsPointerOverGameObject), and EventTrigger for
+// the pointer events down, up and click. Host.TapScreen and
 // Host.Tap deliver pointer down/up/click to the handlers as Unity's input module does.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
@@ -74,5 +76,28 @@ namespace UnityEngine.EventSystems
             Raycast(new PointerEventData(this) { position = p, pointerId = pointerId }, results);
             return results.Count > 0;
         }
+    }
+
+    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+
+    /// <summary>Calls the entries' callbacks for the pointer events it receives.</summary>
+    public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
+    {
+        public class TriggerEvent : UnityEvent<BaseEventData> { }
+        public class Entry
+        {
+            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public TriggerEvent callback = new TriggerEvent();
+        }
+        public List<Entry> triggers = new List<Entry>();
+
+        void Execute(EventTriggerType id, BaseEventData eventData)
+        {
+            foreach (var entry in triggers.ToArray()) if (entry.eventID == id) entry.callback.Invoke(eventData);
+        }
+
+        public virtual void OnPointerDown(PointerEventData eventData) => Execute(EventTriggerType.PointerDown, eventData);
+        public virtual void OnPointerUp(PointerEventData eventData) => Execute(EventTriggerType.PointerUp, eventData);
+        public virtual void OnPointerClick(PointerEventData eventData) => Execute(EventTriggerType.PointerClick, eventData);
     }
 }

@@ -495,7 +495,7 @@ namespace UnityEngine
                     var copy = (Array)a.Clone();
                     if (!a.GetType().GetElementType().IsValueType) for (int i = 0; i < copy.Length; i++) copy.SetValue(RemapElem(copy.GetValue(i), map), i);
                     return copy;
-                case UnityEventBase e: return e.CloneWith(d => RemapDelegate(d, map));
+                case UnityEventBase e: return e.CloneWith(d => RemapDelegate(d, map), x => RemapElem(x, map));
                 case Delegate d: return RemapDelegate(d, map);
             }
             var t = v.GetType();
@@ -520,6 +520,10 @@ namespace UnityEngine
 
         /// <summary>A tap at the object's screen point whose mouse messages and pointer events go to that object.</summary>
         public static void Tap(GameObject go) => _taps.Enqueue(new TapState { pos = ScreenPointOf(go), target = go });
+
+        /// <summary>STAND-IN for the scene's data: a persistent call on an event (a Button's On Click entry, an
+        /// EventTrigger entry, a Toggle's On Value Changed), with its fixed arguments when it has them.</summary>
+        public static void AddSceneCall(UnityEventBase e, Delegate call, params object[] args) => e._sceneCalls.Add((call, args));
 
         /// <summary>Input.GetKeyDown(key) is true during the next frame.</summary>
         public static void PressKey(KeyCode key) => Input._pending.Add(key);

@@ -49,7 +49,7 @@ public class LandTests
     public void The_land_gem_and_stars_open_the_next_land_and_the_land_name_switches_lands() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         Storage.AddItem(ItemsAndCollections.getItem("gem_0"));
         for (int i = 0; i < 20; i++) Storage.addScenePlay(0);
         Tap(LandGemController.Inst.gameObject);
@@ -85,7 +85,7 @@ public class LandTests
     public void Travel_requirements_show_what_is_missing_and_the_last_land_says_so() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         Tap(LandGemController.Inst.gameObject);
         var travel = TravelRequirements.Inst;
         Assert.Equal("<color=\"red\">0/1", travel.text_gems.text);
@@ -129,7 +129,7 @@ public class LandTests
     public void Fiona_shows_the_portal_with_a_rune_stone() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         Assert.Equal("Play this portal to find a rune stone.", AskFiona());
         Assert.Equal("Show me", FionaPopup.Inst.nextButtonText.text);
         FollowFiona();
@@ -143,7 +143,7 @@ public class LandTests
     public void Fiona_leads_to_missions_and_when_energy_is_short_to_the_shop() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         Storage.unlockScene(1);
         Call(typeof(Storage), "removeRewardFromAllPortals", RewardParser.RuneReward, -1);
         Assert.Equal("Someone needs your help.", AskFiona());
@@ -180,7 +180,7 @@ public class LandTests
     public void With_the_portals_emptied_Fiona_gives_a_rune_stone_then_leads_to_the_eggs() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         EmptyPortals();
         Assert.Equal("Here, take this rune stone as a gift.", AskFiona());
         Assert.Equal("Take it", FionaPopup.Inst.nextButtonText.text);
@@ -213,7 +213,7 @@ public class LandTests
     public void Fiona_leads_to_the_next_star_then_to_the_land_gem_then_to_the_other_land() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         Storage.unlockScene(19);
         EmptyPortals();
         Missions.getMission(0, 1).CurrentStep = 3;
@@ -247,7 +247,12 @@ public class LandTests
         var screen = SceneController.Inst.DailyReward;
         Assert.True(screen.gameObject.activeSelf);
         Assert.Equal(7, screen.Content.transform.childCount);
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
+        Assert.Equal(100, Storage.Coins);
+        // Collect closes the screen: a second tap on it pays nothing more.
+        Assert.False(screen.gameObject.activeSelf);
+        Host.Tap(screen.CollectButton.gameObject);
+        Host.RunFrames(5);
         Assert.Equal(100, Storage.Coins);
         Isolated.Relaunch(folder, () =>
         {
@@ -262,7 +267,7 @@ public class LandTests
             // The next day: day 2 of the streak.
             Isolated.BootToMap();
             Assert.Equal(-180, SceneController.Inst.DailyReward.Content.transform.localPosition.x);
-            MissionTests.CollectDailyReward();
+            Launches.CloseDailyReward();
             Assert.Equal(1, MissionTests.Owned("energy_50"));
             Assert.Equal(2, PlayerPrefs.GetInt("StreakDays"));
             NoExceptions();
@@ -273,7 +278,7 @@ public class LandTests
     public void The_daily_streak_stops_at_its_last_day_and_starts_over_after_a_missed_day() => Isolated.Run(() =>
     {
         var folder = Isolated.BootToMap();
-        MissionTests.CollectDailyReward();
+        Launches.CloseDailyReward();
         PlayerPrefs.SetInt("StreakDays", 7);
         PlayerPrefsX.SetDate("LastPlayDate", DateTime.Now.AddDays(-1));
         Isolated.Relaunch(folder, () =>
@@ -282,7 +287,7 @@ public class LandTests
             var content = SceneController.Inst.DailyReward.Content.transform;
             Assert.Equal("Day 7+", content.GetChild(6).Find("day").GetComponent<TMPro.TextMeshProUGUI>().text);
             Assert.Equal(-1080, content.localPosition.x);
-            MissionTests.CollectDailyReward();
+            Launches.CloseDailyReward();
             Assert.Equal(7, PlayerPrefs.GetInt("StreakDays"));
             Assert.Equal(26, Storage.HatchingIds()[0]);
             PlayerPrefsX.SetDate("LastPlayDate", DateTime.Now.AddDays(-3));
@@ -291,7 +296,7 @@ public class LandTests
         {
             Isolated.BootToMap();
             Assert.Equal(0, SceneController.Inst.DailyReward.Content.transform.localPosition.x);
-            MissionTests.CollectDailyReward();
+            Launches.CloseDailyReward();
             Assert.Equal(200, Storage.Coins);
             Assert.Equal(1, PlayerPrefs.GetInt("StreakDays"));
             NoExceptions();

@@ -14,8 +14,7 @@ public class MapTests
     static void ToMap()
     {
         Isolated.BootToMap();
-        Object.FindObjectOfType<DailyRewardScreen>().CollectButton.onClick.Invoke();
-        Host.RunFrames(60);
+        Launches.CloseDailyReward();
     }
 
     static Portal PortalAt(int land, int scene) => SceneController.Inst.mapController.map.GetComponentsInChildren<Portal>(true)

@@ -5,16 +5,6 @@ using Xunit;
 /// <summary>Job 12: the mission queue, the mission popup, the daily quest and the egg quest.</summary>
 public class MissionTests
 {
-    /// <summary>Collects the first daily reward and closes its screen, as its Collect button does in the scene.</summary>
-    internal static void CollectDailyReward()
-    {
-        var daily = SceneController.Inst.DailyReward;
-        Host.Tap(daily.CollectButton.gameObject);
-        Host.RunFrames(2);
-        daily.GetComponent<PopupEffect>().disable();
-        Host.RunFrames(30);
-    }
-
     internal static MissionQueueItem[] Queue() => Object.FindObjectsOfType<MissionQueueItem>();
 
     internal static void Tap(GameObject go, int frames = 60)
@@ -58,7 +48,7 @@ public class MissionTests
     public void A_land_mission_from_the_queue_tells_its_story_takes_the_item_and_pays_its_reward() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        CollectDailyReward();
+        Launches.CloseDailyReward();
         // The rune stone of portal 0 opens portal 1, where the sage's mission starts.
         Storage.unlockScene(1);
         MissionQueueController.Inst.updateMissions();
@@ -113,7 +103,7 @@ public class MissionTests
     public void The_daily_quest_plays_three_rounds_and_ends_in_the_treasure_chest() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        CollectDailyReward();
+        Launches.CloseDailyReward();
         SkipRounds();
         Storage.unlockScene(10);
         MissionQueueController.Inst.updateMissions();
@@ -145,7 +135,7 @@ public class MissionTests
     public void The_egg_quest_plays_a_round_and_gives_an_egg_to_hatch() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        CollectDailyReward();
+        Launches.CloseDailyReward();
         SkipRounds();
         Storage.UnlockLand(1);
         MapController.Inst.LandNameController.autoSwapLand(1);
@@ -185,7 +175,7 @@ public class MissionTests
     public void The_queue_offers_each_mission_when_its_time_has_come_and_its_buttons_lead_there() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        CollectDailyReward();
+        Launches.CloseDailyReward();
         var queue = MissionQueueController.Inst;
         int[] Ids() { queue.updateMissions(); Host.RunFrames(60); return Queue().Select(i => i.Mission.id).OrderBy(i => i).ToArray(); }
         Assert.Empty(Ids());

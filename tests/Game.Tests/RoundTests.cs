@@ -14,8 +14,7 @@ public class RoundTests
     static void ToMap()
     {
         Isolated.BootToMap();
-        Object.FindObjectOfType<DailyRewardScreen>().CollectButton.onClick.Invoke();
-        Host.RunFrames(60);
+        Launches.CloseDailyReward();
     }
 
     /// <summary>Opens a portal's level start screen and taps Start, then waits for the round's items.</summary>

@@ -133,11 +133,7 @@ public class SlipTests
         for (int i = 0; i < 5 * Storage.StarPoints[0]; i++) Storage.addScenePlay(i / Storage.StarPoints[0], 1);
         foreach (var mission in Missions.getLandMissions(1)) mission.CurrentStep = mission.MissionSteps.Count;
         Assert.True(Storage.isSceneLocked(1, 0));
-        var daily = SceneController.Inst.DailyReward;
-        Host.Tap(daily.CollectButton.gameObject);
-        Host.RunFrames(2);
-        daily.GetComponent<PopupEffect>().disable();
-        Host.RunFrames(30);
+        Launches.CloseDailyReward();
         Host.Tap(SceneController.Inst.mapController.Fiona.gameObject);
         Host.RunFrames(3);
         Assert.Equal(Translations.translate("fiona_play_other_land"), FionaPopup.Inst.text.text);

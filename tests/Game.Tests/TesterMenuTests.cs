@@ -25,7 +25,7 @@ static class Launches
         return folder;
     }
 
-    /// <summary>Collects the daily reward when it is shown, so the map takes taps.</summary>
+    /// <summary>Collects the daily reward when it is shown (a tap on its Collect, which closes it), so the map takes taps.</summary>
     public static void CloseDailyReward()
     {
         var daily = SceneController.Inst.DailyReward;
