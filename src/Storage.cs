@@ -314,7 +314,7 @@ public static class Storage
     {
         return ActivePotions.Exists((Potion p) =>
         {
-            return p.type == a_type;
+            return p.type == a_type && !p.hasExpired();
         }
         );
     }

@@ -438,12 +438,13 @@ public class MapTests
         StopReelAndClose();
         Host.RunSeconds(4);
         ReadTutorial();
-        // Gold is worth 10 coins with the potion, 1 without.
+        // Gold is worth 10 coins with the potion, 1 once it has expired (while full energy keeps it listed).
         coins = Storage.Coins;
         Host.Tap(gold[0].gameObject);
         Host.RunFrames(5);
         Assert.Equal(coins + 10, Storage.Coins);
-        Storage.removeActivePotion(Storage.ActivePotions.First(p => p.type == PotionType.coins));
+        Storage.Energy = Storage.MaxEnergy;
+        Storage.ActivePotions.First(p => p.type == PotionType.coins).expirationDate = DateTime.Now.AddSeconds(-1);
         Host.Tap(gold[1].gameObject);
         Host.RunFrames(5);
         Assert.Equal(coins + 11, Storage.Coins);
