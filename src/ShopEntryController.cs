@@ -9,7 +9,8 @@ using UnityEngine.UI;
 /// One buyable entry of a shop list. The item is bought by its price: coins, a rewarded ad
 /// (PRICE_AD) or an in-app purchase (PRICE_PURCHASE). An owned energy spell is used instead of
 /// bought. a_onSuccess runs after the item was granted or used, a_onFail after a failed ad or
-/// purchase; callers refresh or close their screen with them.
+/// purchase or when the coin shop opened for too few coins closes; callers refresh or close their
+/// screen with them.
 /// </summary>
 public class ShopEntryController : MonoBehaviour
 {
@@ -142,10 +143,13 @@ public class ShopEntryController : MonoBehaviour
                 }
                 else
                 {
-                    // Too few coins: the coin shop opens, and this entry is redrawn when it closes.
+                    // Too few coins: the coin shop opens. When it closes, the entry's owner redraws its
+                    // list (the fail callback), or the entry redraws itself when it has no owner's callback.
                     MiniCoinShop.Inst.Show(() =>
                     {
-                        if (this != null)
+                        if (_onFail != null)
+                            fail();
+                        else if (this != null)
                             Init(Item, _from, _onSuccess, _onFail);
                     });
                 }

@@ -136,6 +136,14 @@ public class CreatureTests
         var shop = CardScreen.Inst.MiniCardShop;
         Assert.True(shop.gameObject.activeSelf);
         Assert.Equal(needed.Count(n => n > 0), shop.Content.GetComponentsInChildren<ShopEntryController>().Length);
+        // Too few coins: the coin shop opens, and when it closes the entries come back as the shop drew them.
+        Storage.Coins = 0;
+        Host.Tap(shop.Content.GetComponentInChildren<ShopEntryController>().BuyButton.gameObject);
+        Host.RunFrames(15);
+        Assert.True(MiniCoinShop.Inst.gameObject.activeSelf);
+        MiniCoinShop.Inst.OnClose();
+        Host.RunFrames(15);
+        Assert.All(shop.Content.GetComponentsInChildren<ShopEntryController>(), e => Assert.Contains("Elements needed for Egg", e.Description.text));
 
         // Each element costs 100 coins; the shop lists its entries anew after each buy.
         Storage.Coins = 2000;
