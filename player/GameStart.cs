@@ -85,6 +85,8 @@ public static class GameStart
     static void BuildMap()
     {
         Camera();
+        // The scene's EventSystem (the map pans only when there is one and the finger is on no UI element).
+        Root<EventSystem>("EventSystem");
         var potions = Root<PotionsController>("PotionsController");
         potions.Potions = Enumerable.Range(0, Storage.POTION_SLOTS).Select(i => Child<PotionController>(potions.gameObject, "Potion" + i)).ToArray();
         Root<InventoryController>("InventoryController");
@@ -100,6 +102,12 @@ public static class GameStart
         var map = sceneController.mapController;
         // The map's frame has the size of one land: 600 x 1640 pixels at 50 pixels a unit.
         map.mapPanAndZoom.borders.sprite = Blank("borders", 600, 1640, 50);
+        // The frame lies on the map and scales with it; the map pans up to where it meets the screen's edges and the top
+        // of the bottom bar (200 pixels high on the screen-sized main canvas).
+        map.mapPanAndZoom.borders.transform.SetParent(map.map.transform, false);
+        map.mapPanAndZoom.MainCanvas.sizeDelta = new Vector2(Screen.width, Screen.height);
+        map.mapPanAndZoom.BottomBar.sizeDelta = new Vector2(Screen.width, 200);
+        map.mapPanAndZoom.BottomBar.anchoredPosition = new Vector2(0, 100);
         // One map object holds the land paths, the portals and the land segments, and is what pan and zoom move.
         map.Path.transform.SetParent(map.map.transform, false);
         UnityEngine.Object.Destroy(map.mapPanAndZoom.map);
@@ -206,6 +214,12 @@ public static class GameStart
         view.pivot = new Vector2(0, 1);
         view.sizeDelta = new Vector2(Screen.width, Screen.height);
         view.localPosition = new Vector3(0, Screen.height, 0);
+        // A drag moves the list within the scroll view's own rect; its background takes the drags that start between the cards.
+        UnityEngine.Object.Destroy(screen.ScrollRect.content.gameObject);
+        UnityEngine.Object.Destroy(screen.ScrollRect.viewport.gameObject);
+        screen.ScrollRect.content = screen.Content2.GetComponent<RectTransform>();
+        screen.ScrollRect.viewport = view;
+        view.gameObject.AddComponent<UnityEngine.UI.Image>();
         screen.Content2.transform.SetParent(view, false);
         screen.Content2.transform.localPosition = new Vector3((Screen.width - 800) / 2f, 0, 0);
         var shop = screen.MiniCardShop;

@@ -1,6 +1,7 @@
 // Stand-in for Unity UI's input components (UnityEngine.UI): Selectable, Button, Toggle, Slider, ScrollRect.
 // A simulated tap (IPointerClickHandler) clicks a Button or flips a Toggle when it is active, enabled and
-// interactable (its own flag and every CanvasGroup above it).
+// interactable (its own flag and every CanvasGroup above it); a simulated drag (IDragHandler) moves a
+// ScrollRect's content up and down within its bounds while vertical is set (no elastic overshoot, no inertia).
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -76,11 +77,28 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Scroll view: the content moves inside the viewport (its own rect when no viewport is set).</summary>
-    public class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
         public RectTransform content, viewport;
         public bool vertical = true;
         public Vector2 velocity;
+        float _dragStartY;
+
+        /// <summary>A drag moves the content by as much as the pointer moved since the drag began.</summary>
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (content != null) _dragStartY = content.anchoredPosition.y - eventData.position.y / transform.lossyScale.y;
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (!IsActive() || !vertical || content == null) return;
+            var p = content.anchoredPosition;
+            p.y = Mathf.Clamp(_dragStartY + eventData.position.y / transform.lossyScale.y, 0, Mathf.Max(0, Hidden()));
+            content.anchoredPosition = p;
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData) { }
 
         /// <summary>1 shows the top of the content, 0 its bottom (content anchored at its top).</summary>
         public float verticalNormalizedPosition

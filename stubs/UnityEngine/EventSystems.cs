@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.EventSystems: the pointer handler interfaces, event data, RaycastResult and the
-// EventSystem (current, RaycastAll over the live GraphicRaycasters, IsPointerOverGameObject), and EventTrigger for
-// the pointer events down, up and click. Host.TapScreen and
-// Host.Tap deliver pointer down/up/click to the handlers as Unity's input module does.
+// EventSystem (current, pixelDragThreshold, RaycastAll over the live GraphicRaycasters, IsPointerOverGameObject),
+// and EventTrigger for the pointer events down, up and click. Host.TapScreen and Host.Tap deliver pointer
+// down/up/click, Host.Drag and Host.Pinch also begin drag/drag/end drag, to the handlers as Unity's input module does.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -53,6 +53,8 @@ namespace UnityEngine.EventSystems
         static EventSystem _current;
         /// <summary>The last enabled EventSystem (null when none is enabled).</summary>
         public static EventSystem current { get => _current; set => _current = value; }
+        /// <summary>How far, in pixels, a pointer moves from where it was pressed before a drag begins.</summary>
+        public int pixelDragThreshold = 10;
 
         void OnEnable() => _current = this;
         void OnDisable() { if (ReferenceEquals(_current, this)) _current = Host.LiveOfType(typeof(EventSystem), false).Cast<EventSystem>().FirstOrDefault(e => e.isActiveAndEnabled && !ReferenceEquals(e, this)); }

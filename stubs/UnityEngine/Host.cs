@@ -2,7 +2,7 @@
 // loads scenes and prefabs from the builders the start registers, runs frames with a fixed step in Unity's order
 // (input and mouse/pointer events, Start, Update, Invoke, coroutines, Tick (DOTween), LateUpdate,
 // end-of-frame coroutines, Destroy, scene load), calls the engine messages by reflection, clones objects for
-// Instantiate and simulates taps and key presses.
+// Instantiate and simulates taps, drags, pinches and key presses.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -27,7 +27,8 @@ namespace UnityEngine
         public static event Action OnReset;
 
         internal class Inv { public MonoBehaviour b; public string method; public double at; public float rate; public bool repeat; }
-        class TapState { public Vector2 pos; public GameObject target, mouseGo, pressGo, clickGo; public PointerEventData ped; }
+        /// <summary>A touch gesture: finger 0 at pos (finger 1 at pos1 when two), moved by step (step1) for moves frames.</summary>
+        class TapState { public Vector2 pos, step, pos1, step1; public int moves, fingers = 1; public GameObject target, mouseGo, pressGo, clickGo, dragGo; public PointerEventData ped; }
 
         internal static readonly List<GameObject> _live = new List<GameObject>();
         internal static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
@@ -513,13 +514,30 @@ namespace UnityEngine
             .Select(x => x.Target is Object o && map.TryGetValue(o, out var n) ? Delegate.CreateDelegate(x.GetType(), n, x.Method) : x).ToArray());
 
         // ---------------------------------------------------------------- input
-        /// <summary>A touch (finger 0, also the left mouse button) at a screen point: Began next frame, Ended the frame
-        /// after; OnMouseDown/OnMouseUpAsButton/OnMouseUp reach the nearest collider there, pointer down/up/click the
-        /// topmost UI raycast target (or that collider's object) when an EventSystem is enabled or none exists.</summary>
+        /// <summary>A touch (finger 0, also the left mouse button) at a screen point: Began next frame (or once the taps,
+        /// drags and pinches queued before it are done), Ended the frame after; OnMouseDown/OnMouseUpAsButton/OnMouseUp
+        /// reach the nearest collider there, pointer down/up/click the topmost UI raycast target (or that collider's
+        /// object) when an EventSystem is enabled or none exists.</summary>
         public static void TapScreen(Vector2 screenPoint) => _taps.Enqueue(new TapState { pos = screenPoint });
 
         /// <summary>A tap at the object's screen point whose mouse messages and pointer events go to that object.</summary>
         public static void Tap(GameObject go) => _taps.Enqueue(new TapState { pos = ScreenPointOf(go), target = go });
+
+        /// <summary>A drag of finger 0 (also the left mouse button): Began at from, then Moved in equal steps over the
+        /// given frames (deltaPosition the step), Ended at to the frame after. OnMouseDown/OnMouseUp reach the collider
+        /// at from; pointer down goes as for a tap, and past the drag threshold begin drag, drag each move and end drag
+        /// reach the drag handler under from, while a pressed object other than it is let go with no click.</summary>
+        public static void Drag(Vector2 from, Vector2 to, int frames) => _taps.Enqueue(new TapState { pos = from, step = (to - from) / frames, moves = frames });
+
+        /// <summary>A pinch: two touches (fingers 0 and 1) on the horizontal line through center, fromGap apart when they
+        /// begin and toGap apart when they end, moving in equal steps over the given frames; finger 0's pointer events
+        /// and the mouse go as for a drag.</summary>
+        public static void Pinch(Vector2 center, float fromGap, float toGap, int frames)
+        {
+            var half = new Vector2(fromGap / 2, 0);
+            var step = new Vector2((toGap - fromGap) / 2 / frames, 0);
+            _taps.Enqueue(new TapState { pos = center - half, step = -step, pos1 = center + half, step1 = step, moves = frames, fingers = 2 });
+        }
 
         /// <summary>STAND-IN for the scene's data: a persistent call on an event (a Button's On Click entry, an
         /// EventTrigger entry, a Toggle's On Value Changed), with its fixed arguments when it has them.</summary>
@@ -543,26 +561,43 @@ namespace UnityEngine
             Input._keys = Input._pending;
             Input._pending = new HashSet<KeyCode>();
             Input._down = Input._up = false;
-            if (_pressed != null)
+            var t = _pressed;
+            if (t != null && t.moves > 0)
             {
-                var t = _pressed;
+                t.moves--;
+                t.pos += t.step; t.pos1 += t.step1;
+                SetTouches(t, TouchPhase.Moved);
+                Move(t);
+            }
+            else if (t != null)
+            {
                 _pressed = null;
-                Input._touches = new[] { MakeTouch(t.pos, TouchPhase.Ended) };
+                SetTouches(t, TouchPhase.Ended);
                 Input._held = false; Input._up = true;
                 Release(t);
             }
             else if (_taps.Count > 0)
             {
-                var t = _pressed = _taps.Dequeue();
-                Input._touches = new[] { MakeTouch(t.pos, TouchPhase.Began) };
-                Input._mouse = new Vector3(t.pos.x, t.pos.y, 0);
+                t = _pressed = _taps.Dequeue();
+                SetTouches(t, TouchPhase.Began);
                 Input._down = Input._held = true;
                 Press(t);
             }
             else Input._touches = new Touch[0];
         }
 
-        static Touch MakeTouch(Vector2 p, TouchPhase phase) => new Touch { fingerId = 0, position = p, rawPosition = p, phase = phase, tapCount = 1, deltaTime = FrameStep };
+        /// <summary>The gesture's touches in this phase (a Moved one's deltaPosition is its step); the mouse follows finger 0.</summary>
+        static void SetTouches(TapState t, TouchPhase phase)
+        {
+            bool moved = phase == TouchPhase.Moved;
+            Input._touches = new[] { MakeTouch(0, t.pos, moved ? t.step : default, phase), MakeTouch(1, t.pos1, moved ? t.step1 : default, phase) }.Take(t.fingers).ToArray();
+            Input._mouse = new Vector3(t.pos.x, t.pos.y, 0);
+        }
+
+        static Touch MakeTouch(int finger, Vector2 p, Vector2 delta, TouchPhase phase) =>
+            new Touch { fingerId = finger, position = p, rawPosition = p, deltaPosition = delta, phase = phase, tapCount = 1, deltaTime = FrameStep };
+
+        static GameObject MouseTop(Vector2 p) => Physics.TopAt(Camera.main.ScreenToWorldPoint(new Vector3(p.x, p.y, 0)));
 
         static bool PointerAllowed()
         {
@@ -573,7 +608,7 @@ namespace UnityEngine
         static void Press(TapState t)
         {
             if (t.target != null && !Object.Alive(t.target)) return;
-            t.mouseGo = t.target ?? Physics.TopAt(Camera.main.ScreenToWorldPoint(new Vector3(t.pos.x, t.pos.y, 0)));
+            t.mouseGo = t.target ?? MouseTop(t.pos);
             if (t.mouseGo != null) SendMouse(t.mouseGo, "OnMouseDown");
             if (t.target == null && !PointerAllowed()) return;
             t.ped = new PointerEventData(EventSystem.current) { position = t.pos, pressPosition = t.pos, clickCount = 1, eligibleForClick = true };
@@ -589,15 +624,43 @@ namespace UnityEngine
             t.ped.pointerEnter = hit;
             t.pressGo = Execute<IPointerDownHandler>(hit, h => h.OnPointerDown(t.ped));
             t.clickGo = Handler<IPointerClickHandler>(hit);
+            t.dragGo = Handler<IDragHandler>(hit);
             t.ped.pointerPress = t.pressGo ?? t.clickGo;
+        }
+
+        /// <summary>As Unity's input module drags: once the pointer is past the threshold from where it was pressed,
+        /// begin drag, and a pressed object other than the drag handler gets pointer up and no click; then drag.</summary>
+        static void Move(TapState t)
+        {
+            if (t.ped == null || !Object.Alive(t.dragGo)) return;
+            t.ped.position = t.pos; t.ped.delta = t.step;
+            float threshold = Object.Alive(EventSystem.current) ? EventSystem.current.pixelDragThreshold : 10;
+            if (!t.ped.dragging && (t.pos - t.ped.pressPosition).sqrMagnitude >= threshold * threshold)
+            {
+                Execute<IBeginDragHandler>(t.dragGo, h => h.OnBeginDrag(t.ped));
+                t.ped.dragging = true;
+            }
+            if (!t.ped.dragging) return;
+            if (t.ped.pointerPress != t.dragGo)
+            {
+                if (Object.Alive(t.pressGo)) Execute<IPointerUpHandler>(t.pressGo, h => h.OnPointerUp(t.ped));
+                t.ped.eligibleForClick = false;
+                t.ped.pointerPress = t.pressGo = null;
+            }
+            Execute<IDragHandler>(t.dragGo, h => h.OnDrag(t.ped));
         }
 
         static void Release(TapState t)
         {
-            if (Object.Alive(t.mouseGo)) { SendMouse(t.mouseGo, "OnMouseUpAsButton"); SendMouse(t.mouseGo, "OnMouseUp"); }
+            if (Object.Alive(t.mouseGo))
+            {
+                if (t.step == default || MouseTop(t.pos) == t.mouseGo) SendMouse(t.mouseGo, "OnMouseUpAsButton");
+                SendMouse(t.mouseGo, "OnMouseUp");
+            }
             if (t.ped == null) return;
             if (Object.Alive(t.pressGo)) Execute<IPointerUpHandler>(t.pressGo, h => h.OnPointerUp(t.ped));
-            if (Object.Alive(t.clickGo)) Execute<IPointerClickHandler>(t.clickGo, h => h.OnPointerClick(t.ped));
+            if (t.ped.eligibleForClick && Object.Alive(t.clickGo)) Execute<IPointerClickHandler>(t.clickGo, h => h.OnPointerClick(t.ped));
+            if (t.ped.dragging && Object.Alive(t.dragGo)) Execute<IEndDragHandler>(t.dragGo, h => h.OnEndDrag(t.ped));
         }
 
         static void SendMouse(GameObject go, string message)

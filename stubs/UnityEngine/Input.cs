@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Input, Touch, TouchPhase and KeyCode. Nothing is read from a device: Host.TapScreen,
-// Host.Tap and Host.PressKey queue input; a tap's touch (finger 0, also the left mouse button) is Began in the
-// next frame and Ended in the frame after; a pressed key is down for one frame.
+// Host.Tap, Host.Drag, Host.Pinch and Host.PressKey queue input, one gesture after another; a tap's touch (finger 0,
+// also the left mouse button) is Began in the next frame and Ended in the frame after; a drag's or a pinch's
+// touches (a pinch's two) are Moved by their step in the frames between; a pressed key is down for one frame.
 using System.Collections.Generic;
 
 namespace UnityEngine

@@ -249,4 +249,25 @@ public class CreatureTests
         Assert.Equal(3, OpenCards().Count(h => h.enabledCard.activeSelf));
         NoExceptions();
     });
+
+    [Fact]
+    public void A_drag_up_scrolls_the_cards_list_to_the_last_clan_whose_cards_take_a_tap() => Isolated.Run(() =>
+    {
+        BootWithCreatures();
+        OpenCards();
+        var last = CardScreen.Inst.Content2.GetComponentsInChildren<Card>(true).Last();
+        Assert.False(last.gameObject.activeSelf);
+        // The list moves with the finger and stops at its end, where the last clan's cards are on the screen.
+        for (int i = 0; i < 4; i++) Host.Drag(new Vector2(540, 200), new Vector2(540, 1700), 10);
+        Host.RunFrames(60);
+        Assert.True(last.gameObject.activeSelf);
+        Assert.InRange(last.transform.position.y, 0, Screen.height);
+        Assert.Equal(0, CardScreen.Inst.ScrollRect.verticalNormalizedPosition, 3);
+
+        // Owned, such a card zooms in on a tap.
+        Storage.AddCard(int.Parse(last.Index.text));
+        TapOn(last.gameObject);
+        Assert.Equal(3f, last.transform.localScale.x, 2);
+        NoExceptions();
+    });
 }

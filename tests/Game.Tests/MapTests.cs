@@ -518,4 +518,30 @@ public class MapTests
         Assert.Equal(coins + 10, Storage.Coins);
         Assert.Null(Object.FindObjectOfType<MapGold>());
     });
+
+    [Fact]
+    public void A_drag_scrolls_the_map_between_its_borders_and_opens_no_portal() => Isolated.Run(() =>
+    {
+        ToMap();
+        var map = SceneController.Inst.mapController.map.transform;
+        float y = map.position.y;
+        // A drag down that starts on the first portal shows the map above; it is a pan, so the round does not start.
+        var portal = (Vector2)Camera.main.WorldToScreenPoint(PortalAt(0, 0).transform.position);
+        Host.Drag(portal, portal + new Vector2(0, -600), 20);
+        Host.RunFrames(40);
+        Assert.True(map.position.y < y - 10);
+        Assert.True(MapPanAndZoom.Inst.isPanning());
+        Assert.Equal("map", Host.ActiveSceneName);
+
+        // Dragged on, the map stops with the top of the last land at the screen's top; it never moves sideways
+        // (it fits the screen's width); dragged back, the land's bottom stops on the bottom bar (200 pixels high).
+        for (int i = 0; i < 3; i++) Host.Drag(new Vector2(540, 1700), new Vector2(800, 200), 10);
+        Host.RunFrames(100);
+        var land = MapPanAndZoom.Inst.borders.bounds;
+        Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(0, Screen.height, 0)).y, land.max.y + land.size.y * (Storage.setCount - 1), 3);
+        Assert.Equal(0, map.position.x, 3);
+        for (int i = 0; i < 3; i++) Host.Drag(new Vector2(540, 200), new Vector2(540, 1700), 10);
+        Host.RunFrames(100);
+        Assert.Equal(Camera.main.ScreenToWorldPoint(new Vector3(0, 200, 0)).y, MapPanAndZoom.Inst.borders.bounds.min.y, 3);
+    });
 }

@@ -254,4 +254,37 @@ public class RoundTests
         Assert.True(LevelEndScreenController.Inst.ElementLine.activeSelf);
         Assert.Equal(1, IngameElement.Elements.Sum(Storage.CountElement));
     });
+
+    [Fact]
+    public void A_pinch_zooms_the_scene_in_up_to_twice_its_size_a_drag_pans_it_and_a_tap_still_finds_an_item() => Isolated.Run(() =>
+    {
+        ToMap();
+        Storage.tutorialShown(HiddenObjectGame.FIRE_RING_TUTORIAL);
+        Play(0);
+        var scene = Scene.Inst.transform;
+        float fitted = scene.localScale.x;
+        // Fingers spreading by 100 pixels add a fifth of the scale, up to twice the fitted scale.
+        Host.Pinch(new Vector2(540, 950), 200, 400, 10);
+        Host.RunFrames(15);
+        Assert.Equal(fitted + 0.4f, scene.localScale.x, 3);
+        Host.Pinch(new Vector2(540, 950), 200, 900, 10);
+        Host.RunFrames(15);
+        Assert.Equal(2 * fitted, scene.localScale.x, 3);
+
+        // A drag pans the zoomed scene; a pan is no tap on the scene.
+        var pos = scene.position;
+        Host.Drag(new Vector2(540, 900), new Vector2(740, 1100), 10);
+        Host.RunFrames(60);
+        Assert.True(scene.position.x > pos.x + 1 && scene.position.y > pos.y + 1);
+        Assert.True(Scene.Inst.panAndZoom.isPanning());
+
+        // An item on the screen, between the scene's limits, is found by a tap.
+        var item = Panel.currentSearchItems.Values.First(i =>
+        {
+            var p = Camera.main.WorldToScreenPoint(scene.TransformPoint(new Vector3(i.sceneRectExtended.center.x / 100f, (1648 - i.sceneRectExtended.center.y) / 100f, 0)));
+            return p.x > 0 && p.x < Screen.width && p.y > 200 && p.y < 1700;
+        });
+        TapItem(item);
+        Assert.True(item.isFound);
+    });
 }
