@@ -35,7 +35,10 @@ public static class GameStart
         Host.RegisterScene("update", () =>
         {
             Camera();
-            Root<UpdateHandler>("UpdateHandler");
+            var update = Root<UpdateHandler>("UpdateHandler");
+            // Next starts the download (or, after an error, the retry); Cancel asks whether to skip it.
+            OnClick(update.NextButtonGO.GetComponent<Button>(), update.StartDownload);
+            OnClick(update.CancelButtonGO.GetComponent<Button>(), update.Cancel);
         });
         Host.RegisterScene("start", () =>
         {
@@ -78,7 +81,11 @@ public static class GameStart
         game.BannerImageShovel = Blank("banner_shovel");
         game.BannerImageChest = Blank("banner_chest");
         game.BannerImageMonster = Blank("banner_monster");
-        game.RetryPopup.AddComponent<RetryPopup>();
+        // The retry popup (after a lost game) offers a retry for an ad or the way back; the exit leaves at any time.
+        var retry = game.RetryPopup.AddComponent<RetryPopup>();
+        Button(game.RetryPopup, "RetryButton", retry.OnRetryButton);
+        Button(game.RetryPopup, "CloseButton", retry.OnCloseButton);
+        Button(game.CanvasOverlay.gameObject, "ExitButton", game.OnExit);
         Hide(game.RetryPopup);
     }
 
@@ -217,6 +224,11 @@ public static class GameStart
         {
             foreach (var label in new[] { hatch.Element_Air, hatch.Element_Earth, hatch.Element_Fire, hatch.Element_Void, hatch.Element_Water, hatch.Element_Time })
                 label.transform.SetParent(Child<Transform>(hatch.gameObject, label.name + "Row"), false);
+            // Its action button (hatch, open or the element shop) and the hatch-now controls: buy for coins, or an ad.
+            OnClick(hatch.Button.GetComponent<Button>(), hatch.onActionButton);
+            hatch.BuyButton.transform.SetParent(hatch.HalveTimeGameObject.transform, false);
+            OnClick(hatch.BuyButton.GetComponent<Button>(), hatch.OnHatchNowButtonBuy);
+            Button(hatch.HalveTimeGameObject, "AdButton", hatch.OnHatchNowButtonAd);
         });
         screen.Divider = Prefab<RectTransform>("Divider", 800, 80);
         shop.ShopEntryPrefab = Host.BuildPrefab(() =>
@@ -226,7 +238,16 @@ public static class GameStart
             entry.AddComponent<ShopEntryController>();
             return entry;
         });
-        // The element shop and the popups pop in and out, and wait hidden until shown.
+        // A tap on the list (its image takes the taps between cards) zooms the card there in, or the zoomed one out;
+        // the close button goes back to the map, up to the hatchers.
+        screen.ScrollRect.gameObject.AddComponent<UnityEngine.UI.Image>();
+        OnPointer(screen.ScrollRect.gameObject, EventTriggerType.PointerClick, screen.onScreenTapped);
+        Button(screen.gameObject, "CloseButton", screen.onClose);
+        OnClick(screen.UpButton.GetComponent<Button>(), screen.onUp);
+        // The element shop and the popups pop in and out, close by their buttons, and wait hidden until shown.
+        Button(shop.gameObject, "CloseButton", shop.OnClose);
+        Button(screen.CantHatchPopup.gameObject, "CloseButton", screen.CantHatchPopup.OnClose);
+        Button(screen.HatchNotYetReadyPopup.gameObject, "CloseButton", screen.HatchNotYetReadyPopup.OnClose);
         foreach (var popup in new[] { shop.gameObject, screen.CantHatchPopup.gameObject, screen.HatchNotYetReadyPopup.gameObject })
         {
             popup.AddComponent<PopupEffect>();
@@ -258,7 +279,12 @@ public static class GameStart
     static Button Button(GameObject parent, string name, UnityAction call) => OnClick(Child<Button>(parent, name), call);
 
     /// <summary>An EventTrigger entry on the object: the pointer event makes the call.</summary>
-    static void OnPointer(GameObject go, EventTriggerType id, UnityAction<BaseEventData> call)
+    static void OnPointer(GameObject go, EventTriggerType id, UnityAction<BaseEventData> call) => Trigger(go, id, call);
+
+    /// <summary>An EventTrigger entry whose call takes no event data.</summary>
+    static void OnPointer(GameObject go, EventTriggerType id, UnityAction call) => Trigger(go, id, call);
+
+    static void Trigger(GameObject go, EventTriggerType id, Delegate call)
     {
         var entry = new EventTrigger.Entry { eventID = id };
         Host.AddSceneCall(entry.callback, call);
@@ -332,8 +358,25 @@ public static class GameStart
         message.popupEffect = OwnEffect(message.popupEffect);
         var settings = Child<SettingsScreen>(canvas, "Settings");
         settings.popupEffect = OwnEffect(settings.popupEffect);
-        Hide(tutorial.gameObject, hint.gameObject, message.gameObject, settings.gameObject, Child<RestartHandler>(canvas, "Restart").gameObject,
-            Child<MiniCoinShop>(canvas, "MiniCoinShop").gameObject);
+        // The settings' buttons: more games, feedback and (shown on iOS) restore purchases; the sound slider
+        // plays a sample when let go.
+        Button(settings.gameObject, "MoreGames", settings.MoreGames);
+        Button(settings.gameObject, "FeedbackButton", settings.OnFeedback);
+        OnClick(settings.RestorePurchases.GetComponent<Button>(), settings.RestorePurchasesIos);
+        OnPointer(settings.Sfx.gameObject, EventTriggerType.PointerUp, settings.onSfxReleased);
+        // The feedback screen is a panel of its own beside the settings, which close as it opens.
+        var feedback = Child<Feedback>(canvas, "Feedback");
+        feedback.popupEffect = OwnEffect(feedback.popupEffect);
+        Button(feedback.gameObject, "Send", feedback.OnFeedback);
+        Button(feedback.gameObject, "Close", feedback.OnClose);
+        UnityEngine.Object.DestroyImmediate(settings.FeedBackScreen);
+        settings.FeedBackScreen = feedback.gameObject;
+        var restart = Child<RestartHandler>(canvas, "Restart");
+        Button(restart.gameObject, "RestartButton", restart.onRestart);
+        var coinShop = Child<MiniCoinShop>(canvas, "MiniCoinShop");
+        Button(coinShop.gameObject, "Close", coinShop.OnClose);
+        Hide(tutorial.gameObject, hint.gameObject, message.gameObject, settings.gameObject, feedback.gameObject, restart.gameObject,
+            coinShop.gameObject);
         return canvas;
     }
 

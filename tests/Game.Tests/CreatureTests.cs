@@ -2,7 +2,6 @@
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 public class CreatureTests
@@ -39,11 +38,16 @@ public class CreatureTests
         return CardScreen.Inst.Content2.GetComponentsInChildren<CardHatch>(true);
     }
 
+    /// <summary>A tap on the list at the object's point: the card or hatcher there zooms in, or the zoomed one out.</summary>
     static void TapOn(GameObject go)
     {
-        CardScreen.Inst.onScreenTapped(new PointerEventData(EventSystem.current) { position = go.transform.position });
+        Host.TapScreen(go.transform.position);
         Host.RunFrames(15);
     }
+
+    static void Tap(GameObject go) => MissionTests.Tap(go, 15);
+
+    static GameObject Close(Component screen) => screen.transform.Find("CloseButton").gameObject;
 
     static string ButtonText(CardHatch hatch) => hatch.Button.GetComponentInChildren<TextMeshProUGUI>().text;
 
@@ -73,16 +77,16 @@ public class CreatureTests
         Assert.Equal("0 of 27 creatures", CardScreen.Inst.ProgressLabel.text);
         TapOn(hatch.gameObject);
         Assert.Equal("Hatch", ButtonText(hatch));
-        hatch.onActionButton();
+        Tap(hatch.Button);
         Assert.True(Storage.IsHatching(26));
         Assert.Equal(0, Elements().Sum());
 
         TapOn(hatch.gameObject);
         Assert.True(hatch.HalveTimeGameObject.activeSelf && hatch.BuyButton.activeSelf);
-        hatch.OnHatchNowButtonBuy();
+        Tap(hatch.BuyButton);
         Assert.Equal(800, Storage.Coins);
         Assert.Equal("Open", ButtonText(hatch));
-        hatch.onActionButton();
+        Tap(hatch.Button);
         Host.RunSeconds(4);
 
         // The card is owned: the hatch animation has played and it shows its creature.
@@ -100,11 +104,11 @@ public class CreatureTests
         TapOn(card.gameObject);
         Assert.Equal(1.2f, card.transform.localScale.x, 2);
         // Up scrolls the list back to the hatchers, out of the last clan's row.
-        CardScreen.Inst.onUp();
+        Tap(CardScreen.Inst.UpButton);
         Host.RunSeconds(1.5f);
         Assert.True(hatch.gameObject.activeSelf && !card.gameObject.activeSelf);
 
-        CardScreen.Inst.onClose();
+        Tap(Close(CardScreen.Inst));
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 200));
         NoExceptions();
     });
@@ -124,7 +128,8 @@ public class CreatureTests
         Assert.Equal(60, first.HatchTime.TotalMinutes);
 
         var hatchers = OpenCards();
-        hatchers[0].onActionButton();
+        TapOn(hatchers[0].gameObject);
+        Tap(hatchers[0].Button);
         Assert.Equal(new int[5], Elements());
         // The second egg is not the first: it came without elements, so its hatcher leads to the element shop.
         var second = new Egg(ids[1]);
@@ -132,7 +137,7 @@ public class CreatureTests
         Assert.False(second.CanStartHatching);
         TapOn(hatchers[1].gameObject);
         Assert.Equal("Elements", ButtonText(hatchers[1]));
-        hatchers[1].onActionButton();
+        Tap(hatchers[1].Button);
         var shop = CardScreen.Inst.MiniCardShop;
         Assert.True(shop.gameObject.activeSelf);
         Assert.Equal(needed.Count(n => n > 0), shop.Content.GetComponentsInChildren<ShopEntryController>().Length);
@@ -148,13 +153,12 @@ public class CreatureTests
         }
         Assert.Equal(needed, Elements());
         Assert.Equal(2000 - 100 * needed.Sum(), Storage.Coins);
-        shop.OnClose();
-        Host.RunFrames(15);
+        Tap(Close(shop));
         Assert.False(shop.gameObject.activeSelf);
 
-        TapOn(hatchers[1].gameObject);
+        // The hatcher is still zoomed in and can hatch now.
         Assert.Equal("Hatch", ButtonText(hatchers[1]));
-        hatchers[1].onActionButton();
+        Tap(hatchers[1].Button);
         Assert.Equal(new int[5], Elements());
         second = new Egg(ids[1]);
         Assert.True(second.IsHatching && !second.IsReadyHatching);
@@ -170,14 +174,15 @@ public class CreatureTests
         Storage.Coins = 150;
         Win("item:card_egg");
         var hatch = OpenCards()[0];
-        hatch.onActionButton();
+        TapOn(hatch.gameObject);
+        Tap(hatch.Button);
         Host.RunSeconds(1.5f);
         Assert.StartsWith("00:59:", hatch.Element_Time.text);
-        // Not ready yet: the action says so in a popup; zoomed in, only the hatch-now controls show.
+        // Not ready yet: the action says so in a popup (called: its button is hidden while the egg hatches); zoomed in,
+        // only the hatch-now controls show.
         hatch.onActionButton();
         Assert.True(CardScreen.Inst.HatchNotYetReadyPopup.gameObject.activeSelf && GlobalUICanvas.Inst.AnyPanelsOpen);
-        CardScreen.Inst.HatchNotYetReadyPopup.OnClose();
-        Host.RunFrames(15);
+        Tap(Close(CardScreen.Inst.HatchNotYetReadyPopup));
         Assert.False(CardScreen.Inst.HatchNotYetReadyPopup.gameObject.activeSelf || GlobalUICanvas.Inst.AnyPanelsOpen);
         TapOn(hatch.gameObject);
         Assert.True(hatch.HalveTimeGameObject.activeSelf);
@@ -187,11 +192,11 @@ public class CreatureTests
 
         // Without an ad to show nothing changes; a watched ad makes the egg ready.
         FGLEnhance.RewardedAdAvailable = false;
-        hatch.OnHatchNowButtonAd();
+        Tap(hatch.HalveTimeGameObject.transform.Find("AdButton").gameObject);
         Host.RunSeconds(1.5f);
         Assert.False(new Egg(26).IsReadyHatching);
         FGLEnhance.RewardedAdAvailable = true;
-        hatch.OnHatchNowButtonAd();
+        Tap(hatch.HalveTimeGameObject.transform.Find("AdButton").gameObject);
         Host.RunSeconds(1.5f);
         Assert.True(new Egg(26).IsReadyHatching);
         Assert.Equal(150, Storage.Coins);
@@ -227,16 +232,18 @@ public class CreatureTests
         Assert.Equal(1.2f, hatchers[1].transform.localScale.x, 2);
 
         // An opened egg leaves its slot empty too: a tap there neither zooms nor adds the card again.
-        hatchers[0].onActionButton();
-        hatchers[0].OnHatchNowButtonBuy();
-        hatchers[0].onActionButton();
+        TapOn(hatchers[0].gameObject);
+        Tap(hatchers[0].Button);
+        TapOn(hatchers[0].gameObject);
+        Tap(hatchers[0].BuyButton);
+        Tap(hatchers[0].Button);
         Host.RunSeconds(4);
         TapOn(hatchers[0].gameObject);
         Assert.Equal(1.2f, hatchers[0].transform.localScale.x, 2);
         Assert.Equal(1, Storage.CardCount(26));
 
         // Three eggs fill the three slots; a fourth finds no free slot and is not added. Elements are won too.
-        CardScreen.Inst.onClose();
+        Tap(Close(CardScreen.Inst));
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 200));
         Host.RunFrames(30);
         Win("item:card_egg", "item:card_egg", "item:card_egg", "item:card_egg", "item:element_fire");

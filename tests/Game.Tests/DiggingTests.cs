@@ -97,7 +97,7 @@ public class DiggingTests
         var game = LosingGame();
         Assert.Contains("monster", Dig(game));
         Assert.True(Host.RunUntil(() => game.RetryPopup.activeSelf, 300));
-        game.RetryPopup.GetComponent<RetryPopup>().OnRetryButton();
+        Host.Tap(game.RetryPopup.transform.Find("RetryButton").gameObject);
         Assert.True(Host.RunUntil(() => Game != null && Game != game, 10));
         Assert.Contains(FGLEnhance.ShownAds, a => a.StartsWith("rewarded:"));
         Assert.Equal("minigame_digger", Host.ActiveSceneName);
@@ -105,7 +105,7 @@ public class DiggingTests
         game = LosingGame();
         Dig(game);
         Assert.True(Host.RunUntil(() => game.RetryPopup.activeSelf, 300));
-        game.RetryPopup.GetComponent<RetryPopup>().OnCloseButton();
+        Host.Tap(game.RetryPopup.transform.Find("CloseButton").gameObject);
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map", 60));
         Assert.Empty(SceneController.rewardOnLoadMap);
     });

@@ -280,7 +280,7 @@ public class MapTests
         Host.RunFrames(15);
         Assert.True(GlobalUICanvas.Inst.IsPanelOpen("minicoinshop"));
         Assert.False(Storage.HasInventoryItem("acorn"));
-        MiniCoinShop.Inst.OnClose();
+        MissionTests.Tap(MiniCoinShop.Inst.transform.Find("Close").gameObject, 2);
         Storage.Coins = 1000;
         detail.buy.onClick.Invoke();
         Host.RunSeconds(3);

@@ -36,7 +36,7 @@ public class SettingsTests
         Host.RunFrames(10);
         Assert.Equal(0.25f, SettingsScreen.Inst.Music.value);
         Assert.Equal(0.5f, SettingsScreen.Inst.Sfx.value);
-        SettingsScreen.Inst.MoreGames();
+        MissionTests.Tap(SettingsScreen.Inst.transform.Find("MoreGames").gameObject, 2);
         Assert.Equal("http://www.gamestudio.example/games/google", Application.OpenedUrls.Single());
         Host.RunFrames(20);
         Assert.False(SettingsScreen.Inst.gameObject.activeSelf);
@@ -198,7 +198,7 @@ public class SettingsTests
         Assert.True(Host.RunUntil(() => RestartHandler.Inst.gameObject.activeSelf, 300), "no restart screen");
         Assert.True(PlayerPrefsX.GetBool("corrupt_data"));
         Assert.Contains(Analytics.Events, e => e.Key == "asset_not_found" && (string)e.Value["filename"] == "land0/Scene0");
-        RestartHandler.Inst.onRestart();
+        MissionTests.Tap(RestartHandler.Inst.transform.Find("RestartButton").gameObject, 2);
         Assert.True(Host.QuitCalled);
     }, () =>
     {

@@ -204,7 +204,7 @@ public class ShopTests
         Buy(entry);
         Host.RunFrames(5);
         Assert.True(MiniCoinShop.Inst.gameObject.activeInHierarchy);
-        MiniCoinShop.Inst.OnClose();
+        Host.Tap(MiniCoinShop.Inst.transform.Find("Close").gameObject);
         Host.RunFrames(30);
         Storage.Coins = 1000;
         Buy(elementShop.GetComponentsInChildren<ShopEntryController>(true).First());
@@ -284,8 +284,7 @@ public class ShopTests
         ReleaseConfig.IsIos = true;
         settings.Show();
         Assert.True(settings.RestorePurchases.activeSelf);
-        settings.RestorePurchasesIos();
-        Host.RunFrames(2);
+        MissionTests.Tap(settings.RestorePurchases, 2);
         Assert.Contains(Host.Logs, l => l.StartsWith("RestorePurchases continuing: True"));
     });
 }

@@ -93,7 +93,7 @@ public class UpdateTests
 
         var update = OpenUpdateFromMapButton();
         Assert.Contains("2 updates", update.ProgressLabel.text);
-        update.StartDownload();
+        Host.Tap(update.NextButtonGO);
         Assert.True(Wait(() => Host.ActiveSceneName == "map" && SceneController.Inst != null && MapController.Inst != null));
         Host.RunFrames(30);
 
@@ -159,7 +159,7 @@ public class UpdateTests
         Assert.True(UpdateHandler.fromMissionButton);
 
         // Cancel asks first; its update button goes on with the download.
-        update.Cancel();
+        MissionTests.Tap(update.CancelButtonGO, 2);
         Assert.Equal(Translations.translate("update_cancel_user_allow"), update.CancelHandler.Text.text);
         Host.Tap(update.CancelHandler.UpdateButton.gameObject);
         Host.RunFrames(2);
@@ -170,8 +170,8 @@ public class UpdateTests
 
         // The server now has a good zip: retry reads the list again, then the download applies it.
         File.WriteAllBytes(zip, Zip(("Translations.xml", System.Text.Encoding.UTF8.GetBytes("<data><t id=\"land_0\" text=\"Enchanted Woods\"/></data>"))));
-        update.StartDownload();
-        update.StartDownload();
+        MissionTests.Tap(update.NextButtonGO, 2);
+        Host.Tap(update.NextButtonGO);
         Assert.True(Wait(() => Host.ActiveSceneName == "map" && MapController.Inst != null));
         Assert.Equal(1, UpdateHandler.currentVersion);
         Assert.Equal("Enchanted Woods", Translations.translate("land_0"));
@@ -183,12 +183,13 @@ public class UpdateTests
         using var web = new WebStandIn();
         Isolated.BootToMap();
         SettingsScreen.Inst.Show();
-        SettingsScreen.Inst.OnFeedback();
+        MissionTests.Tap(SettingsScreen.Inst.transform.Find("FeedbackButton").gameObject, 20);
         var feedback = SettingsScreen.Inst.FeedBackScreen.GetComponent<Feedback>();
+        Assert.True(feedback.gameObject.activeSelf && !SettingsScreen.Inst.gameObject.activeSelf);
         feedback.TextField.text = "The chest will not open";
         feedback.Email.text = "player@example.com";
         var code = SerializePlayerPrefs.PlayerPrefsString;
-        feedback.OnFeedback();
+        MissionTests.Tap(feedback.transform.Find("Send").gameObject, 2);
         Func<string> posted = () => File.Exists(web.Log) ? File.ReadAllText(web.Log) : "";
         Assert.True(Wait(() => posted().Contains("POST https://docs.google.com/forms/")));
         var post = posted();
