@@ -221,7 +221,7 @@ public static class GameStart
         view.pivot = new Vector2(0, 1);
         view.sizeDelta = new Vector2(Screen.width, Screen.height);
         view.localPosition = new Vector3(0, Screen.height, 0);
-        // A drag moves the list within the scroll view's own rect; its background takes the drags that start between the cards.
+        // A drag moves the list within the scroll view's own rect; its background takes the drags and taps between the cards.
         UnityEngine.Object.Destroy(screen.ScrollRect.content.gameObject);
         UnityEngine.Object.Destroy(screen.ScrollRect.viewport.gameObject);
         screen.ScrollRect.content = screen.Content2.GetComponent<RectTransform>();
@@ -252,9 +252,7 @@ public static class GameStart
             entry.AddComponent<ShopEntryController>();
             return entry;
         });
-        // A tap on the list (its image takes the taps between cards) zooms the card there in, or the zoomed one out;
-        // the close button goes back to the map, up to the hatchers.
-        screen.ScrollRect.gameObject.AddComponent<UnityEngine.UI.Image>();
+        // A tap on the list zooms the card there in, or the zoomed one out; the close button goes back to the map, up to the hatchers.
         OnPointer(screen.ScrollRect.gameObject, EventTriggerType.PointerClick, screen.onScreenTapped);
         Button(screen.gameObject, "CloseButton", screen.onClose);
         OnClick(screen.UpButton.GetComponent<Button>(), screen.onUp);

@@ -526,7 +526,7 @@ namespace UnityEngine
         /// <summary>A drag of finger 0 (also the left mouse button): Began at from, then Moved in equal steps over the
         /// given frames (deltaPosition the step), Ended at to the frame after. OnMouseDown/OnMouseUp reach the collider
         /// at from; pointer down goes as for a tap, and past the drag threshold begin drag, drag each move and end drag
-        /// reach the drag handler under from, while a pressed object other than it is let go with no click.</summary>
+        /// reach the drag handler under from, and the drag ends with no click.</summary>
         public static void Drag(Vector2 from, Vector2 to, int frames) => _taps.Enqueue(new TapState { pos = from, step = (to - from) / frames, moves = frames });
 
         /// <summary>A pinch: two touches (fingers 0 and 1) on the horizontal line through center, fromGap apart when they
@@ -629,7 +629,7 @@ namespace UnityEngine
         }
 
         /// <summary>As Unity's input module drags: once the pointer is past the threshold from where it was pressed,
-        /// begin drag, and a pressed object other than the drag handler gets pointer up and no click; then drag.</summary>
+        /// begin drag, no click at the end, and a pressed object other than the drag handler gets pointer up now; then drag.</summary>
         static void Move(TapState t)
         {
             if (t.ped == null || !Object.Alive(t.dragGo)) return;
@@ -641,10 +641,10 @@ namespace UnityEngine
                 t.ped.dragging = true;
             }
             if (!t.ped.dragging) return;
+            t.ped.eligibleForClick = false;
             if (t.ped.pointerPress != t.dragGo)
             {
                 if (Object.Alive(t.pressGo)) Execute<IPointerUpHandler>(t.pressGo, h => h.OnPointerUp(t.ped));
-                t.ped.eligibleForClick = false;
                 t.ped.pointerPress = t.pressGo = null;
             }
             Execute<IDragHandler>(t.dragGo, h => h.OnDrag(t.ped));

@@ -143,11 +143,9 @@ public class CreatureTests
         Assert.Equal(needed.Count(n => n > 0), shop.Content.GetComponentsInChildren<ShopEntryController>().Length);
         // Too few coins: the coin shop opens, and when it closes the entries come back as the shop drew them.
         Storage.Coins = 0;
-        Host.Tap(shop.Content.GetComponentInChildren<ShopEntryController>().BuyButton.gameObject);
-        Host.RunFrames(15);
+        Tap(shop.Content.GetComponentInChildren<ShopEntryController>().BuyButton.gameObject);
         Assert.True(MiniCoinShop.Inst.gameObject.activeSelf);
-        MiniCoinShop.Inst.OnClose();
-        Host.RunFrames(15);
+        Tap(MiniCoinShop.Inst.transform.Find("Close").gameObject);
         Assert.All(shop.Content.GetComponentsInChildren<ShopEntryController>(), e => Assert.Contains("Elements needed for Egg", e.Description.text));
 
         // Each element costs 100 coins; the shop lists its entries anew after each buy.
@@ -155,9 +153,8 @@ public class CreatureTests
         for (int bought = 0; !second.CanStartHatching; bought++)
         {
             Assert.True(bought < 10);
-            shop.Content.GetComponentsInChildren<ShopEntryController>()
-                .First(e => Storage.CountElement(e.Item.id) < needed[System.Array.IndexOf(ElementIds, e.Item.id)]).OnBuy();
-            Host.RunFrames(5);
+            Tap(shop.Content.GetComponentsInChildren<ShopEntryController>()
+                .First(e => Storage.CountElement(e.Item.id) < needed[System.Array.IndexOf(ElementIds, e.Item.id)]).BuyButton.gameObject);
         }
         Assert.Equal(needed, Elements());
         Assert.Equal(2000 - 100 * needed.Sum(), Storage.Coins);
