@@ -290,13 +290,8 @@ public static class GameStart
     /// <summary>A button in the parent (where a player sees it) whose On Click entry makes the call.</summary>
     static Button Button(GameObject parent, string name, UnityAction call) => OnClick(Child<Button>(parent, name), call);
 
-    /// <summary>An EventTrigger entry on the object: the pointer event makes the call.</summary>
-    static void OnPointer(GameObject go, EventTriggerType id, UnityAction<BaseEventData> call) => Trigger(go, id, call);
-
-    /// <summary>An EventTrigger entry whose call takes no event data.</summary>
-    static void OnPointer(GameObject go, EventTriggerType id, UnityAction call) => Trigger(go, id, call);
-
-    static void Trigger(GameObject go, EventTriggerType id, Delegate call)
+    /// <summary>An EventTrigger entry on the object: the pointer event makes the call (with the event data when it takes it).</summary>
+    static void OnPointer(GameObject go, EventTriggerType id, Delegate call)
     {
         var entry = new EventTrigger.Entry { eventID = id };
         Host.AddSceneCall(entry.callback, call);
