@@ -87,14 +87,22 @@ public static class GameStart
         Camera();
         var potions = Root<PotionsController>("PotionsController");
         potions.Potions = Enumerable.Range(0, Storage.POTION_SLOTS).Select(i => Child<PotionController>(potions.gameObject, "Potion" + i)).ToArray();
+        // A tap on a slot shows its potion (or the shop); the shelf's handle slides the shelf up, or down out of sight.
+        potions.BottomYPos = -300;
+        foreach (var slot in potions.Potions) OnClick(slot.GetComponent<Button>(), slot.onClick);
+        Button(potions.gameObject, "Handle", potions.Toggle);
         Root<InventoryController>("InventoryController");
+        // The coin globe button opens the coin globe popup, whose Collect pays out; the creature button leads to the cards.
         var coinGlobe = Root<CoinGlobeButton>("CoinGlobeButton");
+        OnClick(coinGlobe.GetComponent<Button>(), coinGlobe.openCoinGlobeWindow);
         // The coin globe popup holds the globe in a panel; the coins that drop into it are a prefab.
         coinGlobe.CoinGlobe.AddComponent<PopupEffect>();
         var globe = Child<CoinGlobe>(Child<Transform>(coinGlobe.CoinGlobe, "Panel").gameObject, "Globe");
         UnityEngine.Object.Destroy(globe.CoinGlobeCoinPrefab);
         globe.CoinGlobeCoinPrefab = Host.BuildPrefab(() => new GameObject("CoinGlobeCoin").AddComponent<CoinGlobeCoin>().gameObject);
-        Root<CreatureButton>("CreatureButton");
+        OnClick(globe.CollectButton, globe.OnCollect);
+        var creatures = Root<CreatureButton>("CreatureButton");
+        OnClick(creatures.GetComponent<Button>(), creatures.onClick);
         var landGem = Root<LandGemController>("LandGemController");
         var sceneController = Root<SceneController>("SceneController");
         var map = sceneController.mapController;
@@ -140,17 +148,42 @@ public static class GameStart
         rewardScreen.ExtraScreens = new[] { Child<Transform>(rewardScreen.gameObject, "Extra0").gameObject, Child<Transform>(rewardScreen.gameObject, "Extra1").gameObject };
         // The reel's slots (the reward shown and its copies) lie in a holder of their own.
         rewardScreen.rewardController.transform.SetParent(Child<Transform>(rewardScreen.gameObject, "Slots"), false);
+        // Close takes the reward; the bonus button rolls again after a rewarded ad.
+        OnClick(rewardScreen.CloseButton, rewardScreen.onClose);
+        OnClick(rewardScreen.BonusButton, rewardScreen.onRollAgain);
         // The reward screen's bottom panel offers the no-ads purchase and the adjoe offer wall.
-        Child<RewardScreenIAP>(rewardScreen.gameObject, "RewardScreenIAP");
+        var offers = Child<RewardScreenIAP>(rewardScreen.gameObject, "RewardScreenIAP");
+        OnClick(offers.Buy.GetComponent<Button>(), offers.onBuyClick);
+        OnClick(offers.AdJoe.GetComponent<Button>(), offers.onAdJoeClick);
         // Popups and screens wait hidden in the scene until they are shown.
         Hide(sceneController.rewardScreen, sceneController.levelStartScreen, sceneController.DailyReward.gameObject,
             sceneController.rateBoxPopup.gameObject, sceneController.EnergyScreen.gameObject, sceneController.TreasureChestPopup,
             sceneController.TravelRequirementsGO, coinGlobe.CoinGlobe);
         // The top bar's unlimited-energy sign shows only once the player has unlimited energy.
         Hide(sceneController.topBar.unlimitedIcon);
-        sceneController.TreasureChestPopup.AddComponent<TreasureChestReward>();
-        // The level start screen's play bar shows its three stars, lit or unlit.
-        var startBar = sceneController.levelStartScreen.AddComponent<LevelStartScreen>().ProgressBarController;
+        // The top bar shows the coins; its collection button opens and closes the collection panel.
+        Child<CoinLabel>(sceneController.topBar.gameObject, "CoinLabel");
+        OnClick(sceneController.topBar.collectionButton.GetComponent<Button>(), sceneController.topBar.UserToggle);
+        // A tap on the chest opens it before its shake ends.
+        var chest = sceneController.TreasureChestPopup.AddComponent<TreasureChestReward>();
+        OnClick(chest.Chest.GetComponent<Button>(), chest.OpenChest);
+        // The travel requirements' button (Travel or Close, as its caption says) closes them.
+        var travel = sceneController.TravelRequirementsGO.AddComponent<TravelRequirements>();
+        travel.ButtonCaption.transform.SetParent(Button(travel.gameObject, "Button", travel.OnClose).transform, false);
+        // The rate box's three answers; the energy screen's quick charge and close; the shop's close.
+        var rate = sceneController.rateBoxPopup;
+        Button(rate.gameObject, "Rate", rate.onRate);
+        Button(rate.gameObject, "Later", rate.onLater);
+        Button(rate.gameObject, "Never", rate.onNever);
+        OnClick(sceneController.EnergyScreen.QuickChargeButton.GetComponent<Button>(), sceneController.EnergyScreen.OnClickCharge);
+        Button(sceneController.EnergyScreen.gameObject, "Close", sceneController.EnergyScreen.OnClose);
+        Button(sceneController.shop.gameObject, "Close", sceneController.shop.OnClose);
+        // The mission popup's close button (shown for the daily and egg quests).
+        OnClick(sceneController.missionPopup.closeButton.GetComponent<Button>(), sceneController.missionPopup.onClose);
+        // The level start screen's back button hides it; its play bar shows its three stars, lit or unlit.
+        var startScreen = sceneController.levelStartScreen.AddComponent<LevelStartScreen>();
+        OnClick(startScreen.backButton, startScreen.GetComponent<PopupEffect>().disable);
+        var startBar = startScreen.ProgressBarController;
         startBar.Stars = Enumerable.Range(0, 3).Select(i => Child<RectTransform>(startBar.Bar.gameObject, "Star" + i)).ToArray();
         startBar.TextureStarOn = new Texture2D(64, 64) { name = "star_on" };
         startBar.TextureStarOff = new Texture2D(64, 64) { name = "star_off" };
@@ -171,24 +204,36 @@ public static class GameStart
         sceneController.fionaPopup.popupEffect = OwnEffect(sceneController.fionaPopup.popupEffect);
         // The arrows to the next land light up only when its requirements are met.
         map.Arrows.SetActive(false);
+        // A tap on Fiona asks her for a hint.
+        map.Fiona.gameObject.AddComponent<BoxCollider>().size = new Vector3(1.5f, 2f, 1f);
         // The daily reward closes when its reward is collected.
         OnClick(sceneController.DailyReward.CollectButton, sceneController.DailyReward.gameObject.AddComponent<PopupEffect>().disable);
         // The daily reward's row of days, which scrolls to the current day, starts with the first day's tile.
         sceneController.DailyReward.DayPrefab.transform.SetParent(sceneController.DailyReward.Content.transform, false);
         // The map's end titles hold the download button (kept while the player has no updates).
         map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject.AddComponent<DownloadLevelsButton>();
-        // The tester menu (opened by the secret tap code) holds the reset button.
+        // The tester menu (opened by the secret tap code): a button for each of its handlers, named after it,
+        // Apply in the code input screen, the all-cards toggle, and the reset button.
         UnityEngine.Object.Destroy(map.developerPrefab);
         map.developerPrefab = Host.BuildPrefab(() =>
         {
             var menu = new GameObject("DeveloperMenu");
-            menu.AddComponent<DeveloperConsole>();
-            Child<ResetButton>(menu, "ResetButton");
+            var console = menu.AddComponent<DeveloperConsole>();
+            foreach (var call in new UnityAction[] { console.onClearProgress, console.onUnlockAllPortals, console.onUnlockAllLands, console.onRemoveAds,
+                console.onSkipHO, console.onQuestTestMode, console.onDiggerTestMode, console.ShowAdjoeOfferWall, console.onPlayThisLand,
+                console.onDownloadBeta, console.OnCodeInput, console.onClose })
+                Button(menu, call.Method.Name, call);
+            Button(console.CodeInputScreen, nameof(console.OnApply), console.OnApply);
+            Host.AddSceneCall(console.CardsComplete.onValueChanged, (UnityAction<Toggle>)console.onCardsComplete, console.CardsComplete);
+            var reset = Child<ResetButton>(menu, "ResetButton");
+            OnClick(reset.GetComponent<Button>(), reset.onClick);
             return menu;
         });
         // The settings and mute buttons.
-        Root<SettingsButton>("SettingsButton");
+        var settings = Root<SettingsButton>("SettingsButton");
+        OnClick(settings.GetComponent<Button>(), settings.onClick);
         var mute = Root<MuteButton>("MuteButton");
+        OnClick(mute.GetComponent<Button>(), mute.onClick);
         mute.mute_none = Blank("mute_none");
         mute.mute_sfx = Blank("mute_sfx");
         mute.mute_all = Blank("mute_all");
@@ -323,6 +368,10 @@ public static class GameStart
         atlas.looseItems = new Sprite[0];
         atlas.miniItems = new Sprite[0];
         canvas.AddComponent<GlobalUICanvas>();
+        // The item detail hides on its close and on its find: scene calls, which its cleanup() of listeners leaves in place.
+        var detail = canvas.GetComponent<GlobalUICanvas>().ItemDetail;
+        OnClick(detail.close, detail.gameObject.AddComponent<PopupEffect>().disable);
+        OnClick(detail.find, detail.GetComponent<PopupEffect>().disable);
         // The popups wait hidden until shown, each popping in and out with a PopupEffect of its own.
         var tutorial = Child<TutorialPopup>(canvas, "TutorialPopup");
         tutorial.popupEffect = OwnEffect(tutorial.popupEffect);

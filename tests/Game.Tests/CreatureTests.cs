@@ -23,7 +23,7 @@ public class CreatureTests
         for (int i = 0; i < rewards.Length; i++)
         {
             Host.RunFrames(30);
-            screen.onClose();
+            Host.Tap(screen.CloseButton.gameObject);
         }
         Host.RunFrames(60);
     }
@@ -31,7 +31,7 @@ public class CreatureTests
     /// <summary>The creature button opens the cards scene; its first-visit tutorial is closed.</summary>
     static CardHatch[] OpenCards()
     {
-        CreatureButton.Inst.onClick();
+        Host.Tap(CreatureButton.Inst.gameObject);
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "cards" && CardScreen.Inst != null, 200));
         Host.RunFrames(10);
         if (TutorialPopup.Inst.isActiveAndEnabled) TutorialPopup.Inst.skip.onClick.Invoke();
@@ -211,7 +211,7 @@ public class CreatureTests
     {
         Isolated.BootToMap();
         // On the first land, before any egg, the creature button only tells that creatures come later.
-        CreatureButton.Inst.onClick();
+        Host.Tap(CreatureButton.Inst.gameObject);
         Host.RunFrames(30);
         Assert.Equal("map", Host.ActiveSceneName);
         Assert.Equal("Creatures come to you in the next land.", TutorialPopupSmall.Inst.text.text);

@@ -53,7 +53,7 @@ public class DiggingTests
         while (Host.RunUntil(() => screen.gameObject.activeSelf && screen.CloseButton.gameObject.activeSelf, 120))
         {
             shown++;
-            screen.onClose();
+            Host.Tap(screen.CloseButton.gameObject);
             Host.RunFrames(15);
         }
         return shown;

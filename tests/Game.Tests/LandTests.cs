@@ -31,7 +31,8 @@ public class LandTests
     /// <summary>Taps Fiona and gives her hint.</summary>
     static string AskFiona()
     {
-        Tap(MapController.Inst.Fiona.gameObject);
+        Host.TapScreen(Camera.main.WorldToScreenPoint(MapController.Inst.Fiona.transform.position));
+        Host.RunFrames(30);
         Assert.True(FionaPopup.Inst.gameObject.activeSelf);
         return FionaPopup.Inst.text.text;
     }
@@ -59,8 +60,7 @@ public class LandTests
         Assert.Equal("2/2", travel.text_stars.text);
         Assert.False(travel.CreaturesData.activeSelf);
         Assert.Equal("Travel", travel.ButtonCaption.text);
-        travel.OnClose();
-        Host.RunFrames(30);
+        Tap(travel.ButtonCaption.transform.parent.gameObject);
         Assert.Equal(1, Storage.UnlockedLands);
         Assert.Equal("The way to the next land is open. Off we go!", TutorialPopup.Inst.text.text);
         // Closing the message scrolls up to the new land, whose name offers to enter it.
@@ -91,8 +91,7 @@ public class LandTests
         Assert.Equal("<color=\"red\">0/1", travel.text_gems.text);
         Assert.Equal("<color=\"red\">0/2", travel.text_stars.text);
         Assert.Equal("Close", travel.ButtonCaption.text);
-        travel.OnClose();
-        Host.RunFrames(30);
+        Tap(travel.ButtonCaption.transform.parent.gameObject);
         Assert.Equal(0, Storage.UnlockedLands);
         Assert.False(TutorialPopup.Inst.gameObject.activeSelf);
 
@@ -109,7 +108,7 @@ public class LandTests
         Assert.Equal("5/5", travel.text_stars.text);
         Assert.Equal("<color=\"red\">0/2", travel.text_creatures.text);
         Assert.Equal("Close", travel.ButtonCaption.text);
-        travel.OnClose();
+        Tap(travel.ButtonCaption.transform.parent.gameObject);
         Storage.AddCard(0);
         Storage.AddCard(1);
         // Met on the map's start, the next-land arrows light up.
@@ -118,8 +117,7 @@ public class LandTests
         Assert.True(MapController.Inst.Arrows.activeSelf);
         Tap(LandGemController.Inst.gameObject);
         Assert.Equal("Travel", TravelRequirements.Inst.ButtonCaption.text);
-        TravelRequirements.Inst.OnClose();
-        Host.RunFrames(30);
+        Tap(TravelRequirements.Inst.ButtonCaption.transform.parent.gameObject);
         Assert.Equal("You reached the last land. Download updates to get more lands.", TutorialPopup.Inst.text.text);
         Assert.False(MapController.Inst.Arrows.activeSelf);
         NoExceptions();
@@ -164,8 +162,7 @@ public class LandTests
         FollowFiona();
         Assert.True(ShopController.Inst.gameObject.activeSelf);
         Assert.Equal("Coins", ShopController.Inst.Caption.text);
-        ShopController.Inst.OnClose();
-        Host.RunFrames(30);
+        Tap(ShopController.Inst.transform.Find("Close").gameObject);
         Storage.Coins = 150;
         Assert.Equal("Buy an energy flask to refill your energy.", AskFiona());
         Tap(FionaPopup.Inst.skip.gameObject);
@@ -187,8 +184,7 @@ public class LandTests
         FollowFiona();
         var screen = SceneController.Inst.rewardScreen.GetComponent<RewardScreen>();
         Assert.True(screen.gameObject.activeSelf);
-        screen.onClose();
-        Host.RunFrames(150);
+        Tap(screen.CloseButton.gameObject, 150);
         Assert.False(Storage.isSceneLocked(1));
         Assert.Equal("tutorial_first_portal_unlock".translate(), TutorialPopup.Inst.text.text);
         Tap(TutorialPopup.Inst.next.gameObject);

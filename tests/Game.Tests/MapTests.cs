@@ -56,7 +56,7 @@ public class MapTests
     {
         Host.TapScreen(new Vector2(500, 500));
         Host.RunFrames(45);
-        Rewards.onClose();
+        Host.Tap(Rewards.CloseButton.gameObject);
     }
 
     // Shows a reward on the reward screen and closes it.
@@ -65,7 +65,7 @@ public class MapTests
         SceneController.Inst.showRewardScreen(reward, RewardScreen.RewardSource.gift);
         Host.RunFrames(3);
         Assert.True(Rewards.CloseButton.gameObject.activeSelf);
-        Rewards.onClose();
+        Host.Tap(Rewards.CloseButton.gameObject);
         Host.RunFrames(10);
     }
 
@@ -108,7 +108,7 @@ public class MapTests
         Assert.True(SceneController.Inst.EnergyScreen.gameObject.activeSelf);
         Assert.False(StartScreen.gameObject.activeSelf);
         ReadTutorial();
-        SceneController.Inst.EnergyScreen.OnClose();
+        Host.Tap(SceneController.Inst.EnergyScreen.transform.Find("Close").gameObject);
         Host.RunFrames(30);
         Assert.False(SceneController.Inst.EnergyScreen.gameObject.activeSelf || StartScreen.gameObject.activeSelf);
         Storage.Energy = Storage.MaxEnergy;
@@ -168,7 +168,7 @@ public class MapTests
         Assert.True(screen.rewardController.label.gameObject.activeSelf);
         Assert.Equal(0, screen.rewardController.AnchoredPositionX);
         // Closing grants it: the rune stone leaves the portal and opens the next one.
-        screen.onClose();
+        Host.Tap(screen.CloseButton.gameObject);
         Host.RunFrames(10);
         Assert.False(Storage.isRewardInPortal(0, "item:rune_stone"));
         Host.RunSeconds(6);
@@ -225,7 +225,7 @@ public class MapTests
         Assert.Equal(-1, Storage.findRewardInPortals("item:acorn"));
         Host.RunSeconds(3.5f);
         Assert.Equal("500 Coins", Rewards.rewardController.label.text);
-        Rewards.onClose();
+        Host.Tap(Rewards.CloseButton.gameObject);
         Host.RunFrames(10);
         Assert.Equal(coins + 500, Storage.Coins);
         // After the first reward screen, the first portal's hint; only the first portal can be tapped then.
@@ -260,7 +260,7 @@ public class MapTests
     {
         ToMap();
         var top = SceneController.Inst.topBar;
-        top.UserToggle();
+        Host.Tap(top.collectionButton);
         Host.RunFrames(20);
         ReadTutorial();
         Assert.True(top.isPanelOpen);
@@ -293,12 +293,20 @@ public class MapTests
         SceneController.Inst.collectionScreen.UpdateState();
         Slot("mushroom").button.onClick.Invoke();
         Host.RunFrames(15);
-        detail.find.onClick.Invoke();
+        Host.Tap(detail.find.gameObject);
         Host.RunSeconds(2);
         Assert.False(top.isPanelOpen);
+        Assert.False(detail.gameObject.activeSelf);
         Assert.True(StartScreen.gameObject.activeSelf);
         Assert.Equal("Portal 2", StartScreen.header.text);
         Assert.Contains(StartScreen.panel.GetComponentsInChildren<RewardController>(), r => r.label.text == "Mushroom" && r.Highlight);
+        // Its back button closes it, and the map takes a portal tap again.
+        Host.Tap(StartScreen.backButton.gameObject);
+        Host.RunFrames(30);
+        Assert.False(StartScreen.gameObject.activeSelf);
+        Storage.addScenePlay(0);
+        TapPortal(0, 0);
+        Assert.True(StartScreen.gameObject.activeSelf);
     });
 
     [Fact]
@@ -307,7 +315,7 @@ public class MapTests
         ToMap();
         var top = SceneController.Inst.topBar;
         var detail = ItemDetail.Inst;
-        top.UserToggle();
+        Host.Tap(top.collectionButton);
         Host.RunFrames(20);
         ReadTutorial();
         // An item nobody can find yet shows a question mark and opens nothing.
@@ -315,7 +323,7 @@ public class MapTests
         Host.RunFrames(5);
         Assert.False(detail.gameObject.activeSelf);
         // An item bought from a portal's level start screen leaves the portal.
-        top.UserToggle();
+        Host.Tap(top.collectionButton);
         Host.RunFrames(20);
         Storage.addScenePlay(0);
         Storage.Coins = 1000;
@@ -333,13 +341,14 @@ public class MapTests
         Storage.SetMissionProgress(0, 3);
         Storage.unlockScene(3);
         SceneController.Inst.collectionScreen.UpdateState();
-        top.UserToggle();
+        Host.Tap(top.collectionButton);
         Host.RunFrames(20);
         Object.FindObjectsOfType<RewardController>().First(r => r.name == "item:card_egg").button.onClick.Invoke();
         Host.RunFrames(15);
         Assert.Equal("Creature Egg", detail.title.text);
-        detail.find.onClick.Invoke();
+        Host.Tap(detail.find.gameObject);
         Host.RunFrames(30);
+        Assert.False(detail.gameObject.activeSelf);
         Assert.True(MissionPopup.Inst.gameObject.activeSelf);
         Assert.Contains("Mission: The Secret Map(1/4)", Host.Logs);
     });
@@ -398,6 +407,20 @@ public class MapTests
         Assert.True(slot.IsActive);
         Assert.Equal("potion_luck", slot.Potion.id);
         Assert.StartsWith("00:29:5", slot.Time.text);
+        // The shelf's handle toggles it (the tutorial hid it, the shelf still counts it shown): down, then up.
+        foreach (var y in new[] { -300f, 0f })
+        {
+            Host.Tap(PotionsController.Inst.transform.Find("Handle").gameObject);
+            Host.RunFrames(20);
+            Assert.Equal(y, PotionsController.Inst.GetComponent<RectTransform>().anchoredPosition.y);
+        }
+        // A tap on the slot shows the potion, whose close hides it again.
+        Host.Tap(slot.gameObject);
+        Host.RunFrames(10);
+        Assert.Equal("Luck Potion", ItemDetail.Inst.title.text);
+        Host.Tap(ItemDetail.Inst.close.gameObject);
+        Host.RunFrames(10);
+        Assert.False(ItemDetail.Inst.gameObject.activeSelf);
         slot.Potion.expirationDate = DateTime.Now.AddSeconds(-1);
         Host.RunSeconds(1.5f);
         Assert.False(slot.IsActive);
@@ -454,19 +477,19 @@ public class MapTests
     {
         ToMap();
         var button = CoinGlobeButton.Inst;
-        button.openCoinGlobeWindow();
+        Host.Tap(button.gameObject);
         Host.RunFrames(10);
         Assert.Equal(T("coin_globe_locked"), Hint);
         Assert.False(button.CoinGlobe.activeSelf);
         Storage.unlockScene(9);
         Rewind("_CoinGlobeStartTime", 30.5);
-        button.openCoinGlobeWindow();
+        Host.Tap(button.gameObject);
         Host.RunFrames(10);
         var globe = button.CoinGlobe.GetComponentInChildren<CoinGlobe>();
         Assert.Equal("30 / 100", globe.CoinCounter.text);
         Assert.True(globe.CollectButton.gameObject.activeSelf);
         int coins = Storage.Coins;
-        globe.OnCollect();
+        Host.Tap(globe.CollectButton.gameObject);
         Host.RunSeconds(1.5f);
         Assert.Equal(coins + 30, Storage.Coins);
         Assert.Equal(0, Storage.CoinsInGlobe);
@@ -481,7 +504,7 @@ public class MapTests
         Assert.Equal(0, button.Desaturation1._Saturation);
         Assert.False(button.CoinAlert.activeSelf);
         Storage.unlockScene(9);
-        button.openCoinGlobeWindow();
+        Host.Tap(button.gameObject);
         Host.RunFrames(10);
         var globe = button.CoinGlobe.GetComponentInChildren<CoinGlobe>();
         Assert.Equal("0 / 100", globe.CoinCounter.text);

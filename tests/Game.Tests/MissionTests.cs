@@ -20,7 +20,7 @@ public class MissionTests
     static void SkipRounds()
     {
         MapController.Inst.onSecretMenuShow();
-        Object.FindObjectOfType<DeveloperConsole>().onSkipHO();
+        Launches.Press(Object.FindObjectOfType<DeveloperConsole>(), nameof(DeveloperConsole.onSkipHO));
     }
 
     /// <summary>Plays a quest round (skipped) from the popup's Play button and comes back to the map's next quest step.</summary>
@@ -38,8 +38,7 @@ public class MissionTests
         var screen = SceneController.Inst.rewardScreen.GetComponent<RewardScreen>();
         for (int i = 0; i < 5 && screen.gameObject.activeSelf; i++)
         {
-            screen.onClose();
-            Host.RunFrames(60);
+            Tap(screen.CloseButton.gameObject);
         }
         Assert.False(screen.gameObject.activeSelf);
     }
@@ -73,9 +72,8 @@ public class MissionTests
         Tap(popup.details.gameObject);
         Assert.False(popup.gameObject.activeSelf);
         Assert.True(ItemDetail.Inst.gameObject.activeSelf);
-        Tap(ItemDetail.Inst.close.gameObject, 2);
-        ItemDetail.Inst.GetComponent<PopupEffect>().disable();
-        Host.RunFrames(60);
+        Tap(ItemDetail.Inst.close.gameObject);
+        Assert.False(ItemDetail.Inst.gameObject.activeSelf);
 
         // With the lantern found, the popup takes it.
         Storage.AddItem(ItemsAndCollections.getItem("lantern"));
@@ -112,6 +110,10 @@ public class MissionTests
         Tap(daily.gameObject);
         Assert.Equal("Treasure Goblin", MissionPopup.Inst.characterName.text);
         Assert.Equal("Play", MissionPopup.Inst.nextButtonText.text);
+        // Its close button closes the popup; the queue opens it again.
+        Tap(MissionPopup.Inst.closeButton);
+        Assert.False(MissionPopup.Inst.gameObject.activeSelf);
+        Tap(daily.gameObject);
         for (int round = 1; round <= 3; round++)
         {
             PlayQuestRound();
@@ -120,9 +122,12 @@ public class MissionTests
         Assert.Equal("You made it! The treasure chest is yours.", MissionPopup.Inst.text_textReveal.text);
         int coins = Storage.Coins;
         Tap(MissionPopup.Inst.next.gameObject, 10);
-        // The chest shakes, opens and hands out its rewards one screen after another.
-        Assert.True(SceneController.Inst.TreasureChestPopup.activeSelf);
-        Host.RunFrames(90);
+        // The chest shakes until a tap opens it, and hands out its rewards one screen after another.
+        var chest = SceneController.Inst.TreasureChestPopup;
+        Assert.True(chest.activeSelf);
+        Tap(chest.GetComponent<TreasureChestReward>().Chest, 10);
+        Assert.False(chest.activeSelf);
+        Host.RunFrames(80);
         Assert.Equal("Treasure Chest", SceneController.Inst.rewardScreen.GetComponent<RewardScreen>().caption.text);
         CloseRewardScreens();
         Assert.Equal(coins + 100, Storage.Coins);

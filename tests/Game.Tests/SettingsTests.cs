@@ -14,7 +14,8 @@ public class SettingsTests
     {
         Launches.Boot();
         Launches.CloseDailyReward();
-        UnityEngine.Object.FindObjectOfType<SettingsButton>().onClick();
+        Host.Tap(UnityEngine.Object.FindObjectOfType<SettingsButton>().gameObject);
+        Host.RunFrames(2);
         var settings = SettingsScreen.Inst;
         Assert.True(settings.gameObject.activeSelf);
         Assert.Equal(1f, settings.Music.value);
@@ -32,7 +33,7 @@ public class SettingsTests
         Assert.Equal(0.5f, SoundController.GetGroupVolume("sfx"));
         Assert.Equal(0.25f, Music.volume, 3);
         Launches.CloseDailyReward();
-        UnityEngine.Object.FindObjectOfType<SettingsButton>().onClick();
+        Host.Tap(UnityEngine.Object.FindObjectOfType<SettingsButton>().gameObject);
         Host.RunFrames(10);
         Assert.Equal(0.25f, SettingsScreen.Inst.Music.value);
         Assert.Equal(0.5f, SettingsScreen.Inst.Sfx.value);
@@ -53,7 +54,7 @@ public class SettingsTests
         var steps = new[] { ("mute_sfx", "Music off", true, false), ("mute_all", "All sound off", false, true), ("mute_none", "Sound on", false, false), ("mute_sfx", "Music off", true, false) };
         foreach (var (sprite, hint, music, all) in steps)
         {
-            mute.onClick();
+            Host.Tap(mute.gameObject);
             Host.RunFrames(10);
             Assert.Equal(sprite, mute.target.sprite.name);
             Assert.Equal(hint, TutorialPopupSmall.Inst.text.text);
@@ -84,7 +85,7 @@ public class SettingsTests
         SceneController.ProcessReward(new GameObject("mushroom"), "item:mushroom");
         Host.RunFrames(10);
         Assert.True(rate.gameObject.activeSelf);
-        rate.onLater();
+        Host.Tap(rate.transform.Find("Later").gameObject);
         Host.RunFrames(20);
         Assert.False(rate.gameObject.activeSelf);
         Assert.False(GlobalUICanvas.Inst.IsPanelOpen("ratebox"));
@@ -99,7 +100,8 @@ public class SettingsTests
         var rate = SceneController.Inst.rateBoxPopup;
         rate.Show();
         Assert.True(rate.gameObject.activeSelf);
-        rate.onRate();
+        Host.Tap(rate.transform.Find("Rate").gameObject);
+        Host.RunFrames(2);
         Assert.Equal("market://details?id=" + GameStart.Identifier, Application.OpenedUrls.Single());
         Host.RunFrames(20);
         rate.Show();
@@ -110,7 +112,7 @@ public class SettingsTests
         Launches.CloseDailyReward();
         Storage.unlockScene(10);
         SceneController.Inst.rateBoxPopup.Show();
-        SceneController.Inst.rateBoxPopup.onNever();
+        Host.Tap(SceneController.Inst.rateBoxPopup.transform.Find("Never").gameObject);
         Host.RunFrames(20);
     }, () =>
     {
@@ -126,7 +128,7 @@ public class SettingsTests
         Launches.Boot();
         Launches.CloseDailyReward();
         var tutorial = TutorialPopup.Inst;
-        TopBar.Inst.UserToggle();
+        Host.Tap(TopBar.Inst.collectionButton);
         Host.RunFrames(20);
         Assert.True(tutorial.gameObject.activeSelf);
         Assert.Equal(Translations.translate("tutorial_first_collection_open"), tutorial.text.text);
@@ -140,7 +142,7 @@ public class SettingsTests
         Host.RunFrames(30);
         Assert.False(TopBar.Inst.isPanelOpen);
         Assert.Empty(AndroidJavaObject.Calls);
-        TopBar.Inst.UserToggle();
+        Host.Tap(TopBar.Inst.collectionButton);
         Host.RunFrames(20);
         Assert.False(tutorial.gameObject.activeSelf);
         Host.PressKey(KeyCode.Escape);

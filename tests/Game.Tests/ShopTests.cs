@@ -27,7 +27,8 @@ public class ShopTests
     /// <summary>Portal 0 from the map, through a round the tester menu skips, to the level-end screen's Next and back to the map.</summary>
     static void PlayRound()
     {
-        new GameObject("TesterMenu").AddComponent<DeveloperConsole>().onSkipHO();
+        MapController.Inst.onSecretMenuShow();
+        Launches.Press(Object.FindObjectOfType<DeveloperConsole>(), nameof(DeveloperConsole.onSkipHO));
         SceneController.Inst.onLevelStart(0);
         Host.RunFrames(2);
         StartScreen.startButton.onClick.Invoke();
@@ -109,12 +110,12 @@ public class ShopTests
         Assert.False(screen.gameObject.activeSelf);
         Assert.True(SceneController.Inst.levelStartScreen.activeSelf);
 
-        SceneController.Inst.levelStartScreen.GetComponent<PopupEffect>().disable();
+        Host.Tap(StartScreen.backButton.gameObject);
         Host.RunFrames(30);
         Storage.Energy = 0;
         SceneController.Inst.onLevelStart(0);
         Host.RunFrames(5);
-        screen.OnClickCharge();
+        Host.Tap(screen.QuickChargeButton);
         Host.RunFrames(45);
         // The quick charge gives half of the maximum energy.
         Assert.Equal(50, Storage.Energy);
@@ -148,16 +149,16 @@ public class ShopTests
         Host.RunFrames(5);
         var screen = SceneController.Inst.EnergyScreen;
         FGLEnhance.RewardedAdWatchedToEnd = false;
-        screen.OnClickCharge();
+        Host.Tap(screen.QuickChargeButton);
         Host.RunFrames(5);
         FGLEnhance.RewardedAdAvailable = false;
-        screen.OnClickCharge();
+        Host.Tap(screen.QuickChargeButton);
         Host.RunFrames(5);
         Assert.Equal(0, Storage.Energy);
         Assert.True(screen.gameObject.activeSelf);
         Assert.Equal(1, FGLEnhance.ShownAds.Count(a => a.StartsWith("rewarded")));
         FGLEnhance.RewardedAdAvailable = FGLEnhance.RewardedAdWatchedToEnd = true;
-        screen.OnClickCharge();
+        Host.Tap(screen.QuickChargeButton);
         Host.RunFrames(30);
         Assert.Equal(50, Storage.Energy);
         Assert.False(screen.gameObject.activeSelf);
@@ -222,14 +223,15 @@ public class ShopTests
         PlayRound();
         var panel = RewardScreenPanel();
         // Unpaid, the no-ads offer grants nothing; the adjoe button opens the offer wall.
-        panel.onBuyClick();
+        Host.Tap(panel.Buy);
         Host.RunFrames(5);
         Assert.False(Storage.HasNoAds);
-        panel.onAdJoeClick();
+        Host.Tap(panel.AdJoe);
+        Host.RunFrames(2);
         Assert.Equal(1, Adjoe.OfferwallShownCount);
 
         UnityPurchasing.TestPaysPurchases = true;
-        panel.onBuyClick();
+        Host.Tap(panel.Buy);
         Host.RunFrames(5);
         Assert.True(Storage.HasNoAds);
         Assert.Equal(199, Storage.MoneySpent);
@@ -241,7 +243,7 @@ public class ShopTests
         Host.RunFrames(5);
         Assert.Equal((coins + 1000, 199 + 99), (Storage.Coins, Storage.MoneySpent));
 
-        SceneController.Inst.shop.OnClose();
+        Host.Tap(SceneController.Inst.shop.transform.Find("Close").gameObject);
         Host.RunFrames(30);
         PlayRound();
         Assert.Equal(1, Interstitials);

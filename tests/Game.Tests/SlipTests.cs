@@ -55,7 +55,8 @@ public class SlipTests
         Storage.addActivePotion(new Potion("potion_luck", TimeSpan.FromMinutes(30)));
         Storage.ClearAll(SerializePlayerPrefs.PlayerPrefsString);
         Assert.Single(Storage.ActivePotions);
-        new GameObject("reset").AddComponent<ResetButton>().onClick();
+        Host.Tap(Launches.OpenTesterMenu().GetComponentInChildren<ResetButton>().gameObject);
+        Host.RunFrames(2);
         Assert.Empty(Storage.ActivePotions);
     });
 
@@ -73,9 +74,7 @@ public class SlipTests
     public void Tester_menu_remove_ads_removes_ads() => Isolated.Run(() =>
     {
         Isolated.BootToMap();
-        var console = new GameObject("DeveloperConsole").AddComponent<DeveloperConsole>();
-        Host.RunFrame();
-        console.onRemoveAds();
+        Launches.Press(Launches.OpenTesterMenu(), nameof(DeveloperConsole.onRemoveAds));
         Assert.True(Storage.HasNoAds);
     });
 
@@ -108,7 +107,7 @@ public class SlipTests
         CoreGameData.CurrentScene = 0;
         SceneController.Inst.showRewardScreen("item:acorn", RewardScreen.RewardSource.game);
         Host.RunSeconds(3);
-        SceneController.Inst.rewardScreen.GetComponent<RewardScreen>().onClose();
+        Host.Tap(SceneController.Inst.rewardScreen.GetComponent<RewardScreen>().CloseButton.gameObject);
         Host.RunSeconds(3);
         CollectionScreen.Inst.scrollRect.verticalNormalizedPosition = 0.5f;
         CollectionScreen.Inst.locateItem("acorn");
@@ -134,7 +133,7 @@ public class SlipTests
         foreach (var mission in Missions.getLandMissions(1)) mission.CurrentStep = mission.MissionSteps.Count;
         Assert.True(Storage.isSceneLocked(1, 0));
         Launches.CloseDailyReward();
-        Host.Tap(SceneController.Inst.mapController.Fiona.gameObject);
+        Host.TapScreen(Camera.main.WorldToScreenPoint(SceneController.Inst.mapController.Fiona.transform.position));
         Host.RunFrames(3);
         Assert.Equal(Translations.translate("fiona_play_other_land"), FionaPopup.Inst.text.text);
     });

@@ -31,6 +31,7 @@ public class StartTests
             Isolated.BootToMap();
             Assert.Contains("StarterPack: already in place", Host.Logs);
             Assert.Equal(1234, Storage.Coins);
+            Assert.Equal("1234", Object.FindObjectOfType<CoinLabel>().coin_value.text);
         });
     });
 }

@@ -48,10 +48,17 @@ static class Launches
         return menu;
     }
 
+    /// <summary>Taps the button of that name (a tester menu button is named after its handler).</summary>
+    public static void Press(Component parent, string button)
+    {
+        Host.Tap(parent.transform.Find(button).gameObject);
+        Host.RunFrames(2);
+    }
+
     /// <summary>The tester menu's close: back to a newly loaded map.</summary>
     public static void CloseTesterMenu(DeveloperConsole menu)
     {
-        menu.onClose();
+        Press(menu, nameof(menu.onClose));
         Host.RunFrames(90);
         Assert.Equal("map", Host.ActiveSceneName);
     }
@@ -73,10 +80,12 @@ public class TesterMenuTests
         var menu = Launches.OpenTesterMenu();
         Assert.False(menu.Notification.activeSelf);
         Assert.Equal("Missing Data Files: 0", menu.MissingFiles.text);
-        menu.onUnlockAllPortals();
-        menu.onUnlockAllLands();
+        Launches.Press(menu, nameof(menu.onUnlockAllPortals));
+        Launches.Press(menu, nameof(menu.onUnlockAllLands));
         Assert.True(menu.Notification.activeSelf);
         Assert.True(Storage.IsCheat);
+        Launches.Press(menu, nameof(menu.ShowAdjoeOfferWall));
+        Assert.Equal(1, io.adjoe.sdk.Adjoe.OfferwallShownCount);
         Launches.CloseTesterMenu(menu);
         Assert.False(Storage.isSceneLocked(19));
         Assert.Equal(Storage.setCount - 1, Storage.UnlockedLands);
@@ -84,7 +93,7 @@ public class TesterMenuTests
 
         // The reset button clears all progress and reloads the map.
         menu = Launches.OpenTesterMenu();
-        menu.GetComponentInChildren<ResetButton>().onClick();
+        Host.Tap(menu.GetComponentInChildren<ResetButton>().gameObject);
         Host.RunFrames(90);
         Assert.Equal("map", Host.ActiveSceneName);
         Assert.True(Storage.isSceneLocked(1));
@@ -99,7 +108,7 @@ public class TesterMenuTests
     {
         Launches.Boot();
         var menu = Launches.OpenTesterMenu();
-        menu.onPlayThisLand();
+        Launches.Press(menu, nameof(menu.onPlayThisLand));
         Launches.CloseTesterMenu(menu);
         Assert.True(Host.RunUntil(() => !SceneController.isTestRun, 1500), "the test run did not end");
         Host.RunFrames(60);
@@ -116,8 +125,8 @@ public class TesterMenuTests
     {
         Launches.Boot();
         var menu = Launches.OpenTesterMenu();
-        menu.onQuestTestMode();
-        menu.onDiggerTestMode();
+        Launches.Press(menu, nameof(menu.onQuestTestMode));
+        Launches.Press(menu, nameof(menu.onDiggerTestMode));
         Launches.CloseTesterMenu(menu);
         var queued = UnityEngine.Object.FindObjectsOfType<MissionQueueItem>().Select(q => q.Mission.id).ToList();
         Assert.Contains(Mission.DIG_GAME_MISSION_ID, queued);
@@ -125,7 +134,7 @@ public class TesterMenuTests
 
         // Skip rounds: the round is won as it opens.
         menu = Launches.OpenTesterMenu();
-        menu.onSkipHO();
+        Launches.Press(menu, nameof(menu.onSkipHO));
         Launches.CloseTesterMenu(menu);
         Launches.CloseDailyReward();
         Host.Tap(MapController.Inst.GetPortal(0));
@@ -143,10 +152,10 @@ public class TesterMenuTests
         var menu = Launches.OpenTesterMenu();
         Storage.Coins = 500;
         Storage.unlockScene(3);
-        menu.CardsComplete.isOn = true;
-        menu.onCardsComplete(menu.CardsComplete);
+        Host.Tap(menu.CardsComplete.gameObject);
+        Host.RunFrames(2);
         Assert.Equal(CardsInfo.TotalCards, CardsInfo.CardsCollected);
-        menu.onClearProgress();
+        Launches.Press(menu, nameof(menu.onClearProgress));
         Assert.True(Host.QuitCalled);
     }, () =>
     {
@@ -155,7 +164,7 @@ public class TesterMenuTests
         Assert.Equal(0, Storage.getHighestUnlockedScene());
         Assert.False(Storage.IsCheat);
         var menu = Launches.OpenTesterMenu();
-        menu.onDownloadBeta();
+        Launches.Press(menu, nameof(menu.onDownloadBeta));
         Assert.True(PlayerPrefsX.GetBool("downloadBeta"));
         Assert.True(Host.QuitCalled);
     });
@@ -179,10 +188,10 @@ public class TesterMenuTests
         Launches.Boot(newFolder: true);
         var menu = Launches.OpenTesterMenu();
         Assert.False(menu.CodeInputScreen.activeSelf);
-        menu.OnCodeInput();
+        Launches.Press(menu, nameof(menu.OnCodeInput));
         Assert.True(menu.CodeInputScreen.activeSelf);
         menu.CodeText.text = (string)AppContext.GetData("map2b.code");
-        menu.OnApply();
+        Launches.Press(menu.CodeInputScreen.transform, nameof(menu.OnApply));
         Assert.True(Host.QuitCalled);
     }, () =>
     {
@@ -203,9 +212,10 @@ public class TesterMenuTests
         Launches.Boot();
         var menu = Launches.OpenTesterMenu();
         Storage.Coins = 70;
-        menu.OnCodeInput();
+        Launches.Press(menu, nameof(menu.OnCodeInput));
         menu.CodeText.text = "#not a save code#";
-        Assert.Throws<FormatException>(() => menu.OnApply());
+        Launches.Press(menu.CodeInputScreen.transform, nameof(menu.OnApply));
+        Assert.Contains(Host.Logs, l => l.StartsWith("Exception: FormatException"));
         Assert.False(Host.QuitCalled);
         Assert.Equal(70, PlayerPrefs.GetInt("coins"));
     });
