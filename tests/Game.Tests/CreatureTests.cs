@@ -33,8 +33,7 @@ public class CreatureTests
         Host.Tap(CreatureButton.Inst.gameObject);
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "cards" && CardScreen.Inst != null, 200));
         Host.RunFrames(10);
-        if (TutorialPopup.Inst.isActiveAndEnabled) TutorialPopup.Inst.skip.onClick.Invoke();
-        Host.RunFrames(20);
+        MapTests.ReadTutorial();
         return CardScreen.Inst.Content2.GetComponentsInChildren<CardHatch>(true);
     }
 

@@ -33,10 +33,13 @@ public class MapTests
     static CollectionItemController Slot(string id) => Object.FindObjectsOfType<CollectionItemController>().First(c => c.id == id);
 
     // Reads a tutorial popup to its end, as the player taps Next.
-    static void ReadTutorial()
+    internal static void ReadTutorial()
     {
         while (TutorialPopup.Inst.gameObject.activeSelf && GlobalUICanvas.Inst.IsPanelOpen("tutorialpopup"))
-            TutorialPopup.Inst.next.onClick.Invoke();
+        {
+            Host.Tap(TutorialPopup.Inst.next.gameObject);
+            Host.RunFrames(2);
+        }
         Host.RunFrames(15);
     }
 
@@ -91,7 +94,7 @@ public class MapTests
         var bar = screen.ProgressBarController;
         Assert.Equal(new[] { bar.TextureStarOn, bar.TextureStarOff, bar.TextureStarOff }, bar.Stars.Select(s => s.GetComponent<RawImage>().texture));
         Assert.Equal("10", screen.energy.text);
-        screen.startButton.onClick.Invoke();
+        Host.Tap(screen.startButton.gameObject);
         Host.RunFrames(5);
         Assert.Equal(90, Storage.Energy);
         Assert.Equal(ReleaseConfig.CoreGameFolder, Host.ActiveSceneName);
@@ -140,7 +143,7 @@ public class MapTests
         Storage.unlockScene(1);
         TapPortal(0, 0);
         Assert.Equal(T("level_start_empty_can_play"), screen.portal_is_empty.text);
-        screen.playAnywayButton.onClick.Invoke();
+        Host.Tap(screen.playAnywayButton.gameObject);
         Host.RunFrames(5);
         Assert.Equal(Storage.MaxEnergy - Storage.EnergyPerPlay, Storage.Energy);
         Assert.Equal(ReleaseConfig.CoreGameFolder, Host.ActiveSceneName);
@@ -270,19 +273,19 @@ public class MapTests
         Assert.False(Slot("mushroom").label.gameObject.activeSelf);
         var detail = ItemDetail.Inst;
         Storage.Coins = 50;
-        Slot("acorn").button.onClick.Invoke();
+        Host.Tap(Slot("acorn").button.gameObject);
         Host.RunFrames(15);
         Assert.True(detail.gameObject.activeSelf);
         Assert.Equal("Acorn", detail.title.text);
         Assert.Equal("100", detail.coins.text);
         // Too few coins: the coin shop opens; with enough, the item is bought and shown in colour.
-        detail.buy.onClick.Invoke();
+        Host.Tap(detail.buy.gameObject);
         Host.RunFrames(15);
         Assert.True(GlobalUICanvas.Inst.IsPanelOpen("minicoinshop"));
         Assert.False(Storage.HasInventoryItem("acorn"));
         MissionTests.Tap(MiniCoinShop.Inst.transform.Find("Close").gameObject, 2);
         Storage.Coins = 1000;
-        detail.buy.onClick.Invoke();
+        Host.Tap(detail.buy.gameObject);
         Host.RunSeconds(3);
         Assert.True(Storage.HasInventoryItem("acorn"));
         Assert.Equal(900, Storage.Coins);
@@ -291,7 +294,7 @@ public class MapTests
         // Find: the panel closes and the item's portal opens its level start screen with the item highlighted.
         Storage.unlockScene(1);
         SceneController.Inst.collectionScreen.UpdateState();
-        Slot("mushroom").button.onClick.Invoke();
+        Host.Tap(Slot("mushroom").button.gameObject);
         Host.RunFrames(15);
         Host.Tap(detail.find.gameObject);
         Host.RunSeconds(2);
@@ -319,7 +322,7 @@ public class MapTests
         Host.RunFrames(20);
         ReadTutorial();
         // An item nobody can find yet shows a question mark and opens nothing.
-        Slot("mushroom").button.onClick.Invoke();
+        Host.Tap(Slot("mushroom").button.gameObject);
         Host.RunFrames(5);
         Assert.False(detail.gameObject.activeSelf);
         // An item bought from a portal's level start screen leaves the portal.
@@ -328,11 +331,11 @@ public class MapTests
         Storage.addScenePlay(0);
         Storage.Coins = 1000;
         TapPortal(0, 0);
-        StartScreen.panel.GetComponentsInChildren<RewardController>().First(r => r.label.text == "Acorn").button.onClick.Invoke();
+        Host.Tap(StartScreen.panel.GetComponentsInChildren<RewardController>().First(r => r.label.text == "Acorn").button.gameObject);
         Host.RunFrames(15);
         Assert.False(StartScreen.gameObject.activeSelf);
         Assert.Equal("Acorn", detail.title.text);
-        detail.buy.onClick.Invoke();
+        Host.Tap(detail.buy.gameObject);
         Host.RunFrames(15);
         Assert.True(Storage.HasInventoryItem("acorn"));
         Assert.False(Storage.isRewardInPortal(0, "item:acorn"));
@@ -343,7 +346,7 @@ public class MapTests
         SceneController.Inst.collectionScreen.UpdateState();
         Host.Tap(top.collectionButton);
         Host.RunFrames(20);
-        Object.FindObjectsOfType<RewardController>().First(r => r.name == "item:card_egg").button.onClick.Invoke();
+        Host.Tap(Object.FindObjectsOfType<RewardController>().First(r => r.name == "item:card_egg").button.gameObject);
         Host.RunFrames(15);
         Assert.Equal("Creature Egg", detail.title.text);
         Host.Tap(detail.find.gameObject);

@@ -260,6 +260,8 @@ public class RoundTests
     {
         ToMap();
         Storage.tutorialShown(HiddenObjectGame.FIRE_RING_TUTORIAL);
+        // The round's items are drawn at random: one fixed draw, so that one of them lies in the zoomed view.
+        Random.InitState(1);
         Play(0);
         var scene = Scene.Inst.transform;
         float fitted = scene.localScale.x;

@@ -19,7 +19,7 @@ public class ShopTests
     static void Buy(ShopEntryController entry)
     {
         Assert.True(entry.BuyButton.gameObject.activeSelf);
-        entry.BuyButton.onClick.Invoke();
+        Host.Tap(entry.BuyButton.gameObject);
     }
 
     static LevelStartScreen StartScreen => SceneController.Inst.levelStartScreen.GetComponent<LevelStartScreen>();
@@ -31,9 +31,9 @@ public class ShopTests
         Launches.Press(Object.FindObjectOfType<DeveloperConsole>(), nameof(DeveloperConsole.onSkipHO));
         SceneController.Inst.onLevelStart(0);
         Host.RunFrames(2);
-        StartScreen.startButton.onClick.Invoke();
+        Host.Tap(StartScreen.startButton.gameObject);
         Assert.True(Host.RunUntil(() => LevelEndScreenController.Inst != null && LevelEndScreenController.Inst.gameObject.activeInHierarchy, 300));
-        LevelEndScreenController.Inst.next.onClick.Invoke();
+        Host.Tap(LevelEndScreenController.Inst.next.gameObject);
         Assert.True(Host.RunUntil(() => Host.ActiveSceneName == "map" && SceneController.Inst != null, 300));
     }
 
@@ -41,8 +41,7 @@ public class ShopTests
     static RewardScreenIAP RewardScreenPanel()
     {
         Host.RunFrames(30);
-        if (TutorialPopup.Inst.gameObject.activeInHierarchy)
-            TutorialPopup.Inst.skip.onClick.Invoke();
+        MapTests.ReadTutorial();
         Assert.True(Host.RunUntil(() => SceneController.Inst.rewardScreen.activeInHierarchy, 120));
         Host.RunFrames(60);
         return SceneController.Inst.rewardScreen.GetComponentInChildren<RewardScreenIAP>(true);
@@ -105,7 +104,7 @@ public class ShopTests
         Assert.Equal((850, 0), (Storage.Coins, Storage.Energy));
         Assert.Equal("Use", screen.Entry1.Price.text);
         Buy(screen.Entry1);
-        Host.RunFrames(30);
+        Host.RunFrames(45);
         Assert.Equal(50, Storage.Energy);
         Assert.False(screen.gameObject.activeSelf);
         Assert.True(SceneController.Inst.levelStartScreen.activeSelf);
@@ -172,11 +171,11 @@ public class ShopTests
         Storage.Coins = 10;
         SceneController.Inst.onLevelStart(0);
         Host.RunFrames(5);
-        StartScreen.GetComponentsInChildren<RewardController>(true).First(r => r.itemImage.sprite?.name == "acorn").button.onClick.Invoke();
+        Host.Tap(StartScreen.GetComponentsInChildren<RewardController>(true).First(r => r.itemImage.sprite?.name == "acorn").button.gameObject);
         Host.RunFrames(5);
         var detail = ItemDetail.Inst;
         Assert.Equal("Get Coins", detail.buy.GetComponentInChildren<TextMeshProUGUI>().text);
-        detail.buy.onClick.Invoke();
+        Host.Tap(detail.buy.gameObject);
         Host.RunFrames(5);
         var coinShop = MiniCoinShop.Inst;
         Assert.True(coinShop.gameObject.activeInHierarchy);
@@ -189,7 +188,7 @@ public class ShopTests
         Assert.False(coinShop.gameObject.activeInHierarchy);
         Assert.True(detail.gameObject.activeInHierarchy);
         Assert.Equal("Buy", detail.buy.GetComponentInChildren<TextMeshProUGUI>().text);
-        detail.buy.onClick.Invoke();
+        Host.Tap(detail.buy.gameObject);
         Host.RunFrames(30);
         Assert.Equal((10, 1), (Storage.Coins, ItemsAndCollections.getItem("acorn").InventoryCount));
         Assert.False(detail.gameObject.activeInHierarchy);
@@ -270,7 +269,8 @@ public class ShopTests
         Adjoe.DailyAdFreeRewardReached = true;
         SceneController.Inst.onLevelStart(0);
         Host.RunFrames(2);
-        StartScreen.startButton.onClick.Invoke();
+        Host.Tap(StartScreen.startButton.gameObject);
+        Host.RunFrames(2);
         Assert.False(Storage.canPlayInterstitial);
     });
 
