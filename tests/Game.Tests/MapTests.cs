@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 public class MapTests
 {
     // Boots to the map and collects the daily reward, as a player does on the first launch.
-    static void ToMap()
+    internal static void ToMap()
     {
         Isolated.BootToMap();
         Launches.CloseDailyReward();

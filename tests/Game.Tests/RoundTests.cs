@@ -10,12 +10,7 @@ public class RoundTests
     static ItemsPanelController Panel => HiddenObjectGame.Inst.itemsPanelController;
     static RingItemController Ring(string id) => Game.RingPanel.transform.Find(id).GetComponent<RingItemController>();
 
-    /// <summary>Boots to the map and collects the first day's reward, so the map takes taps.</summary>
-    static void ToMap()
-    {
-        Isolated.BootToMap();
-        Launches.CloseDailyReward();
-    }
+    static void ToMap() => MapTests.ToMap();
 
     /// <summary>Opens a portal's level start screen and taps Start, then waits for the round's items.</summary>
     static void Play(int portal)
