@@ -225,8 +225,10 @@ public static class GameStart
         OnClick(sceneController.DailyReward.CollectButton, sceneController.DailyReward.gameObject.AddComponent<PopupEffect>().disable);
         // The daily reward's row of days, which scrolls to the current day, starts with the first day's tile.
         sceneController.DailyReward.DayPrefab.transform.SetParent(sceneController.DailyReward.Content.transform, false);
-        // The map's end titles hold the download button (kept while the player has no updates).
-        map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject.AddComponent<DownloadLevelsButton>();
+        // The map's end titles hold the download button (kept while the player has no updates); a tap where it shows opens it.
+        var downloadButton = map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject;
+        downloadButton.AddComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
+        downloadButton.AddComponent<DownloadLevelsButton>();
         // The tester menu (opened by the secret tap code): a button for each of its handlers, named after it,
         // Apply in the code input screen, the all-cards toggle, and the reset button.
         UnityEngine.Object.Destroy(map.developerPrefab);

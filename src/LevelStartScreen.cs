@@ -145,9 +145,6 @@ public class LevelStartScreen : MonoBehaviour
 
         GlobalUICanvas.Inst.PanelIsOpen("levelStart");
 
-        // The previous back-button handler is restored in OnDisable.
-        SoftKeys.BackButtonCallback = new Action(() => { OnClose(); }); 
-
         if(a_portalID >= 3)
         {
             TutorialPopup.Inst.show("tutorial_level_start_item_buy");   
@@ -160,6 +157,8 @@ public class LevelStartScreen : MonoBehaviour
         }
         else
         {
+            // The previous back-button handler is restored in OnDisable.
+            SoftKeys.BackButtonCallback = new Action(() => { OnClose(); }); 
             DOVirtual.DelayedCall(a_delay, () =>
             {
                 gameObject.SetActive(true);

@@ -76,6 +76,10 @@ public class RoundTests
         // The first play of the first portal starts at once (first training).
         Host.Tap(MapController.Inst.GetPortal(0));
         WaitForRound();
+        // The level start screen was never shown, so the back key keeps the map's call: the app goes to the background.
+        Host.PressKey(KeyCode.Escape);
+        Host.RunFrames(2);
+        Assert.Contains("com.unity3d.player.UnityPlayer.currentActivity.moveTaskToBack", AndroidJavaObject.Calls);
 
         // The scene's items come from land0/0.xml and its atlas; the panel lists five of them as images.
         var sceneFile = System.IO.File.ReadAllText(System.IO.Path.Combine(Application.persistentDataPath, "land0", "0.xml"));

@@ -69,7 +69,10 @@ public class UpdateTests
 
     static UpdateHandler OpenUpdateFromMapButton()
     {
-        Host.Tap(UnityEngine.Object.FindObjectOfType<DownloadLevelsButton>().gameObject);
+        // The button lies above the last land: drags bring it on screen, and a tap where it shows opens it.
+        for (int i = 0; i < 3; i++) Host.Drag(new Vector2(540, 1700), new Vector2(540, 200), 10);
+        Host.RunFrames(100);
+        Host.TapScreen(Camera.main.WorldToScreenPoint(UnityEngine.Object.FindObjectOfType<DownloadLevelsButton>().transform.position));
         return UpdateScene();
     }
 
