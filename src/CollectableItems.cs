@@ -4,7 +4,7 @@ using UnityEngine;
 // these are the items that you pick up on the map
 public static class CollectableItems
 {
-	static Dictionary<string, CollectableItem> itemsDictionary;
+	static Dictionary<string, CollectableItem> itemsDictionary = new Dictionary<string, CollectableItem>();
 	
 	public static int ItemCount { get { return itemsDictionary.Count; } }
 	

@@ -204,7 +204,8 @@ public class Egg
         Storage.UseElement("element_fire", Element_fire_needed);
         Storage.UseElement("element_void", Element_void_needed);
         Storage.UseElement("element_water", Element_water_needed);
-        Storage.SetHatchStartTime(_index, DateTime.Now);
+        StartTime = DateTime.Now;
+        Storage.SetHatchStartTime(_index, StartTime);
         IsHatching = true;
     }
 

@@ -101,11 +101,15 @@ class GameIntegrity
             }
         
         // Walks backwards so removing entries does not shift indices that have not been visited
-        // yet.
+        // yet. Each owned copy accounts for one entry, so duplicates beyond it stay needed.
+        var owned = new Dictionary<string, int>();
         for (var count = _neededItems.Count - 1; count >= 0; count--)
         {
-            if (Storage.HasInventoryItem(_neededItems[count]))
-                _neededItems.Remove(_neededItems[count]);
+            var id = _neededItems[count];
+            if (!owned.ContainsKey(id))
+                owned[id] = Storage.CountInventoryItem(id);
+            if (owned[id]-- > 0)
+                _neededItems.RemoveAt(count);
         }
 
         

@@ -230,10 +230,10 @@ public class ItemDetail : MonoBehaviour
                 Storage.Coins -= _collectionItem.price;
             
             //fix bug where if you buy from hidden object that is launched from shop question you will not have coins away
-            if (_fromGameRingPanelController && !a_force_from_ad) 
+            else if (_fromGameRingPanelController && !a_force_from_ad) 
             {
-                // This second deduction runs whenever a purchase came from the game ring panel, in
-                // addition to the one above.
+                // Without a TopBar instance, a purchase from the game ring panel is charged here
+                // instead of above.
                 Storage.Coins -= _collectionItem.price;
             }
 

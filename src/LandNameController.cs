@@ -51,7 +51,7 @@ public class LandNameController : MonoBehaviour
         _caption = $"land_{a_index}".translate();
         _index = a_index;
 
-        bool show_button = _index != Storage.CurrentLand && _index <= Storage.UnlockedLands;
+        bool show_button = _index >= 0 && _index != Storage.CurrentLand && _index <= Storage.UnlockedLands;
         bool is_unlocking_land = a_index == Storage.CurrentLand;
 
         if (show_button)

@@ -41,6 +41,8 @@ public class MapGold : MonoBehaviour
         // Taps are ignored while the map is locked.
         if (!MapPanAndZoom.locked)
         {
+            // The coin takes one tap: its collider goes off while it flies away.
+            GetComponent<Collider>().enabled = false;
             // The coin flies up 10 units and the object is destroyed when the move completes. Both
             // value labels show the amount that was added.
             gold.transform.DOMoveY(transform.position.y + 10, 0.3f).SetEase(Ease.InCirc).OnComplete(() =>

@@ -128,11 +128,12 @@ public class MissionPopup : MonoBehaviour
         _background.transform.localScale = MapController.Inst.Path.transform.parent.localScale * 3;
         float pos = 2.3f;
         // A translation key per land can override the vertical offset; an empty result keeps the
-        // default 2.3. A non-empty value that is not a number makes float.Parse throw.
+        // default 2.3. The value is written with a decimal point; one that is not a number makes
+        // float.Parse throw.
         string temp =  Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos", null, true);
         if (temp != string.Empty)
         {
-            pos = float.Parse(temp);
+            pos = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
         }
         _background.transform.localPosition = new Vector3(0, pos, 0);
         _background.SetActive(true);

@@ -194,9 +194,10 @@ public class Portal : MonoBehaviour
 
         if (a_force || CoreGameData.LastGameWasWon)
         {
-            // Reseeds from the current millisecond (0 to 999). The chance is 25%, or certain while
-            // a coins potion is active.
-            Random.InitState(System.DateTime.Now.Millisecond);
+            // Reseeds from the current millisecond (0 to 999) plus the portal's number, so portals
+            // set up in the same millisecond draw apart. The chance is 25%, or certain while a
+            // coins potion is active.
+            Random.InitState(System.DateTime.Now.Millisecond + RealPortalNumber(_sceneIndex, _landIndex));
             float chance = 0.25f;
             if (Storage.hasPotionOfType(PotionType.coins))
             {

@@ -11,6 +11,15 @@ internal static class ProgressManager
 	public const string PLAYERPREFS_KEY = "json";
 	private static Dictionary<string, string> _data;
 	/// <summary>
+	/// JsonUtility writes no dictionary, so the pairs are saved as two lists.
+	/// </summary>
+	[Serializable]
+	private class Pairs
+	{
+		public List<string> keys = new List<string>();
+		public List<string> values = new List<string>();
+	}
+	/// <summary>
 	/// Must run before any getter or setter, which would otherwise fail on a null dictionary.
 	/// </summary>
 	public static void Init()
@@ -19,7 +28,10 @@ internal static class ProgressManager
 		if(PlayerPrefs.HasKey(PLAYERPREFS_KEY))
 		{
 			string a_JSON = PlayerPrefs.GetString(PLAYERPREFS_KEY);
-			_data = JsonUtility.FromJson<Dictionary<string, string>>(a_JSON);
+			Pairs pairs = JsonUtility.FromJson<Pairs>(a_JSON);
+			_data = new Dictionary<string, string>();
+			for (int i = 0; i < pairs.keys.Count; i++)
+				_data[pairs.keys[i]] = pairs.values[i];
 		}	
 		else
 		{
@@ -29,7 +41,7 @@ internal static class ProgressManager
 	}
 	public static void Save()
 	{
-		string a_data = JsonUtility.ToJson(_data);
+		string a_data = JsonUtility.ToJson(new Pairs { keys = new List<string>(_data.Keys), values = new List<string>(_data.Values) });
 		PlayerPrefs.SetString(PLAYERPREFS_KEY, a_data);
 		PlayerPrefs.Save();
 	}

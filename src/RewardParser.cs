@@ -273,8 +273,6 @@ public class RewardParser : MonoBehaviour
 		int result = 0;
 		if (Storage.CurrentLand != 0)
 			return result;
-		if (Storage.CurrentLand == 0 && a_id == 0)
-			return 1;
 		float rate1 = 3;
 		float rate2 = 1.2f;
 		int minimalCount = 4;

@@ -421,7 +421,7 @@ public class RewardScreen : MonoBehaviour
     void delayedRollAgain()
     {
         _reward = RewardParser.obtainPortalReward(CoreGameData.CurrentScene);
-        _remainingRewards = Storage.getPortalRewards(CoreGameData.CurrentScene);
+        _remainingRewards = Storage.getPortalRewards(CoreGameData.CurrentScene, -1, true);
 
 
         rewardController.Init(_reward);

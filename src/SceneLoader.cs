@@ -29,6 +29,7 @@ public class SceneLoader
         set {
 
             _scene = value;
+            items.Clear();
 
             if (itemsDictionary != null)
             {

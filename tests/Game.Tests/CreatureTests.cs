@@ -178,10 +178,12 @@ public class CreatureTests
         Storage.Coins = 150;
         Win("item:card_egg");
         var hatch = OpenCards()[0];
+        // The hour counts from the hatch, however long the screen was open before it.
+        System.Threading.Thread.Sleep(2000);
         TapOn(hatch.gameObject);
         Tap(hatch.Button);
         Host.RunSeconds(1.5f);
-        Assert.StartsWith("00:59:", hatch.Element_Time.text);
+        Assert.Equal("00:59:59", hatch.Element_Time.text);
         // Not ready yet: the action says so in a popup (called: its button is hidden while the egg hatches); zoomed in,
         // only the hatch-now controls show.
         hatch.onActionButton();

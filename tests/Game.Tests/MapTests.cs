@@ -167,6 +167,15 @@ public class MapTests
         Host.TapScreen(new Vector2(500, 500));
         Host.RunFrames(45);
         Assert.True(screen.CloseButton.gameObject.activeSelf);
+        // The first play of the first portal never gives its rune stone; the second always does.
+        Assert.NotEqual("Rune Stone", screen.rewardController.label.text);
+        Host.Tap(screen.CloseButton.gameObject);
+        Host.RunSeconds(6);
+        Assert.True(Storage.isSceneLocked(1));
+        WinRound(0);
+        screen = Rewards;
+        Host.TapScreen(new Vector2(500, 500));
+        Host.RunFrames(45);
         Assert.Equal("Rune Stone", screen.rewardController.label.text);
         Assert.True(screen.rewardController.label.gameObject.activeSelf);
         Assert.Equal(0, screen.rewardController.AnchoredPositionX);
@@ -528,6 +537,39 @@ public class MapTests
     });
 
     [Fact]
+    public void A_bonus_roll_after_a_rewarded_ad_spins_again_when_one_reward_is_left_in_the_portal() => Isolated.Run(() =>
+    {
+        ToMap();
+        // Portal 0 is down to one filler: its rune stone used (portal 1 open) and its acorn owned.
+        Storage.unlockScene(1);
+        Storage.AddInventoryItem("acorn");
+        var portals = PlayerPrefs.GetString("portalrewards0").Split(';');
+        portals[0] = "item:ring_water";
+        PlayerPrefs.SetString("portalrewards0", string.Join(";", portals));
+        Storage.ForceInit();
+        WinRound(0);
+        ReadTutorial();
+        Host.RunFrames(40);
+        Host.TapScreen(new Vector2(500, 500));
+        Host.RunFrames(45);
+        Assert.Equal("Water Ring", Rewards.rewardController.label.text);
+        // The ad is watched: the ring is granted, and the reel spins again for the filler that took its place.
+        Host.Tap(Rewards.BonusButton.gameObject);
+        Host.RunSeconds(3);
+        Assert.Equal(1, Storage.CountInventoryItem("ring_water"));
+        var second = ItemsAndCollections.getItem(RewardParser.getIdForReward(Storage.getPortalRewards(0).Single())).name;
+        Assert.False(Rewards.CloseButton.gameObject.activeSelf);
+        Host.TapScreen(new Vector2(500, 500));
+        Host.RunFrames(45);
+        Assert.Equal(second, Rewards.rewardController.label.text);
+        Assert.False(Rewards.BonusButton.gameObject.activeSelf);
+        Host.Tap(Rewards.CloseButton.gameObject);
+        Host.RunFrames(10);
+        Assert.False(Rewards.gameObject.activeSelf);
+        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
+    });
+
+    [Fact]
     public void Gold_by_a_portal_after_a_won_round_is_tapped_for_coins() => Isolated.Run(() =>
     {
         ToMap();
@@ -540,7 +582,10 @@ public class MapTests
         Host.RunSeconds(6);
         ReadTutorial();
         int coins = Storage.Coins;
-        Host.Tap(Object.FindObjectOfType<MapGold>().gameObject);
+        // A second tap while the coin flies away adds nothing.
+        var gold = (Vector2)Camera.main.WorldToScreenPoint(Object.FindObjectOfType<MapGold>().transform.position);
+        Host.TapScreen(gold);
+        Host.TapScreen(gold);
         Host.RunFrames(30);
         Assert.Equal(coins + 10, Storage.Coins);
         Assert.Null(Object.FindObjectOfType<MapGold>());

@@ -177,10 +177,14 @@ public class SettingsTests
         Storage.removeRewardFromAllPortals("item:acorn");
         Storage.removeRewardFromAllPortals("item:lantern");
         Assert.Equal(-1, Storage.findRewardInPortals("item:acorn"));
+        // All 19 rune stones are lost while the player holds one: that one stands for a single lost stone.
+        Storage.removeRewardFromAllPortals("item:rune_stone");
+        Storage.AddInventoryItem("rune_stone");
     }, () =>
     {
         Launches.Boot();
-        Assert.Contains(Host.Logs, l => l.Contains("Lost items: acorn lantern"));
+        Assert.Contains(Host.Logs, l => l.Contains("Lost items: acorn " + string.Concat(Enumerable.Repeat("rune_stone ", 18)) + "lantern"));
+        Assert.Equal(18, Storage.getPortalRewards(0).Count(r => r == "item:rune_stone"));
         // Only portal 0 is open, so that is where they go.
         Assert.Equal(0, Storage.findRewardInPortals("item:acorn"));
         Assert.Equal(0, Storage.findRewardInPortals("item:lantern"));
