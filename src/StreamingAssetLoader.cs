@@ -245,8 +245,9 @@ public class StreamingAssetLoader : MonoBehaviour
 		
 		if(string.IsNullOrEmpty(www.error))
 		{
-			// Loaded as a 2D, streamed MPEG clip, so the file must be an mp3.
-			returnValue = www.GetAudioClip(false, true, AudioType.MPEG);
+			// Loaded whole as a 2D MPEG clip, so the file must be an mp3; a streamed clip would stop
+			// when www is disposed below.
+			returnValue = www.GetAudioClip(false, false, AudioType.MPEG);
 		}else
 		{
 			if(!a_mightNotExist)

@@ -137,7 +137,15 @@ public class UpdateServer : MonoBehaviour
 
     private void OnWebRequestReady(IAsyncResult a_result)
     {
-        WebResponse response = webRequest.EndGetResponse(a_result);
+        WebResponse response = null;
+        try
+        {
+            response = webRequest.EndGetResponse(a_result);
+        }
+        catch (WebException)
+        {
+            // Not found or no connection: the check is answered with -1.
+        }
         long result = -1;
 
         if (response != null)
@@ -198,6 +206,8 @@ public class UpdateServer : MonoBehaviour
 
         if (PlayerPrefsX.GetBool("playerUsesUpdates", false))
         {
+            // Saved here on the main thread: the answer comes on a worker thread, where PlayerPrefs can't be used.
+            PlayerPrefsX.SetDate("lastUpdateCheck", DateTime.Now);
             string url = UrlForUpdate(UpdateHandler.currentVersion + 1);
             GetFileSize(url, OnGetFileSizeAsyncReady);
         }
@@ -206,7 +216,6 @@ public class UpdateServer : MonoBehaviour
     private static void OnGetFileSizeAsyncReady(long a_size)
     {
         IsUpdateAvailable = a_size > 0;
-        PlayerPrefsX.SetDate("lastUpdateCheck", DateTime.Now);
         Debug.Log("IsUpdateAvailable: " + IsUpdateAvailable);
     }
 }

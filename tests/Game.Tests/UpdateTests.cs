@@ -174,10 +174,14 @@ public class UpdateTests
         // The server now has a good zip: retry reads the list again, then the download applies it.
         File.WriteAllBytes(zip, Zip(("Translations.xml", System.Text.Encoding.UTF8.GetBytes("<data><t id=\"land_0\" text=\"Enchanted Woods\"/></data>"))));
         MissionTests.Tap(update.NextButtonGO, 2);
+        Assert.Equal(Translations.translate("update_button_update"), update.NextButton.text);
+        Assert.Equal(Translations.translate("update_next"), update.Text.text);
         Host.Tap(update.NextButtonGO);
         Assert.True(Wait(() => Host.ActiveSceneName == "map" && MapController.Inst != null));
         Assert.Equal(1, UpdateHandler.currentVersion);
         Assert.Equal("Enchanted Woods", Translations.translate("land_0"));
+        // The map asks for update 2, which the server does not have: the answer still comes.
+        Assert.True(Wait(() => Host.Logs.Contains("IsUpdateAvailable: False")));
     });
 
     [Fact]
