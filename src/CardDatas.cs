@@ -68,7 +68,7 @@ public class CardDatas
       // A missing offset attribute is treated as zero, so float.Parse never sees an empty string.
       if (s == string.Empty)
         s = "0";
-      cardData.offset = float.Parse(s);
+      cardData.offset = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
       // Groups keep the order in which their first card appears in the data, and cards keep file
       // order inside a group.
       if (!CardDict.ContainsKey(cardData.group_id))

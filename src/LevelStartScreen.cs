@@ -50,6 +50,9 @@ public class LevelStartScreen : MonoBehaviour
 
         // Reward entries left from the previous portal are destroyed before the list is rebuilt.
         foreach (Transform child in panel.transform) Destroy(child.gameObject);
+        // The stars bar's pulse from an earlier portal stops, back at its normal size.
+        MasteryBar.DOKill();
+        MasteryBar.localScale = Vector3.one;
 
         if (Storage.IsPortalEmpty(a_portalID))
         {

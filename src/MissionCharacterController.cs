@@ -20,6 +20,13 @@ public class MissionCharacterController : MonoBehaviour
 
     public void Show(MissionCharacter mc, string a_overrideEffect)
     {
+        // A step whose character the config does not list shows none.
+        if (mc == null)
+        {
+            Hide();
+            return;
+        }
+
 		bool newCharacter;
         if(_previousCharacter == null)
         {

@@ -242,8 +242,8 @@ public static class Storage
 
     /// <summary>
     /// Grants one point per whole minute since the last update, plus POTION_ENERGY_PER_UPDATE per
-    /// whole minute a Shield potion was active. Example: 150 s elapsed gives 2 points, and with a
-    /// Shield potion active the whole time another 18, for 20 before clamping to max.
+    /// whole minute an energy potion was active. Example: 150 s elapsed gives 2 points, and with an
+    /// energy potion active the whole time another 18, for 20 before clamping to max.
     /// </summary>
     private static void updateEnergy()
     {
@@ -1470,9 +1470,9 @@ public static class Storage
         {
             return;
         }
-        // The start time is written with the current culture's format and read back by
-        // Convert.ToDateTime, so it depends on the same culture being in use when it is read.
-        _hatchingCards[index] = a_id + "|" + Convert.ToString(a_start);
+        // The start time is written in the round-trip format, so it reads the same whatever the
+        // device's culture is when it is read.
+        _hatchingCards[index] = a_id + "|" + a_start.ToString("o", System.Globalization.CultureInfo.InvariantCulture);
         PlayerPrefsX.SetStringArray("hatchingCards", _hatchingCards.ToArray());
     }
 
@@ -1497,7 +1497,9 @@ public static class Storage
                 // start time is now.
                 if (index.Length > 0 && split.Length > 1 && split[1]!=string.Empty)
                 {
-                    a_startTime = Convert.ToDateTime(split[1]);
+                    // Times saved before the round-trip format are in the device culture's format.
+                    if (!DateTime.TryParseExact(split[1], "o", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out a_startTime))
+                        a_startTime = Convert.ToDateTime(split[1]);
                     a_isHatching = true;
                 }
                 return i;

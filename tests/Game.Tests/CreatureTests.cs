@@ -76,8 +76,13 @@ public class CreatureTests
         Assert.Equal("0 of 27 creatures", CardScreen.Inst.ProgressLabel.text);
         TapOn(hatch.gameObject);
         Assert.Equal("Hatch", ButtonText(hatch));
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
         Tap(hatch.Button);
         Assert.True(Storage.IsHatching(26));
+        // The hatch start reads the same after the device's culture changes.
+        var start = Storage.GetHatchStartTime(26);
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        Assert.Equal(start, Storage.GetHatchStartTime(26));
         Assert.Equal(0, Elements().Sum());
 
         TapOn(hatch.gameObject);

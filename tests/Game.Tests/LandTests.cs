@@ -223,6 +223,22 @@ public class LandTests
         Host.PressKey(KeyCode.Escape);
         Host.RunFrames(30);
         Storage.AddItem(ItemsAndCollections.getItem("gem_0"));
+        // Only stars are missing: the emptied portal is played for them and its stars bar pulses, till
+        // the screen opens for a portal that needs none.
+        var start = SceneController.Inst.levelStartScreen.GetComponent<LevelStartScreen>();
+        SceneController.Inst.onLevelStart(3);
+        Host.RunFrames(30);
+        Assert.Equal(Translations.translate("level_start_play_for_stars"), start.portal_is_empty.text);
+        Host.PressKey(KeyCode.Escape);
+        Host.RunFrames(30);
+        for (int i = 0; i < 30; i++) Storage.addScenePlay(5);
+        SceneController.Inst.onLevelStart(5);
+        Host.RunFrames(30);
+        Assert.Equal(Vector3.one, start.MasteryBar.localScale);
+        Host.RunFrames(7);
+        Assert.Equal(Vector3.one, start.MasteryBar.localScale);
+        Host.PressKey(KeyCode.Escape);
+        Host.RunFrames(30);
         for (int i = 0; i < 20; i++) Storage.addScenePlay(0);
         Assert.Equal("You found everything in this land. Travel on!", AskFiona());
         float before = MapController.Inst.map.transform.position.y;

@@ -62,9 +62,12 @@ public class MissionTests
         Assert.True(popup.MissionCharacterController.gameObject.activeSelf);
         Assert.Equal("Welcome, traveller. My lantern went missing in the forest.", popup.text_textReveal.text);
         // A tap moves the story on, to the step that asks for the lantern: without it only its details are offered.
+        // Its speaker is one the quest characters do not list, so no character shows.
+        item.Mission.MissionSteps[1].character = "Stranger";
         Host.TapScreen(new Vector2(100, 100));
         Host.RunFrames(30);
         Assert.Equal("Please bring me my lantern. It must be in a portal nearby.", popup.text_textReveal.text);
+        Assert.False(popup.MissionCharacterController.gameObject.activeSelf);
         Assert.False(popup.next.gameObject.activeSelf);
         Assert.True(popup.details.gameObject.activeSelf);
         Assert.Equal("0/1", popup.missionProgress.text);
@@ -83,6 +86,7 @@ public class MissionTests
         Assert.Equal(0, Owned("lantern_mission"));
         Assert.Equal("1/1", popup.missionProgress.text);
         Assert.Equal("Take", popup.nextButtonText.text);
+        Assert.True(popup.MissionCharacterController.gameObject.activeSelf);
         // The sage's last step comes with its fire effect, placed by the step's parameters.
         var fire = popup.MissionCharacterController.transform.Find("fire1");
         Assert.True(fire.gameObject.activeSelf);

@@ -137,4 +137,21 @@ public class SlipTests
         Host.RunFrames(3);
         Assert.Equal(Translations.translate("fiona_play_other_land"), FionaPopup.Inst.text.text);
     });
+
+    [Fact]
+    public void A_fractional_card_offset_reads_the_same_in_a_decimal_comma_locale() => Isolated.Run(() =>
+    {
+        Isolated.BootToMap();
+        // The cards' data with an offset of 0.25, read where the locale writes it 0,25.
+        var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "hog-tests", Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(folder);
+        System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "dg_monsters.xml"),
+            System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Root, "dg_monsters.xml")).Replace("offset=\"0\"", "offset=\"0.25\""));
+        Resources.Root = folder;
+        Resources.UnloadUnusedAssets();
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        CardDatas.CardDict = null;
+        CardDatas.Init();
+        Assert.Equal(0.25f, CardDatas.CardDictByIndex[26].offset);
+    });
 }
