@@ -69,6 +69,7 @@ public class Card : MonoBehaviour, ICard
 		else
 		{
 			CardGraphic.texture = CardTexture;
+			this.garbageImage();
 			image.texture = null;
 			image.enabled = false;
 			showActiveContent = true;
@@ -216,7 +217,12 @@ public class Card : MonoBehaviour, ICard
 	/// </summary>
 	void loadTexture(Texture2D a_texture)
 	{
-		if (!this.gameObject.activeSelf) return;
+		if (!this.gameObject.activeSelf)
+		{
+			// A texture that arrives after the card was hidden is shown nowhere, so it is destroyed.
+			if (a_texture != null) DestroyImmediate(a_texture, true);
+			return;
+		}
 
 		if (a_texture == null)
 		{

@@ -34,6 +34,7 @@ public class CardHatch : MonoBehaviour, ICard
   private Egg _egg;
   private bool _isZoomedIn;
   private bool _wobble;
+  private Tween _wobbleCall;
   /// <summary>
   /// The coin cost of halving hatch time, also shown on the buy button.
   /// </summary>
@@ -250,6 +251,8 @@ public class CardHatch : MonoBehaviour, ICard
 
   private void wobble(bool enabled)
   {
+    // Drops a pending step, so turning wobble off and on again runs one chain, not two.
+    _wobbleCall.Kill();
     _wobble = enabled;
     if (enabled)
       doWobble();
@@ -264,7 +267,7 @@ public class CardHatch : MonoBehaviour, ICard
     var name = "wobble";
     var volumeScale = Random.Range(0.4f, 1);
     SoundController.playSound(name, 1, volumeScale, 0, 0, Random.Range(0.8f, 1.2f));
-    DOVirtual.DelayedCall(Random.Range(0.1f, 0.8f), doWobble);
+    _wobbleCall = DOVirtual.DelayedCall(Random.Range(0.1f, 0.8f), doWobble);
   }
 
   #endregion

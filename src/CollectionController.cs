@@ -43,13 +43,11 @@ public class CollectionController : MonoBehaviour
 
 			item.transform.localPosition = pos;
             item.transform.localScale = new Vector3(1f, 1f, 1f);
-			// The name is read before the null check below, so a null item in the first five slots
-			// throws here.
-			item.name = a_collection.items[i].id;
 
 			pos.x += deltaWidth;
 
             if (a_collection.items[i] != null) {
+				item.name = a_collection.items[i].id;
 				itemC.Init(a_collection.items[i], a_collectionScreen, true);
 			}
 			_collectionItemControllers.Add(itemC);

@@ -170,15 +170,14 @@ public class DailyRewardScreen : MonoBehaviour
             streakDays = 1;
         }
 
-        // The date and streak are saved as soon as the screen opens, before the player collects.
-        last = now;
-        PlayerPrefsX.SetDate(_lastRewardDate, last);
-        PlayerPrefs.SetInt(_StreakDaysKey, streakDays);
+        // The date and streak are saved when the player collects, in onCollect.
         _currentDay = streakDays;
     }
 
     private void onCollect()
     {
+        PlayerPrefsX.SetDate(_lastRewardDate, DateTime.Now.Date);
+        PlayerPrefs.SetInt(_StreakDaysKey, _currentDay);
         Track.Event("collect_daily_reward", new Dictionary<string, object> { { "day", _currentDay } });
         InfluenceMedia.Inst().PostAdvertisingIDStuff("DAILY_REWARD");
 

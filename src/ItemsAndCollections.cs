@@ -113,6 +113,8 @@ public static class ItemsAndCollections
 			{
 				foreach (CollectionItem item in col.items)
 				{
+					if ( item == null )
+						continue;
 					if ( a_onlyFound == true && Storage.HasInventoryItem(item.id) )
 						count ++;
 					else if ( a_onlyFound == false )
@@ -305,8 +307,7 @@ public static class ItemsAndCollections
 	{
 		foreach (CollectionItem item in a_collection.items)
 		{
-			// A null slot throws here because item.id is read without a check.
-			if (!Storage.HasInventoryItem(item.id))
+			if (item != null && !Storage.HasInventoryItem(item.id))
 			{
 				int portal = Storage.findRewardInPortals(RewardParser.makeItemReward(item.id));
 				if (portal == -1)
@@ -324,7 +325,7 @@ public static class ItemsAndCollections
 	internal static CollectionItem getItemStillInCollection(Collection a_collection)
 	{
 		foreach (CollectionItem item in a_collection.items)
-			if (!Storage.HasInventoryItem(item.id))
+			if (item != null && !Storage.HasInventoryItem(item.id))
 				return item;
 
 		return null;
@@ -336,7 +337,7 @@ public static class ItemsAndCollections
 
 		foreach ( CollectionItem item in a_collection.items )
 		{
-			if ( !Storage.HasInventoryItem(item.id))
+			if ( item != null && !Storage.HasInventoryItem(item.id))
 			{
 				// A second missing item means finding this one does not complete the collection.
 				if ( missing_item != String.Empty ) // there is another item missing

@@ -357,7 +357,8 @@ public class MapController : MonoBehaviour
         for (int i = 0; i < Storage.setCount; ++i)
         {
             // Lands beyond the unlocked count stay grey. A land whose effect is still enabled has
-            // just unlocked, so its saturation is reset to 0 and faded to 1 over 8 seconds.
+            // just unlocked, so its saturation is reset to 0 and faded to 1 over 8 seconds, and the
+            // effect is then disabled.
             if (i > Storage.UnlockedLands)
             {
                 mapColorChangeEffects[i]._Saturation = 0f;
@@ -369,7 +370,8 @@ public class MapController : MonoBehaviour
                 mapColorChangeEffects[i].enabled = true;
                 // The index is copied so that each tween closure keeps its own land.
                 var t = i;
-                DOTween.To(() => mapColorChangeEffects[t]._Saturation, x => mapColorChangeEffects[t]._Saturation = x, 1f, 8);
+                DOTween.To(() => mapColorChangeEffects[t]._Saturation, x => mapColorChangeEffects[t]._Saturation = x, 1f, 8)
+                    .OnComplete(() => mapColorChangeEffects[t].enabled = false);
             }
         }
     }

@@ -208,8 +208,8 @@ public class MapPanAndZoom : MonoBehaviour
         // before being clamped.
         a_pos.x = -a_pos.x;
         a_pos.y = -a_pos.y;
-        a_pos.z = map.transform.position.z;
         a_pos *= Scale;
+        a_pos.z = map.transform.position.z;
         a_pos = applyLimits(a_pos);
         if (a_tween)
         {

@@ -51,7 +51,7 @@ public class PanAndZoom : MonoBehaviour {
         Vector2 currSize = sr.bounds.size;
 
         // Three or more touches are ignored entirely, including the inertia step.
-        if (Input.touchCount == 0 || Input.touchCount > 2)
+        if (Input.touchCount > 2)
             return;
 
         if (Input.touchCount == 1) {

@@ -478,6 +478,7 @@ public class Portal : MonoBehaviour
         gameObject.transform.localScale = scale;
 
         scale = portalIndex.transform.localScale;
+        scale.x = Mathf.Abs(scale.x);
         if (a_flipX)
         {
             scale.x *= -1;

@@ -51,9 +51,17 @@ public class PotionController : MonoBehaviour
     internal void Init(Potion a_potion)
     {
         this.Potion = a_potion;
+        // Taken at once, so a potion added during the icon's flight picks another slot;
+        // DoAddingAnimation shows it.
+        _isActive = true;
         Image.sprite = ItemsInAtlas.Inst.getItemSprite(this.Potion.id);
         refresh();
-        // Refreshes every second with no end. The loop is killed in OnDestroy.
+        // Refreshes every second with no end. A reused slot's earlier loop is killed first, and
+        // the loop is killed in OnDestroy.
+        if (_refresh != null)
+        {
+            _refresh.Kill();
+        }
         _refresh = DOVirtual.DelayedCall(1f, refresh).SetLoops(-1);
     }
 

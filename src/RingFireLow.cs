@@ -4,6 +4,7 @@ using UnityEngine;
 public class RingFireLow : MonoBehaviour {
     public ParticleSystem ring;
     public ParticleSystem smoke;
+    private Tween _complete;
     
     /// <summary>
     /// Zoom is turned off for the effect and turned back on in onComplete.
@@ -41,7 +42,7 @@ public class RingFireLow : MonoBehaviour {
 
         ring.gameObject.transform.parent.position = pos;
 
-        DOVirtual.DelayedCall(6, onComplete);
+        _complete = DOVirtual.DelayedCall(6, onComplete);
     }
 
     private void onComplete() {
@@ -55,9 +56,11 @@ public class RingFireLow : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears occupied even if the object is disabled mid-effect, so rings never stay locked.
+    /// Clears occupied even if the object is disabled mid-effect, so rings never stay locked; the
+    /// pending delayed call is dropped, as the effect has ended.
     /// </summary>
     private void OnDisable() {
+        _complete.Kill();
         onComplete();
     }
 }

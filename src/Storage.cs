@@ -299,9 +299,9 @@ public static class Storage
         #endregion
         
         Energy += pointsToAdd;
-        // Resetting to now drops the leftover partial minute; for example 90 s grants 1 point and
-        // the remaining 30 s are discarded.
-        _lastEnergyUpdate = DateTime.Now;
+        // Moving on by whole minutes keeps the leftover partial minute; for example 90 s grants 1
+        // point and the remaining 30 s count towards the next.
+        _lastEnergyUpdate = _lastEnergyUpdate.AddSeconds(SECONDS_PER_UPDATE * (int)(timeSinceLastUpdate.TotalSeconds / SECONDS_PER_UPDATE));
         PlayerPrefs.SetString("lastEnergyUpdate", _lastEnergyUpdate.ToBinary().ToString());
 
         if (EnergyUpdateCallback != null)
