@@ -222,7 +222,7 @@ public class MapTests
         Host.RunFrames(3);
         Assert.False(Rewards.gameObject.activeSelf);
         Assert.True(SceneController.Inst.TreasureChestPopup.activeSelf);
-        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
+        Launches.NoExceptions();
     });
 
     [Fact]
@@ -566,7 +566,7 @@ public class MapTests
         Host.Tap(Rewards.CloseButton.gameObject);
         Host.RunFrames(10);
         Assert.False(Rewards.gameObject.activeSelf);
-        Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Exception"));
+        Launches.NoExceptions();
     });
 
     [Fact]
