@@ -1,4 +1,4 @@
-// Job 15, creatures: eggs from rewards, the `cards` scene with its hatchers, the element shop and the creature button.
+// Creatures: eggs from rewards, the `cards` scene with its hatchers, the element shop and the creature button.
 using System.Linq;
 using TMPro;
 using UnityEngine;

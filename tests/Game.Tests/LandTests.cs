@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-/// <summary>Jobs 16 (lands), 17 (Fiona's hints) and 18 (daily reward).</summary>
+/// <summary>Lands, Fiona's hints and the daily reward.</summary>
 public class LandTests
 {
     static object Call(Type type, string method, params object[] args) => type

@@ -1,4 +1,4 @@
-// Map jobs, part 1: portals and the level start screen, the reward screen, collections and item detail, energy,
+// The map: portals and the level start screen, the reward screen, collections and item detail, energy,
 // potions, the coin globe and the gold by portals; each run from the map through the handlers a player uses.
 using System;
 using System.Linq;

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Job 12: the mission queue, the mission popup, the daily quest and the egg quest.</summary>
+/// <summary>The mission queue, the mission popup, the daily quest and the egg quest.</summary>
 public class MissionTests
 {
     internal static MissionQueueItem[] Queue() => Object.FindObjectsOfType<MissionQueueItem>();

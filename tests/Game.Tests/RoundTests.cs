@@ -1,4 +1,4 @@
-// The hidden-object round (jobs 3 and 4, and the in-round element pickup of job 15): started from the map,
+// The hidden-object round, with its in-round element pickup: started from the map,
 // played through taps on the scene and the ring panel, ended on the level-end screen and back on the map.
 using System.Linq;
 using UnityEngine;

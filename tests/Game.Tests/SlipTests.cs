@@ -1,4 +1,4 @@
-// Issue 11: slips that gave wrong results, each shown through the game's own calls.
+// Slips that gave wrong results, each shown through the game's own calls.
 using System;
 using System.Linq;
 using UnityEngine;
