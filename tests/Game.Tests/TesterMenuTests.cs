@@ -7,7 +7,7 @@ using Xunit;
 /// <summary>Helpers of the settings and tester menu tests: launches on one folder, the daily reward, the secret code.</summary>
 static class Launches
 {
-    const string Key = "map2b.folder";
+    const string Key = "Launches.Folder";
 
     /// <summary>Runs each body in a fresh copy of the game (a new launch); Boot boots them on one persistent folder.</summary>
     public static void Run(params Action[] bodies)
@@ -180,8 +180,8 @@ public class TesterMenuTests
         Storage.tutorialShown("tutorial_first_potions");
         PlayerPrefs.SetFloat("musicVolume", 0.4f);
         Host.RunFrames(90);
-        AppContext.SetData("map2b.code", SerializePlayerPrefs.PlayerPrefsString);
-        AppContext.SetData("map2b.rewards", string.Join(";", Enumerable.Range(0, 20).Select(i => string.Join(",", Storage.getPortalRewards(i)))));
+        AppContext.SetData("Launches.SaveCode", SerializePlayerPrefs.PlayerPrefsString);
+        AppContext.SetData("Launches.PortalRewards", string.Join(";", Enumerable.Range(0, 20).Select(i => string.Join(",", Storage.getPortalRewards(i)))));
     }, () =>
     {
         // Another install: the tester menu's code input, then Apply, which quits.
@@ -190,7 +190,7 @@ public class TesterMenuTests
         Assert.False(menu.CodeInputScreen.activeSelf);
         Launches.Press(menu, nameof(menu.OnCodeInput));
         Assert.True(menu.CodeInputScreen.activeSelf);
-        menu.CodeText.text = (string)AppContext.GetData("map2b.code");
+        menu.CodeText.text = (string)AppContext.GetData("Launches.SaveCode");
         Launches.Press(menu.CodeInputScreen.transform, nameof(menu.OnApply));
         Assert.True(Host.QuitCalled);
     }, () =>
@@ -201,7 +201,7 @@ public class TesterMenuTests
         Assert.True(Storage.HasInventoryItem("acorn"));
         Assert.True(Storage.hasTutorialBeenShown("tutorial_first_potions"));
         Assert.Equal(0.4f, SoundController.GetGroupVolume("music"));
-        Assert.Equal((string)AppContext.GetData("map2b.rewards"), string.Join(";", Enumerable.Range(0, 20).Select(i => string.Join(",", Storage.getPortalRewards(i)))));
+        Assert.Equal((string)AppContext.GetData("Launches.PortalRewards"), string.Join(";", Enumerable.Range(0, 20).Select(i => string.Join(",", Storage.getPortalRewards(i)))));
         Assert.False(MapController.Inst.GetPortal(5).GetComponent<Portal>().IsLocked);
         Launches.NoExceptions();
     });
