@@ -166,11 +166,11 @@ public class CardScreen : MonoBehaviour
   internal void ActivateCard(int a_index)
   {
     Log("hatched " + a_index);
-    SnapTo2(_cardsDict[a_index].GetComponent<RectTransform>());
+    SnapTo(_cardsDict[a_index].GetComponent<RectTransform>());
     DOVirtual.DelayedCall(1, _cardsDict[a_index].Activate);
   }
 
-  void SnapTo2(RectTransform target, bool a_fromButton = false)
+  void SnapTo(RectTransform target, bool a_fromButton = false)
   {
     Canvas.ForceUpdateCanvases();
 
@@ -307,7 +307,7 @@ public class CardScreen : MonoBehaviour
     if (_zoomedInCard == null)
     {
       // The first entry is the hatcher header divider, so this scrolls to the top.
-      SnapTo2(_cards[0].transform.GetComponent<RectTransform>());
+      SnapTo(_cards[0].transform.GetComponent<RectTransform>());
       SoundController.playSound("click");
     }
   }

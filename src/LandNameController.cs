@@ -71,8 +71,8 @@ public class LandNameController : MonoBehaviour
         // Killing running tweens first stops an earlier fade or scale from fighting this one when
         // lands switch quickly.
         CanvasGroup.DOKill();
-        var transform1 = label.transform;
-        transform1.DOKill();
+        var labelTransform = label.transform;
+        labelTransform.DOKill();
         CanvasGroup.DOFade(1, 0.2f);
 
         if (is_unlocking_land)
@@ -81,10 +81,10 @@ public class LandNameController : MonoBehaviour
             // name visible.
             CanvasGroup.DOFade(0, 0.5f).SetDelay(fadeTime);
         }
-        transform1.DOScaleY(0, 0.2f);
+        labelTransform.DOScaleY(0, 0.2f);
         // The text is swapped only after both labels have collapsed to zero height, so the change
         // is never visible mid-animation.
-        label_shadow.transform.DOScaleY(0, 0.2f).OnComplete(setLand2);
+        label_shadow.transform.DOScaleY(0, 0.2f).OnComplete(showCaption);
     }
 
     private void hideButton(bool a_force = false)
@@ -129,7 +129,7 @@ public class LandNameController : MonoBehaviour
         flashNextButton = true;
     }
 
-    void setLand2()
+    void showCaption()
     {
         label.text = _caption;
         label_shadow.text = _caption;

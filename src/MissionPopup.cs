@@ -130,10 +130,10 @@ public class MissionPopup : MonoBehaviour
         // A translation key per land can override the vertical offset; an empty result keeps the
         // default 2.3. The value is written with a decimal point; one that is not a number makes
         // float.Parse throw.
-        string temp =  Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos", null, true);
-        if (temp != string.Empty)
+        string mapPos =  Translations.translate("land_" + Storage.CurrentLand + "_quest_map_pos", null, true);
+        if (mapPos != string.Empty)
         {
-            pos = float.Parse(temp, System.Globalization.CultureInfo.InvariantCulture);
+            pos = float.Parse(mapPos, System.Globalization.CultureInfo.InvariantCulture);
         }
         _background.transform.localPosition = new Vector3(0, pos, 0);
         _background.SetActive(true);

@@ -70,13 +70,13 @@ public class ProgressBarController : MonoBehaviour
 
 			int starNum = -1;
 			bool fadeInStar = false;
-			for(int starz = 0; starz < Storage.StarPoints.Length; starz++)
+			for(int starIndex = 0; starIndex < Storage.StarPoints.Length; starIndex++)
             {
 				// StarPoints are play counts starting at 1, so star point n sits on segment index
 				// n-1.
-				if(Storage.StarPoints[starz] - 1  == i)
+				if(Storage.StarPoints[starIndex] - 1  == i)
                 {
-					starNum = starz;
+					starNum = starIndex;
 					go.GetComponent<RawImage>().color = new Color(1f, 1f, 0f, 0.4f);
 					Stars[starNum].anchoredPosition = rt.anchoredPosition;
 					fadeInStar = true;

@@ -47,8 +47,8 @@ public class RewardParser : MonoBehaviour
 	}
 	private int getGemIndex(string a_gem)
     {
-		string[] sa = a_gem.Split('_');
-		int gemIndex = Int32.Parse(sa[1]);
+		string[] parts = a_gem.Split('_');
+		int gemIndex = Int32.Parse(parts[1]);
 		return gemIndex;
     }
 	public string GetLabelForReward(string a_reward)
@@ -125,12 +125,12 @@ public class RewardParser : MonoBehaviour
 	}
 	public static bool isCollectionItem(string a_reward)
 	{
-		CollectionItem c;
-		string val, type;
-		processRewardString(a_reward, out type, out val, out c);
-		if (c == null)
+		CollectionItem item;
+		string value, type;
+		processRewardString(a_reward, out type, out value, out item);
+		if (item == null)
 			return false;
-		if (c.type == ItemType.collectable)
+		if (item.type == ItemType.collectable)
 			return true;
 		return false;
 	}
@@ -157,13 +157,13 @@ public class RewardParser : MonoBehaviour
 
 	public static string generateRandomElementReward()
 	{
-		List<string> l = new List<string>();
-		l.Add(RewardParser.makeItemReward("element_air"));
-		l.Add(RewardParser.makeItemReward("element_earth"));
-		l.Add(RewardParser.makeItemReward("element_fire"));
-		l.Add(RewardParser.makeItemReward("element_void"));
-		l.Add(RewardParser.makeItemReward("element_water"));
-		return l[UnityEngine.Random.Range(0, l.Count)];
+		List<string> rewards = new List<string>();
+		rewards.Add(RewardParser.makeItemReward("element_air"));
+		rewards.Add(RewardParser.makeItemReward("element_earth"));
+		rewards.Add(RewardParser.makeItemReward("element_fire"));
+		rewards.Add(RewardParser.makeItemReward("element_void"));
+		rewards.Add(RewardParser.makeItemReward("element_water"));
+		return rewards[UnityEngine.Random.Range(0, rewards.Count)];
 	}
 
 	/// <summary>
@@ -239,13 +239,13 @@ public class RewardParser : MonoBehaviour
 			do
 			{
 				string rewardType;
-				int num = UnityEngine.Random.Range(0, rewards.Count);
-				reward = rewards[num];
+				int index = UnityEngine.Random.Range(0, rewards.Count);
+				reward = rewards[index];
 				//make sure it's not a forced rune if it's not time for runes:
 				while (runeMode == -1 && reward == RuneReward)
 				{
-					num = UnityEngine.Random.Range(0, rewards.Count); ;
-					reward = rewards[num];
+					index = UnityEngine.Random.Range(0, rewards.Count); ;
+					reward = rewards[index];
 				}
 				rewardType = GetRewardType(reward);
 				isAcceptableReward = rewardType == TYPE_ITEM || reward == RuneReward;
@@ -273,12 +273,12 @@ public class RewardParser : MonoBehaviour
 		int result = 0;
 		if (Storage.CurrentLand != 0)
 			return result;
-		float rate1 = 3;
-		float rate2 = 1.2f;
+		float minRate = 3;
+		float maxRate = 1.2f;
 		int minimalCount = 4;
 		int plays = Storage.getScenePlays(a_id, -1);
-		int minInPortalPlays = (int)(plays / rate1);
-		int maxInPortalPlays = (int)(plays / rate2);
+		int minInPortalPlays = (int)(plays / minRate);
+		int maxInPortalPlays = (int)(plays / maxRate);
 		// Example: 6 plays give a min of 2 and a max of 5, so plays >= max forces a rune; the
 		// floor of 4 means 4 or more plays always do.
 		maxInPortalPlays = Mathf.Max(minimalCount, maxInPortalPlays);

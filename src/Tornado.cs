@@ -66,13 +66,13 @@ public class Tornado : MonoBehaviour {
         foreach (var item in _flyingItems) 
         {
             item.pos.y += Time.deltaTime * item.ySpeed;
-            item.pos.x = Mathf.Cos(item.a) * (item.d) + this.transform.position.x;
-            // Items circle the tornado: x swings by the radius d and z by 1 while they rise at
+            item.pos.x = Mathf.Cos(item.angle) * (item.radius) + this.transform.position.x;
+            // Items circle the tornado: x swings by the radius and z by 1 while they rise at
             // ySpeed.
-            item.pos.z = Mathf.Sin(item.a) * (1) + this.transform.position.z;
+            item.pos.z = Mathf.Sin(item.angle) * (1) + this.transform.position.z;
             item.item.transform.position = item.pos;
 
-            item.a += Time.deltaTime * item.aSpeed;
+            item.angle += Time.deltaTime * item.angleSpeed;
             item.eulerAngles.z += item.rSpeed * Time.deltaTime;
             item.item.transform.eulerAngles = item.eulerAngles;
         }
@@ -94,21 +94,21 @@ public class FlyingItem
     /// <summary>
     /// Starts at PI/2, where cos is 0, so the item begins at the tornado's x.
     /// </summary>
-    public float a = Mathf.PI * 0.5f;
-    public float aSpeed;
+    public float angle = Mathf.PI * 0.5f;
+    public float angleSpeed;
     public float ySpeed;
     public Vector3 eulerAngles;
     public float rSpeed;
-    public float d;
+    public float radius;
 
     public FlyingItem(GameObject a_item)
     {
         item = a_item;
         pos = a_item.transform.position;
         ySpeed = UnityEngine.Random.Range(2f, 6f);
-        aSpeed = UnityEngine.Random.Range(5f, 7f);
+        angleSpeed = UnityEngine.Random.Range(5f, 7f);
         eulerAngles = new Vector3(0,0,0);
         rSpeed = UnityEngine.Random.Range(100f, 500f);
-        d = UnityEngine.Random.Range(1f, 3f);
+        radius = UnityEngine.Random.Range(1f, 3f);
     }
 }

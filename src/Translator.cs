@@ -11,16 +11,16 @@ public class Translator : MonoBehaviour
 	/// </summary>
 	void Start()
 	{
-		TextMeshProUGUI t = GetComponent<TextMeshProUGUI>();
-		if(t!=null)
+		TextMeshProUGUI uiText = GetComponent<TextMeshProUGUI>();
+		if(uiText!=null)
 		{
-			t.text = Translations.translate(translationId);
+			uiText.text = Translations.translate(translationId);
 		}else
 		{
-			TextMeshPro tt = GetComponent<TextMeshPro>();
-			if(tt!=null)
+			TextMeshPro worldText = GetComponent<TextMeshPro>();
+			if(worldText!=null)
 			{
-				tt.text = Translations.translate(translationId);
+				worldText.text = Translations.translate(translationId);
 			}else
 			{
 				Debug.Log("***NO TEXTFIELD FOUND");
