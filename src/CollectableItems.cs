@@ -33,8 +33,8 @@ public static class CollectableItems
 		
 
 		
-		XMLNodeList landList = nodes.GetNodeList("TextureAtlas>0>sprite");
-		int itemCount = landList.Count;
+		XMLNodeList spriteList = nodes.GetNodeList("TextureAtlas>0>sprite");
+		int itemCount = spriteList.Count;
 		for ( int i=0; i < itemCount; i++ )
 		{
 			// cut extensions like .png and .jpg away

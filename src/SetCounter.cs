@@ -4,12 +4,12 @@ using UnityEngine.UI;
 
 public class SetCounter {
   public static int getSetCount() {
-    int noOfScenes = 0;
+    int noOfLands = 0;
     // Lands are counted by consecutive translation keys, so land_0, land_1, land_2 gives 3; a gap
     // ends the count.
-    while (Translations.HasTranslationFor("land_" + noOfScenes)) {
-      noOfScenes += 1;
+    while (Translations.HasTranslationFor("land_" + noOfLands)) {
+      noOfLands += 1;
     }
-    return noOfScenes;
+    return noOfLands;
   }
 }
