@@ -51,8 +51,7 @@ public class CollectableItem
 		if ( a_centerPivot )
 			pivot = new Vector2(0.5f,0.5f);
 		
-		Sprite sprite = Sprite.Create(texture, atlasRect, pivot);
-		return sprite;
+		return Sprite.Create(texture, atlasRect, pivot);
 	}
 	
 	private void updateSceneRect()

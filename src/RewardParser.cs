@@ -48,8 +48,7 @@ public class RewardParser : MonoBehaviour
 	private int getGemIndex(string a_gem)
     {
 		string[] parts = a_gem.Split('_');
-		int gemIndex = Int32.Parse(parts[1]);
-		return gemIndex;
+		return Int32.Parse(parts[1]);
     }
 	public string GetLabelForReward(string a_reward)
 	{

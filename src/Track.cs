@@ -50,7 +50,7 @@ class Track
 		
 		FGLEnhance.LogEvent(full_name);
 		
-		AnalyticsResult result = Analytics.CustomEvent(a_name, a_data);
+		Analytics.CustomEvent(a_name, a_data);
     }
 
     private static void StoreEvent(string a_name, [CanBeNull] Dictionary<string, object> a_data = null)
