@@ -128,7 +128,7 @@ public class Portal : MonoBehaviour
         {
             a_land = Storage.CurrentLand;
         }
-        return a_land * 20 + a_sceneIndex + 1;
+        return a_land * Storage.sceneCount + a_sceneIndex + 1;
     }
 
     /// <summary>
