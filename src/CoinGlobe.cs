@@ -81,7 +81,7 @@ public class CoinGlobe : MonoBehaviour {
 			_shownCoins = value;
 			// Fill fraction drives the coin height, e.g. 30 of 120 sets y a quarter of the way
 			// from minPos to maxPos.
-			float fill = (float)_shownCoins / (float)_maxCoins;
+			float fill = (float)_shownCoins / _maxCoins;
 			positionCoins( fill );
 			CoinCounter.text = _shownCoins + " / " + _maxCoins;
 		}

@@ -243,7 +243,7 @@ public class RewardParser : MonoBehaviour
 				//make sure it's not a forced rune if it's not time for runes:
 				while (runeMode == -1 && reward == RuneReward)
 				{
-					index = UnityEngine.Random.Range(0, rewards.Count); ;
+					index = UnityEngine.Random.Range(0, rewards.Count);
 					reward = rewards[index];
 				}
 				rewardType = GetRewardType(reward);
