@@ -1108,7 +1108,7 @@ public static class Storage
     /// </summary>
     internal static int GetMissionProgress(int a_id)
     {
-		if(a_id == -2)
+		if(a_id == Mission.DAILY_MISSION_ID)
         {
             // The daily quest resets when the day of year changes, so returning exactly one year
             // later on the same day keeps the old progress.
@@ -1121,7 +1121,7 @@ public static class Storage
             }
             return DailyQuestProgress;
         }
-        else if (a_id == -3)
+        else if (a_id == Mission.EGG_MISSION_ID)
         {
             return EggQuestProgress; ;
         }
@@ -1141,13 +1141,13 @@ public static class Storage
 
 	internal static void SetMissionProgress(int a_id , int a_step)
     {
-		if(a_id == -2)
+		if(a_id == Mission.DAILY_MISSION_ID)
         {
             DailyQuestProgress = a_step;
             PlayerPrefs.SetInt("dailyquestprogress", DailyQuestProgress);
             return;
         }
-        else if ( a_id == -3 )
+        else if ( a_id == Mission.EGG_MISSION_ID )
         {
             EggQuestProgress = a_step;
             PlayerPrefs.SetInt("eggquestprogress", EggQuestProgress);
@@ -1186,7 +1186,7 @@ public static class Storage
         get
         {
             double minutesActive = DateTime.Now.Subtract(_CoinGlobeStartTime).TotalMinutes;
-            double coins = (minutesActive * 1);
+            double coins = (minutesActive * CoinGlobeCoinsPerMinute);
             
             if (coins > MaxGlobeCoins)
                 coins = MaxGlobeCoins;
