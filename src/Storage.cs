@@ -77,7 +77,7 @@ public static class Storage
 
     #region BALANCING
 
-        public static int[] StarPoints = new int[]{ 10, sceneCount, 30 };
+        public static int[] StarPoints = new int[]{ 10, 20, 30 };
     
     #endregion
 
