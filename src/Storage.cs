@@ -1484,8 +1484,8 @@ public static class Storage
         // Searches from the end, so when an id is in more than one slot the last slot wins.
         for (int i = size - 1; i >=0; i--)
         {
-            string index = _hatchingCards[i];
-            string[] split = index.Split(new char[] { '|' });
+            string slot = _hatchingCards[i];
+            string[] split = slot.Split(new char[] { '|' });
             string sId = split[0];
 
             int id;
@@ -1495,7 +1495,7 @@ public static class Storage
             {
                 // A slot with no time part is found, but it is reported as not hatching and its
                 // start time is now.
-                if (index.Length > 0 && split.Length > 1 && split[1]!=string.Empty)
+                if (slot.Length > 0 && split.Length > 1 && split[1]!=string.Empty)
                 {
                     // Times saved before the round-trip format are in the device culture's format.
                     if (!DateTime.TryParseExact(split[1], "o", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out a_startTime))
