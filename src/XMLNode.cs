@@ -5,8 +5,7 @@ public class XMLNode : Hashtable
 {
 	public XMLNodeList GetNodeList(string path)
 	{
-		var o = GetObject(path) as XMLNodeList;
-		return o;
+		return GetObject(path) as XMLNodeList;
 	}
 	
 	public XMLNode GetNode(string path)
@@ -71,8 +70,7 @@ public class XMLNodeList : ArrayList
 	/// </summary>
 	public XMLNode Pop()
 	{
-		XMLNode item = null;
-		item = (XMLNode)this[Count - 1];
+		XMLNode item = (XMLNode)this[Count - 1];
 		Remove(item);
 		return item;
 	}
