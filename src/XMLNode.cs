@@ -41,7 +41,7 @@ public class XMLNode : Hashtable
 				if (o is ArrayList)
 				{
 					// This node is a node array.
-					nl = (XMLNodeList)(o as ArrayList);
+					nl = (XMLNodeList)o;
 					wasNodeList = true;
 				}
 				else
