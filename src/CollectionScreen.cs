@@ -89,14 +89,7 @@ public class CollectionScreen : MonoBehaviour
 		// Lookup order: an active mission wins, then a portal holding the item, otherwise scroll
 		// the collection list to the item.
 		CollectionItem collectionitem = ItemsAndCollections.getItem(a_id);
-        Mission mission = null;
-
-        Mission missionPre = Missions.getActiveMissionWithReward(RewardParser.makeItemReward(collectionitem.id));
-        if (missionPre != null) {
-
-            mission = missionPre;
-
-        }
+        Mission mission = Missions.getActiveMissionWithReward(RewardParser.makeItemReward(collectionitem.id));
 
 		string rewardString = RewardParser.makeItemReward(a_id);
 		int portalId = Storage.findRewardInPortals(rewardString);
