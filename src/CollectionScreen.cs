@@ -123,18 +123,18 @@ public class CollectionScreen : MonoBehaviour
             // Collection slots are named by the bare item id.
             GameObject target = GameObject.Find(a_id);
             Transform t = target.transform;
-			RectTransform p1 = t.parent.parent.GetComponent<RectTransform>();
+			RectTransform collectionRect = t.parent.parent.GetComponent<RectTransform>();
 			// Maps the collection's y, from 0 down to -height, onto a scroll position from 1 at
 			// the top to 0 at the bottom.
-			float vp = 1.0f-Mathf.InverseLerp(0, -_rectTransform.sizeDelta.y, p1.anchoredPosition.y);
+			float vp = 1.0f-Mathf.InverseLerp(0, -_rectTransform.sizeDelta.y, collectionRect.anchoredPosition.y);
 			scrollRect.verticalNormalizedPosition = vp;
 
 
-			Transform pp = target.transform.Find ("Item");
+			Transform itemTransform = target.transform.Find ("Item");
 			// 14 yoyo loops make 7 pulses, ending back at the original scale.
-			pp.DOScale (1.5f, 0.3f).SetEase (Ease.OutCirc).SetLoops (14, LoopType.Yoyo);
+			itemTransform.DOScale (1.5f, 0.3f).SetEase (Ease.OutCirc).SetLoops (14, LoopType.Yoyo);
 
-            this.ScrollViewEx.SnapTo(p1.GetComponent<RectTransform>());
+            this.ScrollViewEx.SnapTo(collectionRect.GetComponent<RectTransform>());
 
         }		
 	}
