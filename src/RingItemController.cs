@@ -36,16 +36,16 @@ public class RingItemController : MonoBehaviour
 
     internal void UpdateRing(bool useAnim) {
 
-        int v = Storage.CountInventoryItem(Id);
+        int count = Storage.CountInventoryItem(Id);
         // Zero stock shows "+" and a half-faded icon.
-        if (v == 0) {
+        if (count == 0) {
             label.text = "+";            
         } else {
-            label.text = "" + v;
+            label.text = "" + count;
         }
 
         Color c = Color.white;
-        if(v>0) {
+        if(count>0) {
             c.a = 1.0f;
         }
         else {
