@@ -64,11 +64,11 @@ public class CardDatas
       // a name without an underscore throws.
       cardData.group_id = int.Parse(cardData.file.Split('_')[0]);
       cardData.group_index = int.Parse(cardData.file.Split('_')[1]);
-      string s = xmlNode.GetValue("data>0>m>" + index + ">@offset");
+      string offsetText = xmlNode.GetValue("data>0>m>" + index + ">@offset");
       // A missing offset attribute is treated as zero, so float.Parse never sees an empty string.
-      if (s == string.Empty)
-        s = "0";
-      cardData.offset = float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+      if (offsetText == string.Empty)
+        offsetText = "0";
+      cardData.offset = float.Parse(offsetText, System.Globalization.CultureInfo.InvariantCulture);
       // Groups keep the order in which their first card appears in the data, and cards keep file
       // order inside a group.
       if (!CardDict.ContainsKey(cardData.group_id))
