@@ -77,7 +77,7 @@ public static class Storage
 
     #region BALANCING
 
-        public static int[] StarPoints = new int[]{ 10, sceneCount, 30 };
+        public static int[] StarPoints = new int[]{ 10, 20, 30 };
     
     #endregion
 
@@ -1108,7 +1108,7 @@ public static class Storage
     /// </summary>
     internal static int GetMissionProgress(int a_id)
     {
-		if(a_id == -2)
+		if(a_id == Mission.DAILY_MISSION_ID)
         {
             // The daily quest resets when the day of year changes, so returning exactly one year
             // later on the same day keeps the old progress.
@@ -1121,7 +1121,7 @@ public static class Storage
             }
             return DailyQuestProgress;
         }
-        else if (a_id == -3)
+        else if (a_id == Mission.EGG_MISSION_ID)
         {
             return EggQuestProgress; ;
         }
@@ -1141,13 +1141,13 @@ public static class Storage
 
 	internal static void SetMissionProgress(int a_id , int a_step)
     {
-		if(a_id == -2)
+		if(a_id == Mission.DAILY_MISSION_ID)
         {
             DailyQuestProgress = a_step;
             PlayerPrefs.SetInt("dailyquestprogress", DailyQuestProgress);
             return;
         }
-        else if ( a_id == -3 )
+        else if ( a_id == Mission.EGG_MISSION_ID )
         {
             EggQuestProgress = a_step;
             PlayerPrefs.SetInt("eggquestprogress", EggQuestProgress);
@@ -1186,7 +1186,7 @@ public static class Storage
         get
         {
             double minutesActive = DateTime.Now.Subtract(_CoinGlobeStartTime).TotalMinutes;
-            double coins = (minutesActive * 1);
+            double coins = (minutesActive * CoinGlobeCoinsPerMinute);
             
             if (coins > MaxGlobeCoins)
                 coins = MaxGlobeCoins;
@@ -1484,8 +1484,8 @@ public static class Storage
         // Searches from the end, so when an id is in more than one slot the last slot wins.
         for (int i = size - 1; i >=0; i--)
         {
-            string index = _hatchingCards[i];
-            string[] split = index.Split(new char[] { '|' });
+            string slot = _hatchingCards[i];
+            string[] split = slot.Split(new char[] { '|' });
             string sId = split[0];
 
             int id;
@@ -1495,7 +1495,7 @@ public static class Storage
             {
                 // A slot with no time part is found, but it is reported as not hatching and its
                 // start time is now.
-                if (index.Length > 0 && split.Length > 1 && split[1]!=string.Empty)
+                if (slot.Length > 0 && split.Length > 1 && split[1]!=string.Empty)
                 {
                     // Times saved before the round-trip format are in the device culture's format.
                     if (!DateTime.TryParseExact(split[1], "o", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.RoundtripKind, out a_startTime))

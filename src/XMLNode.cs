@@ -5,8 +5,7 @@ public class XMLNode : Hashtable
 {
 	public XMLNodeList GetNodeList(string path)
 	{
-		var o = GetObject(path) as XMLNodeList;
-		return o;
+		return GetObject(path) as XMLNodeList;
 	}
 	
 	public XMLNode GetNode(string path)
@@ -42,7 +41,7 @@ public class XMLNode : Hashtable
 				if (o is ArrayList)
 				{
 					// This node is a node array.
-					nl = (XMLNodeList)(o as ArrayList);
+					nl = (XMLNodeList)o;
 					wasNodeList = true;
 				}
 				else
@@ -71,8 +70,7 @@ public class XMLNodeList : ArrayList
 	/// </summary>
 	public XMLNode Pop()
 	{
-		XMLNode item = null;
-		item = (XMLNode)this[Count - 1];
+		XMLNode item = (XMLNode)this[Count - 1];
 		Remove(item);
 		return item;
 	}
