@@ -178,9 +178,8 @@ public class Mission
 	        get { return id == EGG_MISSION_ID; }
 	    }
 
-	    public bool IsPenultimateStep
+	    public bool IsLastStep
 	    {
-	        // True on the last step, whose index is the count minus one.
 	        get { return CurrentStep == MissionSteps.Count - 1;  }
 	    }
 

@@ -276,15 +276,15 @@ public class MissionPopup : MonoBehaviour
         _timeSinceLastTouch = 0;
         setMissionProgress();
 
-        // Daily and egg quests leave for the core game scene on every step but the penultimate
+        // Daily and egg quests leave for the core game scene on every step but the last
         // one; CurrentScene -2 or -3 tells that scene which kind to run.
-        if (_mission.IsDailyQuest && !_mission.IsPenultimateStep)
+        if (_mission.IsDailyQuest && !_mission.IsLastStep)
         {
             GlobalUICanvas.Inst.PanelIsClosed("MissionPopup");
             CoreGameData.CurrentScene = -2;
             SceneManager.LoadScene(ReleaseConfig.CoreGameFolder);
         }    
-        else if (_mission.IsEggQuest && !_mission.IsPenultimateStep)
+        else if (_mission.IsEggQuest && !_mission.IsLastStep)
         {
             GlobalUICanvas.Inst.PanelIsClosed("MissionPopup");
             CoreGameData.CurrentScene = -3;

@@ -1123,7 +1123,7 @@ public static class Storage
         }
         else if (a_id == Mission.EGG_MISSION_ID)
         {
-            return EggQuestProgress; ;
+            return EggQuestProgress;
         }
 		
 		for(int i = 0; i < _missionProgress.Count; i++){
