@@ -9,7 +9,7 @@ public class Effect_float1 : MonoBehaviour
 
     private Vector3 _initialPos;
     private Vector3 _shadowScale;
-    private float _a;
+    private float _phase;
 
     void Start()
     {
@@ -26,9 +26,9 @@ public class Effect_float1 : MonoBehaviour
 
     void Update()
     {
-        _a += Time.deltaTime * Speed;
+        _phase += Time.deltaTime * Speed;
         var pos = _initialPos;
-        pos.y += Distance + Mathf.Sin(_a) * Distance;
+        pos.y += Distance + Mathf.Sin(_phase) * Distance;
         LocalImage.transform.localPosition = pos;
     }
 

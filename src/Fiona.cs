@@ -17,8 +17,8 @@ public class Fiona : MonoBehaviour
     public float YPercentage;
     public GameObject Warning;
 
-    private float _a = 0;
-    private float _w = 0;
+    private float _bobPhase = 0;
+    private float _wigglePhase = 0;
     private Vector3 _rot = new Vector3();
     private Vector3 _pos;
     private float _offsetFromCenter;
@@ -95,16 +95,16 @@ public class Fiona : MonoBehaviour
 
     private void Update()
     {
-        _a += a_speed * Time.deltaTime;
-        _w += a_wiggleSpeed * Time.deltaTime;
+        _bobPhase += a_speed * Time.deltaTime;
+        _wigglePhase += a_wiggleSpeed * Time.deltaTime;
 
         _pos = transform.position;
         // Vertical bob is recomputed from the base each frame, so DOMoveX controls only x.
-        _pos.y = _baseY + Mathf.Cos(_a) * distance;
+        _pos.y = _baseY + Mathf.Cos(_bobPhase) * distance;
 
         transform.position = _pos;
 
-        _rot.z = Mathf.Cos(_w) * wiggleDistance;
+        _rot.z = Mathf.Cos(_wigglePhase) * wiggleDistance;
         transform.eulerAngles = _rot;
 
         // Faces right while left of the origin and left otherwise.
