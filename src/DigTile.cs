@@ -162,8 +162,8 @@ public class DigTile : MonoBehaviour, IPointerDownHandler
 		if(playSound)
 		{
 			string mainSound = "shovel";
-			var value = UnityEngine.Random.Range(0.9f,1.1f);
-			SoundController.playSound(mainSound,pitch:value);
+			var pitch = UnityEngine.Random.Range(0.9f,1.1f);
+			SoundController.playSound(mainSound,pitch:pitch);
 			DiggingGame.DoParticles(transform.position);
 		}
 			

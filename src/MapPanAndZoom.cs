@@ -118,16 +118,16 @@ public class MapPanAndZoom : MonoBehaviour
 
             // Every pixel the fingers move closer shrinks the scale by 0.01, clamped to the zoom
             // range.
-            var delta = map.transform.localScale.x - deltaMagnitudeDiff * 0.01f;
-            if (delta < minScale)
+            var newScale = map.transform.localScale.x - deltaMagnitudeDiff * 0.01f;
+            if (newScale < minScale)
             {
-                delta = minScale;
+                newScale = minScale;
             }
-            if (delta > maxScale)
+            if (newScale > maxScale)
             {
-                delta = maxScale;
+                newScale = maxScale;
             }
-            map.transform.localScale = new Vector3(delta, delta, delta);
+            map.transform.localScale = new Vector3(newScale, newScale, newScale);
             // Borders scale with the map, so the limits are refreshed after every zoom.
             mapSize = borders.bounds.size;
         }

@@ -51,18 +51,18 @@ public class MiniCoinShop : MonoBehaviour
         addShopEntry("gold_5000");
         addShopEntry("gold_40000");
 
-        RectTransform tx = Content.GetComponent<RectTransform>();
-        Vector2 cSizeDelta = tx.sizeDelta;
+        RectTransform contentRect = Content.GetComponent<RectTransform>();
+        Vector2 cSizeDelta = contentRect.sizeDelta;
         // For example, 4 old and 4 new children give (8 - 4) * 250 = 1000 height.
         cSizeDelta.y = (Content.transform.childCount - shopEntryCount) * 250;
-        tx.sizeDelta = cSizeDelta;
+        contentRect.sizeDelta = cSizeDelta;
     }
 	
 	void addShopEntry(string a_id) {
 		GameObject entry = GameObject.Instantiate(ShopEntryPrefab, Content.transform);
-        ShopEntryController s = entry.GetComponent<ShopEntryController>();
+        ShopEntryController shopEntry = entry.GetComponent<ShopEntryController>();
         // Both ShopEntryController callbacks close the shop.
-        s.Init(ItemsAndCollections.getItem(a_id), "mini_coin_shop", onButtonClicked, onButtonClicked);
+        shopEntry.Init(ItemsAndCollections.getItem(a_id), "mini_coin_shop", onButtonClicked, onButtonClicked);
 	}
 
     public void OnClose()

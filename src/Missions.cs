@@ -252,9 +252,9 @@ public class Missions
 	// is the item used in any quest in the current land
 	public static bool isItemUsedInCurrentLand(string a_item)
 	{
-		List<Mission> ms = Missions.getLandMissions();
+		List<Mission> landMissions = Missions.getLandMissions();
 		
-		foreach (Mission m in ms)
+		foreach (Mission m in landMissions)
     		foreach (MissionStep step in m.MissionSteps)
         		if(step.item_id == a_item)
             		return true;

@@ -102,14 +102,14 @@ public static class ReleaseConfig
 	private static string getPlatformDependendValue(string a_value, XMLNode a_node)
 	{
 		string txt = string.Empty;
-		XMLNode platformNode1 = a_node.GetNode("data>0>" + platformNode + ">0>" + a_value + ">0");
-		if (platformNode1 == null)
+		XMLNode valueNode = a_node.GetNode("data>0>" + platformNode + ">0>" + a_value + ">0");
+		if (valueNode == null)
 		{
-			platformNode1 = a_node.GetNode("data>0>generic>0>" + a_value + ">0");
+			valueNode = a_node.GetNode("data>0>generic>0>" + a_value + ">0");
 		}
-		if (platformNode1 != null)
+		if (valueNode != null)
 		{
-			txt = (string)platformNode1["_text"];
+			txt = (string)valueNode["_text"];
 		}
 		return txt;
 	}

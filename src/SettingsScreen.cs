@@ -58,12 +58,12 @@ public class SettingsScreen : MonoBehaviour {
 		GlobalUICanvas.Inst.PanelIsOpen("settings");
 	}
 
-	private void onMusicVolumeChanged(float arg0) {
-		SoundController.SetGroupVolume("music", arg0);
+	private void onMusicVolumeChanged(float a_volume) {
+		SoundController.SetGroupVolume("music", a_volume);
 	}
 
-	private void onSfxVolumeChanged(float arg0) {
-		SoundController.SetGroupVolume("sfx", arg0);
+	private void onSfxVolumeChanged(float a_volume) {
+		SoundController.SetGroupVolume("sfx", a_volume);
 	}
 
 	public void onSfxReleased() {

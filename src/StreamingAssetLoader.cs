@@ -156,12 +156,12 @@ public class StreamingAssetLoader : MonoBehaviour
 		// Yields until the request completes instead of blocking the frame like the _Sync methods.
 		yield return www;
 
-		Texture2D t = null;
+		Texture2D texture = null;
 		if(string.IsNullOrEmpty(www.error))
 		{
-			t = www.textureNonReadable;
-			t.wrapMode = TextureWrapMode.Clamp;
-			action(t);
+			texture = www.textureNonReadable;
+			texture.wrapMode = TextureWrapMode.Clamp;
+			action(texture);
 		}else
 		{
 			if(!a_mightNotExist)
