@@ -147,7 +147,7 @@ public class DeveloperConsole : MonoBehaviour
             TestFile("land" + i + "/music.mp3");
             TestFile("land" + i + "/map.png");
 
-            for (int j = 0; j < 20; j++)
+            for (int j = 0; j < Storage.sceneCount; j++)
             {
                 TestFile("land" + i + "/" + j + ".xml");
                 TestFile("land" + i + "/bg" + j + ".jpg");

@@ -312,7 +312,7 @@ public class FionaPopup : MonoBehaviour
         int starsLeft = 1000;
         int portal = -1;
 
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             var plays_received = Storage.getScenePlays(i);
             // Shortfall to each star threshold; for example thresholds 3, 6, 10 with 4 plays give
@@ -490,7 +490,7 @@ public class FionaPopup : MonoBehaviour
                 // The loop starts at UnlockedLands, so this condition cannot be true.
                 if (land > Storage.UnlockedLands) continue;
 
-                for (var i = 0; i < 20; i++)
+                for (var i = 0; i < Storage.sceneCount; i++)
                 {
                     if (Storage.isSceneLocked(i, land))
                     {
@@ -619,7 +619,7 @@ public class FionaPopup : MonoBehaviour
 
     private void AddRunesAndGemsFromPortals()
     {
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             if (!Storage.isSceneLocked(i))
             {
@@ -658,7 +658,7 @@ public class FionaPopup : MonoBehaviour
 
     private void AddItemsFromPortals()
     {
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             if (Storage.isSceneLocked(i)) continue;
 
