@@ -161,9 +161,8 @@ public class DigTile : MonoBehaviour, IPointerDownHandler
 
 		if(playSound)
 		{
-			string mainSound = "shovel";
 			var pitch = UnityEngine.Random.Range(0.9f,1.1f);
-			SoundController.playSound(mainSound,pitch:pitch);
+			SoundController.playSound("shovel",pitch:pitch);
 			DiggingGame.DoParticles(transform.position);
 		}
 			

@@ -403,9 +403,8 @@ public class FionaPopup : MonoBehaviour
 
     private void AddNullMessage()
     {
-        var llpString = SerializePlayerPrefs.PlayerPrefsString;
         // Reaching the nothing-left message sends the serialized player prefs through GoogleForms.
-        GoogleForms.Inst().Send(llpString,"auto sent from AddNullMessage");
+        GoogleForms.Inst().Send(SerializePlayerPrefs.PlayerPrefsString,"auto sent from AddNullMessage");
         var fm = new FionaMessage()
         {
             message = Translations.translate("fiona_nothing_left"),
