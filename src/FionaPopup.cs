@@ -312,7 +312,7 @@ public class FionaPopup : MonoBehaviour
         int starsLeft = 1000;
         int portal = -1;
 
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             var plays_received = Storage.getScenePlays(i);
             // Shortfall to each star threshold; for example thresholds 3, 6, 10 with 4 plays give
@@ -403,9 +403,8 @@ public class FionaPopup : MonoBehaviour
 
     private void AddNullMessage()
     {
-        var llpString = SerializePlayerPrefs.PlayerPrefsString;
         // Reaching the nothing-left message sends the serialized player prefs through GoogleForms.
-        GoogleForms.Inst().Send(llpString,"auto sent from AddNullMessage");
+        GoogleForms.Inst().Send(SerializePlayerPrefs.PlayerPrefsString,"auto sent from AddNullMessage");
         var fm = new FionaMessage()
         {
             message = Translations.translate("fiona_nothing_left"),
@@ -490,7 +489,7 @@ public class FionaPopup : MonoBehaviour
                 // The loop starts at UnlockedLands, so this condition cannot be true.
                 if (land > Storage.UnlockedLands) continue;
 
-                for (var i = 0; i < 20; i++)
+                for (var i = 0; i < Storage.sceneCount; i++)
                 {
                     if (Storage.isSceneLocked(i, land))
                     {
@@ -619,7 +618,7 @@ public class FionaPopup : MonoBehaviour
 
     private void AddRunesAndGemsFromPortals()
     {
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             if (!Storage.isSceneLocked(i))
             {
@@ -658,7 +657,7 @@ public class FionaPopup : MonoBehaviour
 
     private void AddItemsFromPortals()
     {
-        for (var i = 0; i < 20; i++)
+        for (var i = 0; i < Storage.sceneCount; i++)
         {
             if (Storage.isSceneLocked(i)) continue;
 
