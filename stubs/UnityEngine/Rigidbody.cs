@@ -24,12 +24,12 @@ namespace UnityEngine
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
-            velocity = Free(velocity + Change(force, mode), 2);
+            velocity = Free(velocity + Change(force, mode), (int)RigidbodyConstraints.FreezePositionX);
         }
 
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
         {
-            angularVelocity = Free(angularVelocity + Change(torque, mode), 16);
+            angularVelocity = Free(angularVelocity + Change(torque, mode), (int)RigidbodyConstraints.FreezeRotationX);
         }
 
         Vector3 Change(Vector3 f, ForceMode mode) => mode switch
