@@ -35,7 +35,7 @@ public class CoinGlobeButton : MonoBehaviour {
 		Vector2 pos = Coins.anchoredPosition;
 		// Positions the coin pile by fill fraction, e.g. half full is midway between MinValue and
 		// MaxValue.
-		float t = (float)Storage.CoinsInGlobe / (float)Storage.MaxGlobeCoins;
+		float t = (float)Storage.CoinsInGlobe / Storage.MaxGlobeCoins;
 		pos.y = Mathf.Lerp( MinValue, MaxValue, t );
 		Coins.anchoredPosition = pos;
 	}
