@@ -29,18 +29,18 @@ public class MissionQueueItem : MonoBehaviour
             _rewardParser = GameObject.Find("RewardParser").GetComponent<RewardParser>();
 
         string reward = Mission.Reward;
-        if (a_mission.id == -2)
+        if (a_mission.id == Mission.DAILY_MISSION_ID)
         {
             image.sprite = DailyQuestBackground;
             image.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
 
         }
-        else if (a_mission.id == -4)
+        else if (a_mission.id == Mission.DIG_GAME_MISSION_ID)
         {
             image.sprite = DigGameBackground;
             image.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
         }
-        else if (a_mission.id == -5)
+        else if (a_mission.id == Mission.UPDATE_NOW_ID)
         {
             image.sprite = UpdateNow;
             image.transform.localScale = new Vector3(1.2f, 1.2f, 1.2f);
