@@ -105,15 +105,15 @@ public class CollectionItem
 			int level = Mathf.Min (Storage.CurrentLand, 10);
 			if (_price > 0 && type == ItemType.collectable)
             {
-				return (int)_price + 50 * level;
+				return _price + 50 * level;
 			}
 			else if (_price > 0 && type == ItemType.missionitem)
             {
-				return ((int)_price + 50 * level) * 2;
+				return (_price + 50 * level) * 2;
 			}
 			else if (_price > 0 && type == ItemType.portal)
             {
-				return (int)_price + 100 * level;
+				return _price + 100 * level;
 			}
 			// Zero and negative values (the PRICE_ constants) are returned unchanged.
 			return _price;

@@ -264,7 +264,7 @@ public class RewardScreen : MonoBehaviour
 
     void startSlots()
     {
-        _slotTween = DOTween.To(() => SlotOffset, x => SlotOffset = x, 0.0f, (float)UnityEngine.Random.Range(3.0f, 4.0f)).SetEase(Ease.OutCubic).OnComplete(stopSlots);
+        _slotTween = DOTween.To(() => SlotOffset, x => SlotOffset = x, 0.0f, UnityEngine.Random.Range(3.0f, 4.0f)).SetEase(Ease.OutCubic).OnComplete(stopSlots);
     }
 
     /// <summary>
