@@ -226,9 +226,7 @@ public class Card : MonoBehaviour, ICard
 
 		if (a_texture == null)
 		{
-            System.Action<Texture2D> callback = this.loadTexture;
-
-			StreamingAssetLoader.Inst().LoadPNG_Async("dgmons/" + _monsterTexture, callback, false);
+			StreamingAssetLoader.Inst().LoadPNG_Async("dgmons/" + _monsterTexture, this.loadTexture, false);
 		}
 		else
 		{

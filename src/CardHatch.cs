@@ -264,9 +264,8 @@ public class CardHatch : MonoBehaviour, ICard
     // 0.8 seconds.
     if (!_wobble)
       return;
-    var name = "wobble";
     var volumeScale = Random.Range(0.4f, 1);
-    SoundController.playSound(name, 1, volumeScale, 0, 0, Random.Range(0.8f, 1.2f));
+    SoundController.playSound("wobble", 1, volumeScale, 0, 0, Random.Range(0.8f, 1.2f));
     _wobbleCall = DOVirtual.DelayedCall(Random.Range(0.1f, 0.8f), doWobble);
   }
 

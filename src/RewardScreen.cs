@@ -318,9 +318,7 @@ public class RewardScreen : MonoBehaviour
         if(RewardParser.isCollectionItem(_reward))
         {
             string itemid = RewardParser.getIdForReward(_reward);
-            string c;
-            Collection co;
-            string item = ItemsAndCollections.CollectionRewardFor(itemid, out c, out co);
+            string item = ItemsAndCollections.CollectionRewardFor(itemid, out _, out _);
 
             if(item != string.Empty)
                 can_show_adbutton = false;
