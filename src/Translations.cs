@@ -79,9 +79,9 @@ public class Translations
 		if(translated.Contains("|"))
 		{
 			string[] variants = translated.Split('|');
-			bool first = _variantsUsed.Contains(a_id);
+			bool usedBefore = _variantsUsed.Contains(a_id);
 			
-			if(!first)
+			if(!usedBefore)
 			{
 				translated = variants[0];
 			}else
