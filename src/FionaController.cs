@@ -10,7 +10,7 @@ public class FionaController : MonoBehaviour
 
     private Vector3 _fionaPos;
     private Vector3 _shadowScale;
-    private float _a;
+    private float _angle;
 
     void Start()
     {
@@ -20,11 +20,11 @@ public class FionaController : MonoBehaviour
 
     void Update()
     {
-        _a += Time.deltaTime * Speed;
+        _angle += Time.deltaTime * Speed;
         var pos = _fionaPos;
-        pos.y += Mathf.Sin(_a) * DistanceFiona;
+        pos.y += Mathf.Sin(_angle) * DistanceFiona;
         Fiona.transform.localPosition = pos;
-        var scale = _shadowScale.x + Mathf.Sin(_a) * DistanceShadow;
+        var scale = _shadowScale.x + Mathf.Sin(_angle) * DistanceShadow;
         Shadow.transform.localScale = new Vector3(scale, scale, scale);
     }
 }

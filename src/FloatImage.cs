@@ -8,7 +8,7 @@ public class FloatImage : MonoBehaviour
 	
 	private Image _image;
 	private float _baseY = 0f;
-	private float _a =0f;
+	private float _angle =0f;
 	private Vector3 _pos;
 
 	// Use this for initialization
@@ -23,10 +23,10 @@ public class FloatImage : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		_a += a_speed * Time.deltaTime;
+		_angle += a_speed * Time.deltaTime;
 		_pos = transform.position;
 		// Moves between baseY - distance and baseY + distance; a_speed is in radians per second.
-		_pos.y = _baseY + Mathf.Cos (_a) * distance;
+		_pos.y = _baseY + Mathf.Cos (_angle) * distance;
 		transform.position = _pos;
 	}
 }
