@@ -109,14 +109,14 @@ public class CardHatch : MonoBehaviour, ICard
 
   private void DoUpdate()
   {
-    var str = _egg.TimeLeft;
+    var timeLeft = _egg.TimeLeft;
     // A null TimeLeft means the timer has run out; buttons are refreshed so the open state shows.
-    if (str == null)
+    if (timeLeft == null)
     {
-      str = Translations.translate("card_screen_card_ready");
+      timeLeft = Translations.translate("card_screen_card_ready");
       updateButtons();
     }
-    Element_Time.text = str;
+    Element_Time.text = timeLeft;
   }
 
   public void onActionButton()

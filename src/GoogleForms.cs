@@ -9,9 +9,9 @@ public class GoogleForms : MonoBehaviour
 
     void Awake()
     {
-        GoogleForms obj = GameObject.FindObjectOfType<GoogleForms>();
+        GoogleForms other = GameObject.FindObjectOfType<GoogleForms>();
 
-        if (obj != this)
+        if (other != this)
         {
             Destroy(this.gameObject);
             return;

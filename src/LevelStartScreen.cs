@@ -120,13 +120,13 @@ public class LevelStartScreen : MonoBehaviour
             List<string> rewards = Storage.getPortalRewards(a_portalID, -1, false);
             foreach(string reward in rewards)
             {
-                GameObject obj = Instantiate(rewardPrefab, panel.transform);
+                GameObject rewardObject = Instantiate(rewardPrefab, panel.transform);
 
-                RewardController controller = obj.GetComponent<RewardController>();
+                RewardController controller = rewardObject.GetComponent<RewardController>();
 
                 controller.Init(reward, CollectionScreen.Inst, false, onRewardClick );
 
-                obj.transform.localScale = new Vector3(1, 1, 1);
+                rewardObject.transform.localScale = new Vector3(1, 1, 1);
 
                 if (reward == a_highlightItem)
                 {
