@@ -219,16 +219,16 @@ public class RewardScreen : MonoBehaviour
             for (int i = 0; i < 20; ++i)
             {
                 int idx = UnityEngine.Random.Range(0, _remainingRewards.Count - 1);
-                string m_reward = _remainingRewards[idx];
+                string reward = _remainingRewards[idx];
                 _remainingRewards.RemoveAt(idx);
-                _remainingRewards.Add(m_reward);
+                _remainingRewards.Add(reward);
             }
 
-            foreach (string m_reward in _remainingRewards)
+            foreach (string reward in _remainingRewards)
             {
                 GameObject newObject = GameObject.Instantiate(rewardController.gameObject, rewardController.transform.parent);
                 RewardController rc = newObject.GetComponent<RewardController>();
-                rc.Init(m_reward);
+                rc.Init(reward);
                 rc.hideLabel();
                 rc.AnchoredPosition = rt.anchoredPosition;
                 _RewardSlots.Add(rc);
@@ -437,12 +437,12 @@ public class RewardScreen : MonoBehaviour
     /// </summary>
     void processReward()
     {
-            GameObject starParticles = GameObject.Instantiate(rewardController.GetImageObject(), rewardController.GetImageObject().transform);
+            GameObject rewardClone = GameObject.Instantiate(rewardController.GetImageObject(), rewardController.GetImageObject().transform);
 
-        starParticles.transform.position = rewardController.GetImageObject().transform.position;
-        starParticles.transform.SetParent(transform.parent);
+        rewardClone.transform.position = rewardController.GetImageObject().transform.position;
+        rewardClone.transform.SetParent(transform.parent);
         rewardController.GetImageObject().SetActive(false);
-        SceneController.ProcessReward(starParticles, _reward);
+        SceneController.ProcessReward(rewardClone, _reward);
         Storage.removeRewardFromPortal(_reward, CoreGameData.CurrentScene);
     }
 
