@@ -109,14 +109,14 @@ public class CardHatch : MonoBehaviour, ICard
 
   private void DoUpdate()
   {
-    var str = _egg.TimeLeft;
+    var timeLeft = _egg.TimeLeft;
     // A null TimeLeft means the timer has run out; buttons are refreshed so the open state shows.
-    if (str == null)
+    if (timeLeft == null)
     {
-      str = Translations.translate("card_screen_card_ready");
+      timeLeft = Translations.translate("card_screen_card_ready");
       updateButtons();
     }
-    Element_Time.text = str;
+    Element_Time.text = timeLeft;
   }
 
   public void onActionButton()
@@ -264,9 +264,8 @@ public class CardHatch : MonoBehaviour, ICard
     // 0.8 seconds.
     if (!_wobble)
       return;
-    var name = "wobble";
     var volumeScale = Random.Range(0.4f, 1);
-    SoundController.playSound(name, 1, volumeScale, 0, 0, Random.Range(0.8f, 1.2f));
+    SoundController.playSound("wobble", 1, volumeScale, 0, 0, Random.Range(0.8f, 1.2f));
     _wobbleCall = DOVirtual.DelayedCall(Random.Range(0.1f, 0.8f), doWobble);
   }
 
