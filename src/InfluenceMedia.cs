@@ -14,8 +14,8 @@ public class InfluenceMedia : MonoBehaviour
 
     void Awake()
     {
-        InfluenceMedia obj = GameObject.FindObjectOfType<InfluenceMedia>();
-        if (obj != this)
+        InfluenceMedia other = GameObject.FindObjectOfType<InfluenceMedia>();
+        if (other != this)
         {
             Destroy(this.gameObject);
             return;

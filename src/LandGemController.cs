@@ -8,7 +8,7 @@ public class LandGemController : MonoBehaviour
     public Transform ParticleSystem;
     private Vector3 psPos, thisPos;
     public float aSpeed, dSize;
-    private float _a, _startY;
+    private float _angle, _startY;
     private string _landGem;
     public static LandGemController Inst;
 
@@ -57,10 +57,10 @@ public class LandGemController : MonoBehaviour
 
         // The phase is kept inside 0 to 2π so it never grows large enough to lose float precision
         // over a long session.
-        _a += Time.deltaTime * aSpeed;
-        if (_a > Mathf.PI * 2) _a -= Mathf.PI * 2;
+        _angle += Time.deltaTime * aSpeed;
+        if (_angle > Mathf.PI * 2) _angle -= Mathf.PI * 2;
         // The gem bobs between _startY - dSize and _startY + dSize.
-        float y = _startY + Mathf.Cos(_a) * dSize;
+        float y = _startY + Mathf.Cos(_angle) * dSize;
 
         // psPos is updated but never written back to the particle system.
         psPos.y = y;
