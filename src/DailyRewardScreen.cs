@@ -97,14 +97,14 @@ public class DailyRewardScreen : MonoBehaviour
 
         setRewardDay(_currentDay);
 
-        var button = CollectButton.gameObject.GetComponentInChildren<TextMeshProUGUI>();
+        var buttonText = CollectButton.gameObject.GetComponentInChildren<TextMeshProUGUI>();
         if (_hasRewardToday)
         {
-            button.text = Translations.translate("daily_reward_collect_button");
+            buttonText.text = Translations.translate("daily_reward_collect_button");
         }
         else
         {
-            button.text = Translations.translate("daily_reward_close_button");
+            buttonText.text = Translations.translate("daily_reward_close_button");
         }
     }
 

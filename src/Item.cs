@@ -33,10 +33,10 @@ public class Item : CollectableItem
 
 	public new GameObject ItemSprite(bool a_centerPivot = false)
 	{
-		GameObject obj = base.ItemSprite(a_centerPivot);
+		GameObject spriteObject = base.ItemSprite(a_centerPivot);
 		if (_mirrored)
-			obj.GetComponent<SpriteRenderer>().flipX = true;
-		return obj;
+			spriteObject.GetComponent<SpriteRenderer>().flipX = true;
+		return spriteObject;
 	}
 
 	/// <summary>

@@ -50,13 +50,13 @@ public class LevelEndScreenController : MonoBehaviour
             ElementImage.sprite = ItemsInAtlas.Inst.getItemSprite(a_elementFound);
         }
 
-        bool playInterstitial = true;
+        bool showMastery = true;
 
         // Daily and egg quests show no mastery progress bar.
-        if (a_hiddenObjectGame._isDailyQuest) playInterstitial = false;
-        if (a_hiddenObjectGame._isEggQuest) playInterstitial = false;
+        if (a_hiddenObjectGame._isDailyQuest) showMastery = false;
+        if (a_hiddenObjectGame._isEggQuest) showMastery = false;
 
-        if (playInterstitial) {
+        if (showMastery) {
             Mastery.SetActive(true);
             ProgressBarController.Init(CoreGameData.CurrentScene, -1);
            

@@ -23,9 +23,9 @@ public class MissionCharactersConfig
         string xmlString = StreamingAssetLoader.Inst().LoadXML_Sync("questcharacters/QuestCharacters", false);
         XMLParser parser = new XMLParser();
         XMLNode rootNode = parser.Parse(xmlString);
-        int numTranslations = rootNode.GetNodeList("data>0>t").Count;
+        int numCharacters = rootNode.GetNodeList("data>0>t").Count;
 
-        for (var i = 0; i < numTranslations; i++)
+        for (var i = 0; i < numCharacters; i++)
         {
             var mc = new MissionCharacter();
             mc.Name = rootNode.GetValue("data>0>t>"+i+">@id");

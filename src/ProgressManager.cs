@@ -27,8 +27,8 @@ internal static class ProgressManager
 		//initialize data from playerprefs
 		if(PlayerPrefs.HasKey(PLAYERPREFS_KEY))
 		{
-			string a_JSON = PlayerPrefs.GetString(PLAYERPREFS_KEY);
-			Pairs pairs = JsonUtility.FromJson<Pairs>(a_JSON);
+			string json = PlayerPrefs.GetString(PLAYERPREFS_KEY);
+			Pairs pairs = JsonUtility.FromJson<Pairs>(json);
 			_data = new Dictionary<string, string>();
 			for (int i = 0; i < pairs.keys.Count; i++)
 				_data[pairs.keys[i]] = pairs.values[i];
@@ -41,8 +41,8 @@ internal static class ProgressManager
 	}
 	public static void Save()
 	{
-		string a_data = JsonUtility.ToJson(new Pairs { keys = new List<string>(_data.Keys), values = new List<string>(_data.Values) });
-		PlayerPrefs.SetString(PLAYERPREFS_KEY, a_data);
+		string json = JsonUtility.ToJson(new Pairs { keys = new List<string>(_data.Keys), values = new List<string>(_data.Values) });
+		PlayerPrefs.SetString(PLAYERPREFS_KEY, json);
 		PlayerPrefs.Save();
 	}
 	public static string GetString(string a_key, string a_default)

@@ -95,13 +95,13 @@ public class SceneController: MonoBehaviour
             MapPanAndZoom.locked = true;
         }
 
-        Mission dailyMission = Missions.getMission(Storage.CurrentLand);
-        if (dailyMission != null && !dailyMission.IsCompleted)
+        Mission landMission = Missions.getMission(Storage.CurrentLand);
+        if (landMission != null && !landMission.IsCompleted)
         {
             // When the land mission popup is shown here, the flag is set so showPopups skips the
             // daily reward when this popup calls it back.
             _dailyRewardShown = true;
-            missionPopup.show(dailyMission, showPopups);
+            missionPopup.show(landMission, showPopups);
         }
         else
         {
@@ -144,9 +144,9 @@ public class SceneController: MonoBehaviour
         {
             CoreGameData.LastGameWasWon = false;
             
-            Mission missteps = Missions.EggMission;
-            missteps.CurrentStep++;
-            missionPopup.show(missteps);
+            Mission eggMission = Missions.EggMission;
+            eggMission.CurrentStep++;
+            missionPopup.show(eggMission);
         }
         else if (!_dailyRewardShown && !SceneController.isTestRun)
         {
@@ -206,9 +206,8 @@ public class SceneController: MonoBehaviour
             }
         }
 
-        int highest = -1;
-        // Only scenes 0 to 19 are probed. The first hit is taken, so this picks the lowest index,
-        // not the highest.
+        int sceneToPlay = -1;
+        // Only scenes 0 to 19 are probed. The first hit is taken, so this picks the lowest index.
         for (int i = 0; i < 20; i++)
         {
             if (!Storage.isSceneLocked(i, -1))
@@ -219,13 +218,13 @@ public class SceneController: MonoBehaviour
                 if (!Storage.IsPortalEmpty(i))
                 {
                     Debug.Log(rewards.Count + " ITEMS IN PORTAL: " + i);;
-                    highest = i;
+                    sceneToPlay = i;
                     break;
                 }
             }
         }
 
-        if (highest == -1)
+        if (sceneToPlay == -1)
         {
             isTestRun = false;
 
@@ -244,9 +243,9 @@ public class SceneController: MonoBehaviour
         }
         else
         {
-            CoreGameData.CurrentScene = highest;
+            CoreGameData.CurrentScene = sceneToPlay;
             CoreGameData.LastGameWasWon = true;
-            Storage.addScenePlay(highest);
+            Storage.addScenePlay(sceneToPlay);
             Storage.ScenesStarted++;
             // Calling back into showPopups with LastGameWasWon set loops the test run through
             // doRewardScreen again.

@@ -12,11 +12,11 @@ public class ScrollViewEx : MonoBehaviour
 	public void SnapTo(RectTransform target)
 	{
 		var viewportHeight = scrollRect.GetComponent<RectTransform>().rect.height;
-		float vh = viewportHeight / 2;
+		float halfViewportHeight = viewportHeight / 2;
 
 
 		var targetY = target.anchoredPosition.y;
-		var newYPosition = -targetY - vh;
+		var newYPosition = -targetY - halfViewportHeight;
 
 		contentPanel.anchoredPosition = new Vector2(0, newYPosition);
 	}
