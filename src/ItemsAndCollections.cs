@@ -54,7 +54,7 @@ public static class ItemsAndCollections
 				continue;
 
 			// Every land has portals 0 to 19 filled.
-			for ( int portal = 0; portal < 20; portal ++)
+			for ( int portal = 0; portal < Storage.sceneCount; portal ++)
 				Storage.addPortalFillerItems(portal, land);
 		}
 

@@ -192,12 +192,12 @@ public class MapController : MonoBehaviour
     {
         // Each land has 20 portal slots, laid out from the template objects in portalGameObjects.
         // Only the current land's portals are kept in _portals.
-        _portals = new Portal[20];
+        _portals = new Portal[Storage.sceneCount];
         for (int land = 0; land < Storage.setCount; ++land)
         {
             var offset = land - Storage.CurrentLand;
 
-            for (int i = 0; i < 20; ++i)
+            for (int i = 0; i < Storage.sceneCount; ++i)
             {
                 var portalObject = GameObject.Instantiate(portalPrefab, maps[land].transform.parent);
                 var pos = portalGameObjects[i].transform.localPosition;

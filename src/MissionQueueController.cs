@@ -268,11 +268,11 @@ public class MissionQueueController : MonoBehaviour
         }
         
         // Ids -4 (dig) and -5 (update) load their own scenes in place of the popup.
-        if (a_controller.Mission.id == -4)
+        if (a_controller.Mission.id == Mission.DIG_GAME_MISSION_ID)
         {
             SceneManager.LoadScene("minigame_digger");
         }
-        else if (a_controller.Mission.id == -5)
+        else if (a_controller.Mission.id == Mission.UPDATE_NOW_ID)
         {
             UpdateHandler.fromMissionButton = true;
             SceneManager.LoadScene("update");

@@ -208,7 +208,7 @@ public class SceneController: MonoBehaviour
 
         int sceneToPlay = -1;
         // Only scenes 0 to 19 are probed. The first hit is taken, so this picks the lowest index.
-        for (int i = 0; i < 20; i++)
+        for (int i = 0; i < Storage.sceneCount; i++)
         {
             if (!Storage.isSceneLocked(i, -1))
             {
@@ -232,7 +232,7 @@ public class SceneController: MonoBehaviour
             result += "\n";
             result = result + "Total coins:" + Storage.Coins;
             result += "\n";
-            for (int i = 0; i < 20; i++)
+            for (int i = 0; i < Storage.sceneCount; i++)
             {
                 result = result + "Scene: " + i.ToString("D2") + " - " + Storage.getScenePlays(i);
                 result += "\n";
