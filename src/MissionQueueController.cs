@@ -122,8 +122,7 @@ public class MissionQueueController : MonoBehaviour
 
         if (UpdateServer.IsUpdateAvailable)
         {
-            Mission updateMission = Missions.UpdateMission;
-            missions.Add(updateMission);
+            missions.Add(Missions.UpdateMission);
         }
         
         int lastDigScene = PlayerPrefs.GetInt("LastDig", 0);
@@ -132,8 +131,7 @@ public class MissionQueueController : MonoBehaviour
         // PlayerPrefs.
         if ((!SceneController.isTestRun && currentScene >= lastDigScene + 10) || DiggerTestMode)
         {
-            Mission digGameMission = Missions.DigGameMission;
-            missions.Add(digGameMission);
+            missions.Add(Missions.DigGameMission);
         }
 
         if (TestMode)

@@ -84,13 +84,12 @@ public class UpdateServer : MonoBehaviour
     // Returns -1 if HEAD request is loading
     public long GetFileSize(string a_url, Action<long> a_callback = null)
     {
-        string url = a_url;
         long fileSize = 0;
         ConnectivityError = false;
         callback = a_callback;
         HttpWebResponse response = null;
 
-        webRequest = (HttpWebRequest)WebRequest.Create(url);
+        webRequest = (HttpWebRequest)WebRequest.Create(a_url);
         webRequest.Method = "HEAD";
 
         if (a_callback != null)
