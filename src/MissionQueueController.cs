@@ -122,8 +122,7 @@ public class MissionQueueController : MonoBehaviour
 
         if (UpdateServer.IsUpdateAvailable)
         {
-            Mission updateMission = Missions.UpdateMission;
-            missions.Add(updateMission);
+            missions.Add(Missions.UpdateMission);
         }
         
         int lastDigScene = PlayerPrefs.GetInt("LastDig", 0);
@@ -132,8 +131,7 @@ public class MissionQueueController : MonoBehaviour
         // PlayerPrefs.
         if ((!SceneController.isTestRun && currentScene >= lastDigScene + 10) || DiggerTestMode)
         {
-            Mission digGameMission = Missions.DigGameMission;
-            missions.Add(digGameMission);
+            missions.Add(Missions.DigGameMission);
         }
 
         if (TestMode)
@@ -268,11 +266,11 @@ public class MissionQueueController : MonoBehaviour
         }
         
         // Ids -4 (dig) and -5 (update) load their own scenes in place of the popup.
-        if (a_controller.Mission.id == -4)
+        if (a_controller.Mission.id == Mission.DIG_GAME_MISSION_ID)
         {
             SceneManager.LoadScene("minigame_digger");
         }
-        else if (a_controller.Mission.id == -5)
+        else if (a_controller.Mission.id == Mission.UPDATE_NOW_ID)
         {
             UpdateHandler.fromMissionButton = true;
             SceneManager.LoadScene("update");
