@@ -217,7 +217,7 @@ public class SceneController: MonoBehaviour
                 // stops at portals that hold nothing but fillers.
                 if (!Storage.IsPortalEmpty(i))
                 {
-                    Debug.Log(rewards.Count + " ITEMS IN PORTAL: " + i);;
+                    Debug.Log(rewards.Count + " ITEMS IN PORTAL: " + i);
                     sceneToPlay = i;
                     break;
                 }
