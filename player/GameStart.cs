@@ -226,7 +226,9 @@ public static class GameStart
         // The daily reward's row of days, which scrolls to the current day, starts with the first day's tile.
         sceneController.DailyReward.DayPrefab.transform.SetParent(sceneController.DailyReward.Content.transform, false);
         // The map's end titles hold the download button (kept while the player has no updates); a tap where it shows opens it.
+        // It stands to the left of the titles, clear of the land gem at the same height in the last land and of its last portal.
         var downloadButton = map.map.transform.Find("EndTitles").Find("UpdateButton").gameObject;
+        downloadButton.transform.localPosition = new Vector3(-3.5f, 0, 0);
         downloadButton.AddComponent<BoxCollider>().size = new Vector3(3f, 1.5f, 1f);
         downloadButton.AddComponent<DownloadLevelsButton>();
         // The tester menu (opened by the secret tap code): a button for each of its handlers, named after it,

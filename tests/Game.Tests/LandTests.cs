@@ -103,7 +103,9 @@ public class LandTests
         Host.LoadScene("map");
         Host.RunFrames(60);
         Assert.False(MapController.Inst.Arrows.activeSelf);
-        Tap(LandGemController.Inst.gameObject);
+        // Tapped where it shows, the gem opens its requirements, not the download button in the last land's end titles.
+        Host.TapScreen(Camera.main.WorldToScreenPoint(LandGemController.Inst.transform.position));
+        Host.RunFrames(30);
         travel = TravelRequirements.Inst;
         Assert.Equal("5/5", travel.text_stars.text);
         Assert.Equal("<color=\"red\">0/2", travel.text_creatures.text);
